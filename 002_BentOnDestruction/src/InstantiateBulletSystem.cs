@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+public partial struct InstantiateBulletSystem : ISystem
+{
+    
+}
