@@ -54,5 +54,6 @@ public partial struct ShootJob : IJobEntity
 
         // Written through ref Gun, so only a frame that actually fired restarts the cooldown.
         gun.LastFireTime = ElapsedTime;
+        gun.ShotCounter++;
     }
 }

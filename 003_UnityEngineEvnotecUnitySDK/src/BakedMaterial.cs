@@ -3,6 +3,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Evnotec.UnitySDK
 {
+	using Material = UnityEngine.Material;
+
 	/// <summary>
 	/// Baked PBR channels of one material. Each ColorOrTexture and CoeffOrTexture starts as the
 	/// Texture type, and SetCoeffsAndColors switches uniform maps to a single value.

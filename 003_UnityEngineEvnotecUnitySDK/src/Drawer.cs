@@ -5,6 +5,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Evnotec.UnitySDK
 {
+	using Material = UnityEngine.Material;
+
 	/// <summary>
 	/// Records deferred G-buffer draws for each added constellation into one command buffer. Each
 	/// constellation renders into its own set of temporary render textures, which stay in Results

@@ -5,6 +5,8 @@ using UnityEngine.Experimental.Rendering;
 
 namespace UnityEngine.Evnotec.UnitySDK
 {
+    using Material = UnityEngine.Material;
+
     /// <summary>
     /// Owns a set of temporary render textures indexed by IndicesPBR and releases them on Dispose
     /// or after packing.

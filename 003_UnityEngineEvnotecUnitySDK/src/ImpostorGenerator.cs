@@ -6,6 +6,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Evnotec.UnitySDK
 {
+    using Material = UnityEngine.Material;
+
     /// <summary>
     /// Renders a hierarchy from framesXY × framesXY directions into one atlas per channel and
     /// returns a quad (or custom mesh) whose material samples those atlases.

@@ -2,6 +2,8 @@ using System;
 
 namespace UnityEngine.Evnotec.UnitySDK
 {
+	using Material = UnityEngine.Material;
+
 	internal static class MaterialBaker
 	{
 		/// <summary>

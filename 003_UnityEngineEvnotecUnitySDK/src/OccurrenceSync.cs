@@ -10,7 +10,7 @@ namespace UnityEngine.Evnotec.UnitySDK
     [DisallowMultipleComponent]
     public class OccurrenceSync : MonoBehaviour
     {
-        private API.PiXYZAPI _api;
+        private API.EvnotecAPI _api;
 
         /// <summary>
         /// The number of OccurrenceRef objects that currently hold this occurrence.
@@ -99,7 +99,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             _wrapper = wrapper;
             _isReady = isLoaded;
         }
-        public void Init(API.PiXYZAPI api, OccurrenceWrapper wrapper, bool newlyCreated)
+        public void Init(API.EvnotecAPI api, OccurrenceWrapper wrapper, bool newlyCreated)
         {
             _api = api;
             _wrapper = wrapper;

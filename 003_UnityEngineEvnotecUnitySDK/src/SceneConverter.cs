@@ -82,7 +82,7 @@ namespace UnityEngine.Evnotec.UnitySDK
         public bool enableUndo = true;
         
         //! @brief  Specific EvnoTec API for all conversions.
-        public PiXYZAPI          api;  ///< API instance.    
+        public EvnotecAPI          api;  ///< API instance.    
         private CoreInterface    Core     { get { return api.Core; } }      ///< Core API ref
         private AlgoInterface    Algo     { get { return api.Algo; } }      ///< Algo API ref
         private SceneInterface   Scene    { get { return api.Scene; } }     ///< Scene API ref

@@ -11,7 +11,7 @@ namespace UnityEngine.Evnotec.UnitySDK
     [Serializable]
     public class OccurrenceWrapper
     {
-        private API.PiXYZAPI _api;
+        private API.EvnotecAPI _api;
 
         /// <summary>
         /// The Live-Occurrence ID EvnoTec-side
@@ -94,7 +94,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 
         public bool temporary = true;
 
-        public OccurrenceWrapper(API.PiXYZAPI api, uint id, uint linkId, Matrix4x4 matrix, uint parentOccurrenceId,
+        public OccurrenceWrapper(API.EvnotecAPI api, uint id, uint linkId, Matrix4x4 matrix, uint parentOccurrenceId,
             bool isRoot, string fullPath, string name)
         {
             _api = api;
@@ -138,7 +138,7 @@ namespace UnityEngine.Evnotec.UnitySDK
     [Serializable]
     public class TreeModel
     {
-        private API.PiXYZAPI _api;
+        private API.EvnotecAPI _api;
 
         public OccurrenceWrapper Root;
         [SerializeField] private uint _maxLinkID;
@@ -171,7 +171,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 
 
 
-        public TreeModel(API.PiXYZAPI api, string guid)
+        public TreeModel(API.EvnotecAPI api, string guid)
         {
             _api = api;
             _occurrencesByLink = new Dictionary<uint, OccurrenceWrapper>();

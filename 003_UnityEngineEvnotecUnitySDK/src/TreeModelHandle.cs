@@ -11,14 +11,14 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine.Evnotec.UnitySDK
 {
     /// <summary>
-    /// A Persistent Tree tied to a PiXYZAPI instance
+    /// A Persistent Tree tied to a EvnotecAPI instance
     /// </summary>
     [ExecuteInEditMode] // Allows the interaction to be called directly from the editor
     [DisallowMultipleComponent]
     public class TreeModelHandle : MonoBehaviour
     {
         private CancellationTokenSource _cancellationToken = new CancellationTokenSource();
-        public API.PiXYZAPI API;
+        public API.EvnotecAPI API;
         TreeModel _model;
 
         bool _resetSelection;

@@ -1,4 +1,4 @@
-using DataStructures;
+using BentOnDestruction.Scripts.DataStructures;
 using UnityEngine;
 
 namespace BentOnDestruction.Scripts {

@@ -1,5 +1,5 @@
 using System;
-using DataStructures;
+using BentOnDestruction.Scripts.DataStructures;
 using Unity.Entities;
 using Unity.Mathematics;
 using Unity.Physics;

@@ -1,0 +1,8 @@
+namespace BentOnDestruction.Scripts.DataStructures
+{
+    public enum BeamType
+    {
+        CBeam,
+        LBeam,
+    }
+}

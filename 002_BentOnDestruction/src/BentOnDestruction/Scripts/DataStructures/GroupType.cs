@@ -1,0 +1,8 @@
+namespace BentOnDestruction.Scripts.DataStructures
+{
+    public enum GroupType
+    {
+        Column,
+        Slab,
+    }
+}

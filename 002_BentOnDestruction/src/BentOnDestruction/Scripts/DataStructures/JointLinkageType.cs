@@ -1,0 +1,9 @@
+namespace BentOnDestruction.Scripts.DataStructures
+{
+    public enum JointLinkageType
+    {
+        Channel,
+        Angle,
+        ChannelColumn,
+    }
+}

@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+public struct FirstPersonCharacterView : IComponentData
+{
+    public Entity CharacterEntity;
+}

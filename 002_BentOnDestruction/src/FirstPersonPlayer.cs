@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+public struct FirstPersonPlayer : IComponentData
+{
+    public Entity ControlledCharacter;
+}

@@ -1,0 +1,7 @@
+using Unity.Entities;
+
+public struct HealthComponent : IComponentData
+{
+    public float Health;
+    public bool isDead;
+}

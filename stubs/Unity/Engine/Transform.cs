@@ -1,0 +1,206 @@
+// Stand-in for UnityEngine.Transform: hierarchy, local/world position, rotation and scale, matrices, Translate/Rotate/LookAt.
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum Space { World = 0, Self = 1 }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_parent;
+        internal readonly List<Transform> m_children = new List<Transform>();
+        internal Vector3 m_localPosition = Vector3.zero;
+        internal Quaternion m_localRotation = Quaternion.identity;
+        internal Vector3 m_localScale = Vector3.one;
+        bool m_hasChanged = true;
+
+        protected Transform() { }
+
+        public bool hasChanged { get => m_hasChanged; set => m_hasChanged = value; }
+        internal void TouchChanged()
+        {
+            m_hasChanged = true;
+            foreach (var c in m_children) c.TouchChanged();
+        }
+
+        // ---------------------------------------------------------------- local
+        public Vector3 localPosition { get => m_localPosition; set { m_localPosition = value; TouchChanged(); } }
+        public Quaternion localRotation { get => m_localRotation; set { m_localRotation = value; TouchChanged(); } }
+        public Vector3 localScale { get => m_localScale; set { m_localScale = value; TouchChanged(); } }
+        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set { m_localRotation = Quaternion.Euler(value); TouchChanged(); } }
+
+        // ---------------------------------------------------------------- world
+        public Vector3 position
+        {
+            get => m_parent == null ? m_localPosition : m_parent.localToWorldMatrix.MultiplyPoint3x4(m_localPosition);
+            set { m_localPosition = m_parent == null ? value : m_parent.worldToLocalMatrix.MultiplyPoint3x4(value); TouchChanged(); }
+        }
+        public Quaternion rotation
+        {
+            get => m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation;
+            set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; TouchChanged(); }
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                var m = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
+                return m_parent == null ? m : m_parent.localToWorldMatrix * m;
+            }
+        }
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.rotation = rotation; this.position = position; }
+        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { m_localPosition = localPosition; m_localRotation = localRotation; TouchChanged(); }
+
+        public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
+        public Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
+        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
+        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
+        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
+        public Vector3 InverseTransformVector(Vector3 vector) => worldToLocalMatrix.MultiplyVector(vector);
+
+        // ---------------------------------------------------------------- motion
+        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            if (relativeTo == Space.World) position = position + translation;
+            else position = position + TransformDirection(translation);
+        }
+
+        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            var q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) localRotation = m_localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            var worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
+            rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+        public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
+        public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var dir = worldPosition - position;
+            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
+        }
+
+        // ---------------------------------------------------------------- hierarchy
+        public Transform parent { get => m_parent; set => SetParent(value, true); }
+        public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+        public int childCount => m_children.Count;
+        public Transform GetChild(int index)
+        {
+            if (index < 0 || index >= m_children.Count) throw new UnityException("Transform child out of bounds");
+            return m_children[index];
+        }
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays) => SetParentInternal(p, worldPositionStays);
+
+        internal void SetParentInternal(Transform p, bool worldPositionStays)
+        {
+            if (p == m_parent && !(p is null)) return;
+            if (p is null && m_parent is null) return;
+            if (p != null && (p == this || p.IsChildOf(this)))
+            {
+                Debug.LogError($"Cannot set the parent of '{name}' to one of its own children."); return;
+            }
+            var go = gameObject;
+            bool wasActive = go.activeInHierarchy;
+            Vector3 wp = default, ws = default; Quaternion wr = default;
+            if (worldPositionStays) { wp = position; wr = rotation; ws = lossyScale; }
+            SceneData oldScene = go.RootData;
+            if (m_parent != null) m_parent.m_children.Remove(this);
+            else oldScene?.roots.Remove(go);
+            m_parent = p;
+            if (p != null) { p.m_children.Add(this); go.m_scene = null; }
+            else { go.m_scene = oldScene; oldScene?.roots.Add(go); }
+            if (worldPositionStays)
+            {
+                m_localRotation = p == null ? wr : Quaternion.Inverse(p.rotation) * wr;
+                if (p == null) m_localScale = ws;
+                else { var ps = p.lossyScale; m_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z)); }
+                m_localPosition = p == null ? wp : p.worldToLocalMatrix.MultiplyPoint3x4(wp);
+            }
+            TouchChanged();
+            bool now = go.activeInHierarchy;
+            if (GameObject.s_deferDepth > 0) GameObject.Defer(go);
+            else if (now != wasActive) GameObject.PropagateActive(go, now);
+        }
+        static float Div(float a, float b) => b == 0f ? 0f : a / b;
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (var t = this; t != null; t = t.m_parent) if (t == parent) return true;
+            return false;
+        }
+        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
+
+        public int GetSiblingIndex()
+        {
+            if (m_parent != null) return m_parent.m_children.IndexOf(this);
+            var sd = gameObject.RootData;
+            return sd == null ? 0 : sd.roots.IndexOf(gameObject);
+        }
+        public void SetSiblingIndex(int index)
+        {
+            if (m_parent != null) Move(m_parent.m_children, this, index);
+            else { var sd = gameObject.RootData; if (sd != null) Move(sd.roots, gameObject, index); }
+        }
+        static void Move<T>(List<T> list, T item, int index)
+        {
+            list.Remove(item);
+            if (index < 0) index = 0;
+            if (index > list.Count) index = list.Count;
+            list.Insert(index, item);
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+        public Transform Find(string n)
+        {
+            if (n == null) return null;
+            var t = this;
+            foreach (var part in n.Split('/'))
+            {
+                if (part.Length == 0) continue;
+                Transform next = null;
+                if (part == "..") next = t.m_parent;
+                else foreach (var c in t.m_children) if (c.name == part) { next = c; break; }
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+
+        public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
+    }
+
+    public class UnityException : System.Exception
+    {
+        public UnityException() { }
+        public UnityException(string message) : base(message) { }
+    }
+}

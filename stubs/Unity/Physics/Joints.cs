@@ -1,0 +1,299 @@
+// Stand-in for Unity Physics joints: PhysicsJoint data, body frames, constraints, joint authoring and JointBaker (stored, not solved).
+using System;
+using Unity.Entities;
+using Unity.Mathematics;
+using UnityEngine;
+
+namespace Unity.Physics
+{
+    public enum JointType : byte
+    {
+        Custom, LimitedDOF, BallAndSocket, Fixed, Hinge, LimitedHinge, Prismatic, LimitedDistance
+    }
+
+    public enum ConstraintType : byte { Linear, Angular, RotationMotor, AngularVelocityMotor, PositionMotor, LinearVelocityMotor }
+
+    public struct Constraint
+    {
+        public bool3 ConstrainedAxes;
+        public ConstraintType Type;
+        public float Min;
+        public float Max;
+        public float SpringFrequency;
+        public float DampingRatio;
+        public float3 MaxImpulse;
+        public bool EnableImpulseEvents;
+        public float3 Target;
+
+        public const float DefaultSpringFrequency = 74341.31f;
+        public const float DefaultDampingRatio = 2530.126f;
+        public static readonly float3 DefaultMaxImpulse = new float3(float.PositiveInfinity);
+
+        public int Dimension => (ConstrainedAxes.x ? 1 : 0) + (ConstrainedAxes.y ? 1 : 0) + (ConstrainedAxes.z ? 1 : 0);
+        public bool IsMotor => Type >= ConstraintType.RotationMotor;
+
+        static Constraint Make(ConstraintType type, bool3 axes, float min, float max) => new Constraint
+        {
+            Type = type, ConstrainedAxes = axes, Min = min, Max = max,
+            SpringFrequency = DefaultSpringFrequency, DampingRatio = DefaultDampingRatio, MaxImpulse = DefaultMaxImpulse
+        };
+
+        public static Constraint BallAndSocket() => Make(ConstraintType.Linear, new bool3(true, true, true), 0f, 0f);
+        public static Constraint FixedAngle() => Make(ConstraintType.Angular, new bool3(true, true, true), 0f, 0f);
+        public static Constraint Hinge(int freeAxis) =>
+            Make(ConstraintType.Angular, new bool3(freeAxis != 0, freeAxis != 1, freeAxis != 2), 0f, 0f);
+        public static Constraint Twist(int limitedAxis, Math.FloatRange angularRange) =>
+            Make(ConstraintType.Angular, new bool3(limitedAxis == 0, limitedAxis == 1, limitedAxis == 2), angularRange.Min, angularRange.Max);
+    }
+
+    // Up to three constraints held inline, as the joint stores them.
+    public struct ConstraintList
+    {
+        Constraint m0, m1, m2;
+        public int Length { get; private set; }
+        public const int Capacity = 3;
+
+        public Constraint this[int i]
+        {
+            get { Check(i); return i == 0 ? m0 : i == 1 ? m1 : m2; }
+            set { Check(i); if (i == 0) m0 = value; else if (i == 1) m1 = value; else m2 = value; }
+        }
+
+        void Check(int i) { if (i < 0 || i >= Length) throw new IndexOutOfRangeException($"Constraint index {i} out of range (Length {Length})"); }
+
+        public void Add(in Constraint c)
+        {
+            if (Length >= Capacity) throw new InvalidOperationException("A joint holds at most 3 constraints.");
+            Length++;
+            this[Length - 1] = c;
+        }
+
+        public void Clear() { Length = 0; m0 = m1 = m2 = default; }
+    }
+
+    public struct BodyFrame
+    {
+        public float3 Axis;
+        public float3 PerpendicularAxis;
+        public float3 Position;
+
+        public static readonly BodyFrame Identity = new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = float3.zero };
+
+        public BodyFrame(RigidTransform transform)
+        {
+            Axis = math.rotate(transform.rot, new float3(1, 0, 0));
+            PerpendicularAxis = math.rotate(transform.rot, new float3(0, 1, 0));
+            Position = transform.pos;
+        }
+
+        public static implicit operator BodyFrame(RigidTransform transform) => new BodyFrame(transform);
+
+    }
+
+    public struct PhysicsJoint : IComponentData
+    {
+        public BodyFrame BodyAFromJoint;
+        public BodyFrame BodyBFromJoint;
+        public JointType JointType { get; private set; }
+        ConstraintList m_Constraints;
+
+        public ConstraintList GetConstraints() => m_Constraints;
+        public void SetConstraints(ConstraintList constraints) { m_Constraints = constraints; }
+
+        public void SetImpulseEventThresholdAllConstraints(float3 impulseEventThreshold)
+        {
+            for (int i = 0; i < m_Constraints.Length; i++)
+            {
+                var c = m_Constraints[i];
+                if (c.IsMotor) continue;
+                c.MaxImpulse = impulseEventThreshold;
+                m_Constraints[i] = c;
+            }
+        }
+
+        static PhysicsJoint Make(JointType type, BodyFrame a, BodyFrame b, params Constraint[] constraints)
+        {
+            var list = new ConstraintList();
+            foreach (var c in constraints) list.Add(c);
+            return new PhysicsJoint { BodyAFromJoint = a, BodyBFromJoint = b, JointType = type, m_Constraints = list };
+        }
+
+        public static PhysicsJoint CreateBallAndSocket(float3 anchorA, float3 anchorB) =>
+            Make(JointType.BallAndSocket, new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = anchorA },
+                new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = anchorB }, Constraint.BallAndSocket());
+
+        public static PhysicsJoint CreateFixed(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint) =>
+            Make(JointType.Fixed, bodyAFromJoint, bodyBFromJoint, Constraint.BallAndSocket(), Constraint.FixedAngle());
+
+        public static PhysicsJoint CreateHinge(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint) =>
+            Make(JointType.Hinge, bodyAFromJoint, bodyBFromJoint, Constraint.Hinge(0), Constraint.BallAndSocket());
+
+        public static PhysicsJoint CreateLimitedHinge(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint, Math.FloatRange angularRange) =>
+            Make(JointType.LimitedHinge, bodyAFromJoint, bodyBFromJoint, Constraint.Twist(0, angularRange.Sorted()), Constraint.Hinge(0), Constraint.BallAndSocket());
+
+        public static PhysicsJoint CreateLimitedDOF(RigidTransform offset, bool3 linearLocks, bool3 angularLocks)
+        {
+            var list = new System.Collections.Generic.List<Constraint>();
+            if (linearLocks.x || linearLocks.y || linearLocks.z)
+            {
+                var c = Constraint.BallAndSocket(); c.ConstrainedAxes = linearLocks; list.Add(c);
+            }
+            if (angularLocks.x || angularLocks.y || angularLocks.z)
+            {
+                var c = Constraint.FixedAngle(); c.ConstrainedAxes = angularLocks; list.Add(c);
+            }
+            return Make(JointType.LimitedDOF, BodyFrame.Identity, new BodyFrame(offset), list.ToArray());
+        }
+    }
+
+    public struct PhysicsConstrainedBodyPair : IComponentData
+    {
+        public Entity EntityA;
+        public Entity EntityB;
+        public int EnableCollision;
+
+        public PhysicsConstrainedBodyPair(Entity entityA, Entity entityB, bool enableCollision)
+        {
+            EntityA = entityA; EntityB = entityB; EnableCollision = enableCollision ? 1 : 0;
+        }
+    }
+
+}
+
+namespace Unity.Physics.Authoring
+{
+    public abstract class BaseBodyPairConnector : MonoBehaviour
+    {
+        public PhysicsBodyAuthoring LocalBody => GetComponent<PhysicsBodyAuthoring>();
+        public PhysicsBodyAuthoring ConnectedBody;
+
+        public RigidTransform worldFromA => Rigid(transform);
+        public RigidTransform worldFromB => ConnectedBody == null ? RigidTransform.identity : Rigid(ConnectedBody.transform);
+
+        public Entity EntityA { get; set; }
+        public Entity EntityB { get; set; }
+
+        static RigidTransform Rigid(Transform t) => new RigidTransform((quaternion)t.rotation, (float3)t.position);
+    }
+
+    public abstract class BaseJoint : BaseBodyPairConnector
+    {
+        public bool EnableCollision;
+        public float3 MaxImpulse = float.PositiveInfinity;
+        public bool RaiseImpulseEvents;
+    }
+
+    public class BallAndSocketJoint : BaseJoint
+    {
+        public bool EditPivots;
+        public bool AutoSetConnected = true;
+        public float3 PositionLocal;
+        public float3 PositionInConnectedEntity;
+
+        // With AutoSetConnected, the connected anchor is the local anchor seen from the connected body.
+        public virtual void UpdateAuto()
+        {
+            if (!AutoSetConnected) return;
+            RigidTransform bFromA = math.mul(math.inverse(worldFromB), worldFromA);
+            PositionInConnectedEntity = math.transform(bFromA, PositionLocal);
+        }
+    }
+
+    public class FreeHingeJoint : BallAndSocketJoint
+    {
+        public bool EditAxes;
+        public float3 HingeAxisLocal;
+        public float3 HingeAxisInConnectedEntity;
+
+        public override void UpdateAuto()
+        {
+            base.UpdateAuto();
+            if (!AutoSetConnected) return;
+            RigidTransform bFromA = math.mul(math.inverse(worldFromB), worldFromA);
+            HingeAxisInConnectedEntity = math.mul(bFromA.rot, HingeAxisLocal);
+        }
+    }
+
+    public class LimitedHingeJoint : FreeHingeJoint
+    {
+        public float3 PerpendicularAxisLocal;
+        public float3 PerpendicularAxisInConnectedEntity;
+        public float MinAngle;
+        public float MaxAngle;
+
+        public override void UpdateAuto()
+        {
+            base.UpdateAuto();
+            if (!AutoSetConnected) return;
+            RigidTransform bFromA = math.mul(math.inverse(worldFromB), worldFromA);
+            PerpendicularAxisInConnectedEntity = math.mul(bFromA.rot, PerpendicularAxisLocal);
+        }
+    }
+
+    public class LimitDOFJoint : BaseJoint
+    {
+        public bool3 LockLinearAxes;
+        public bool3 LockAngularAxes;
+
+        public PhysicsJoint CreateLimitDOFJoint(RigidTransform offset) => PhysicsJoint.CreateLimitedDOF(offset, LockLinearAxes, LockAngularAxes);
+    }
+
+    public abstract class JointBaker<T> : Baker<T> where T : BaseJoint
+    {
+        protected PhysicsConstrainedBodyPair GetConstrainedBodyPair(BaseJoint authoring) =>
+            new PhysicsConstrainedBodyPair(
+                GetEntity(authoring.gameObject, TransformUsageFlags.Dynamic),
+                authoring.ConnectedBody == null ? Entity.Null : GetEntity(authoring.ConnectedBody.gameObject, TransformUsageFlags.Dynamic),
+                authoring.EnableCollision);
+
+        protected uint GetWorldIndex(Component c)
+        {
+            var body = c == null ? null : c.GetComponent<PhysicsBodyAuthoring>();
+            return body != null ? body.WorldIndex : 0u;
+        }
+
+        protected uint GetWorldIndexFromBaseJoint(BaseJoint authoring)
+        {
+            uint a = GetWorldIndex(authoring);
+            uint b = authoring.ConnectedBody == null ? a : GetWorldIndex(authoring.ConnectedBody);
+            if (a != b) UnityEngine.Debug.LogError($"Joint {authoring.name} connects bodies in different physics worlds; world index {a} is used.");
+            return a;
+        }
+
+        protected Entity CreateJointEntity(uint worldIndex, PhysicsConstrainedBodyPair constrainedBodyPair, PhysicsJoint joint)
+        {
+            var entity = CreateAdditionalEntity(TransformUsageFlags.Dynamic);
+            AddSharedComponent(entity, new PhysicsWorldIndex(worldIndex));
+            AddComponent(entity, constrainedBodyPair);
+            AddComponent(entity, joint);
+            return entity;
+        }
+    }
+
+    public class LimitedHingeJointBaker : JointBaker<LimitedHingeJoint>
+    {
+        public override void Bake(LimitedHingeJoint authoring)
+        {
+            if (authoring.GetType() != typeof(LimitedHingeJoint)) return; // derived joints bring their own baker
+            authoring.UpdateAuto();
+            var joint = PhysicsJoint.CreateLimitedHinge(
+                new BodyFrame { Axis = math.normalizesafe(authoring.HingeAxisLocal), PerpendicularAxis = math.normalizesafe(authoring.PerpendicularAxisLocal), Position = authoring.PositionLocal },
+                new BodyFrame { Axis = math.normalizesafe(authoring.HingeAxisInConnectedEntity), PerpendicularAxis = math.normalizesafe(authoring.PerpendicularAxisInConnectedEntity), Position = authoring.PositionInConnectedEntity },
+                math.radians(new float2(authoring.MinAngle, authoring.MaxAngle)));
+            joint.SetImpulseEventThresholdAllConstraints(authoring.MaxImpulse);
+            CreateJointEntity(GetWorldIndexFromBaseJoint(authoring), GetConstrainedBodyPair(authoring), joint);
+        }
+    }
+
+    public class LimitDOFJointBaker : JointBaker<LimitDOFJoint>
+    {
+        public override void Bake(LimitDOFJoint authoring)
+        {
+            if (!math.any(authoring.LockLinearAxes) && !math.any(authoring.LockAngularAxes)) return;
+            RigidTransform bFromA = math.mul(math.inverse(authoring.worldFromB), authoring.worldFromA);
+            var joint = authoring.CreateLimitDOFJoint(bFromA);
+            joint.SetImpulseEventThresholdAllConstraints(authoring.MaxImpulse);
+            CreateJointEntity(GetWorldIndexFromBaseJoint(authoring), GetConstrainedBodyPair(authoring), joint);
+        }
+    }
+}

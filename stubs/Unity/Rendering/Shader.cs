@@ -1,0 +1,115 @@
+// Stand-in for the engine's Shader: a registry of named built-in shaders (properties with defaults, passes, tags), property ids, globals.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    internal sealed class ShaderProp
+    {
+        public string Name; public ShaderPropertyType Type; public Vector4 Vec; public float Float; public string TexDefault = "";
+    }
+
+    internal sealed class ShaderDef
+    {
+        public string Name, MainColor = "_Color", MainTex = "_MainTex";
+        public int Queue = 2000;
+        public string[] Passes;
+        public List<ShaderProp> Props = new List<ShaderProp>();
+        public Dictionary<string, string> Tags = new Dictionary<string, string>();
+
+        // props: "name:kind=default" separated by spaces; kind C colour, V vector, F float, R range, I int, T texture.
+        public ShaderDef(string name, string passes, string props, string tags = "RenderType=Opaque")
+        {
+            Name = name; Passes = passes.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            foreach (var t in tags.Split(' ', StringSplitOptions.RemoveEmptyEntries)) { var kv = t.Split('='); Tags[kv[0]] = kv[1]; }
+            foreach (var p in props.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int c = p.IndexOf(':'), e = p.IndexOf('=');
+                var prop = new ShaderProp { Name = p.Substring(0, c) };
+                string val = e < 0 ? "" : p.Substring(e + 1);
+                switch (p[c + 1])
+                {
+                    case 'C': case 'V':
+                        prop.Type = p[c + 1] == 'C' ? ShaderPropertyType.Color : ShaderPropertyType.Vector;
+                        var f = Array.ConvertAll(val.Split(','), s => float.Parse(s, CultureInfo.InvariantCulture));
+                        prop.Vec = new Vector4(f[0], f[1], f[2], f[3]); break;
+                    case 'T': prop.Type = ShaderPropertyType.Texture; prop.TexDefault = val; break;
+                    default:
+                        prop.Type = p[c + 1] == 'R' ? ShaderPropertyType.Range : p[c + 1] == 'I' ? ShaderPropertyType.Int : ShaderPropertyType.Float;
+                        prop.Float = float.Parse(val, CultureInfo.InvariantCulture); break;
+                }
+                Props.Add(prop);
+            }
+        }
+        public ShaderProp Find(string name) => Props.Find(p => p.Name == name);
+
+        const string StdCommon = "_Color:C=1,1,1,1 _MainTex:T=white _Cutoff:R=0.5 _Glossiness:R=0.5 _GlossMapScale:R=1 _SmoothnessTextureChannel:F=0 ";
+        const string StdRest = "_SpecularHighlights:F=1 _GlossyReflections:F=1 _BumpScale:F=1 _BumpMap:T=bump _Parallax:R=0.02 _ParallaxMap:T=black " +
+            "_OcclusionStrength:R=1 _OcclusionMap:T=white _EmissionColor:C=0,0,0,1 _EmissionMap:T=white _DetailMask:T=white _DetailAlbedoMap:T=grey " +
+            "_DetailNormalMapScale:F=1 _DetailNormalMap:T=bump _UVSec:F=0 _Mode:F=0 _SrcBlend:F=1 _DstBlend:F=0 _ZWrite:F=1";
+        const string StdPasses = "FORWARD FORWARD_DELTA SHADOWCASTER DEFERRED META";
+        const string Packer = "_MainTex:T=white _SecondTex:T=white";
+
+        // The built-in shaders and the shaders the SDK and game ask for by name.
+        public static ShaderDef Builtin(string name) => name switch
+        {
+            "Standard" => new ShaderDef(name, StdPasses, StdCommon + "_Metallic:R=0 _MetallicGlossMap:T=white " + StdRest, "RenderType=Opaque PerformanceChecks=False"),
+            "Standard (Specular setup)" => new ShaderDef(name, StdPasses, StdCommon + "_SpecColor:C=0.2,0.2,0.2,1 _SpecGlossMap:T=white " + StdRest, "RenderType=Opaque PerformanceChecks=False"),
+            "Evnotec/CommonPacker" => new ShaderDef(name, "P0 P1 P2 P3 P4 P5 P6 P7 P8", Packer),
+            "Evnotec/URPPacker" => new ShaderDef(name, "P0 P1", Packer),
+            "Evnotec/BuiltInPacker" => new ShaderDef(name, "P0 P1", Packer),
+            "Evnotec/ImpostorPacker" => new ShaderDef(name, "P0 P1 P2 P3 P4 P5 P6 P7 P8", Packer + " _Factor:F=0 _Frames:F=16 _DilateAlpha:F=0"),
+            "Shader Graphs/ImpostorGraph" => new ShaderDef(name, "UniversalForward GBuffer ShadowCaster DepthOnly DepthNormals Meta",
+                "_Clip:R=0.5 _ImpostorAlbedoOcclusion:T=white _ImpostorMetallicSmoothness:T=white _ImpostorNormals:T=bump _ImpostorEmission:T=black " +
+                "_ImpostorDepth:T=white _FullOcta:F=1 _PreciseMesh:F=0 _ImpostorFramesCount:F=16 _OctahedronDiameter:F=1", "RenderType=Opaque RenderPipeline=UniversalPipeline") { MainTex = "_ImpostorAlbedoOcclusion" },
+            _ => null
+        };
+    }
+
+    public sealed class Shader : Object
+    {
+        internal readonly ShaderDef Def;
+        Shader(ShaderDef def) { Def = def; name = def.Name; }
+
+        static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+        static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
+        static readonly List<string> s_names = new List<string> { "" };
+
+        // Returns null for a name that is not a known shader, as the engine does.
+        public static Shader Find(string name)
+        {
+            if (name == null) return null;
+            lock (s_shaders)
+            {
+                if (s_shaders.TryGetValue(name, out var s) && s != null) return s;
+                var def = ShaderDef.Builtin(name);
+                if (def == null) return null;
+                return s_shaders[name] = new Shader(def);
+            }
+        }
+
+        public static int PropertyToID(string name)
+        {
+            if (name == null) throw new ArgumentNullException(nameof(name));
+            lock (s_ids)
+            {
+                if (!s_ids.TryGetValue(name, out var id)) { id = s_names.Count; s_names.Add(name); s_ids[name] = id; }
+                return id;
+            }
+        }
+        internal static string IDToName(int id) { lock (s_ids) return id > 0 && id < s_names.Count ? s_names[id] : null; }
+
+        public int passCount => Def.Passes.Length;
+        public int renderQueue => Def.Queue;
+        public bool isSupported => true;
+        internal int FindPass(string pass) => Array.FindIndex(Def.Passes, p => string.Equals(p, pass, StringComparison.OrdinalIgnoreCase));
+
+        public int GetPropertyCount() => Def.Props.Count;
+        public int FindPropertyIndex(string propertyName) => Def.Props.FindIndex(p => p.Name == propertyName);
+        ShaderProp Prop(int i) => i >= 0 && i < Def.Props.Count ? Def.Props[i] : throw new ArgumentOutOfRangeException(nameof(i), "Property index is out of bounds");
+        public string GetPropertyName(int propertyIndex) => Prop(propertyIndex).Name;
+        public ShaderPropertyType GetPropertyType(int propertyIndex) => Prop(propertyIndex).Type;
+    }
+}
