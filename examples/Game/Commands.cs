@@ -24,7 +24,7 @@ using UnityEngine.UI;
 ///   entities [COMPONENT]       the entities (with that component) and their components
 ///   quit
 /// </summary>
-public class Commands
+public partial class Commands
 {
     readonly TextWriter _out;
 
@@ -102,7 +102,9 @@ public class Commands
                     Application.Quit();
                     break;
                 default:
-                    _out.WriteLine("unknown command " + words[0]);
+                    bool handled = false;
+                    Structure(words, ref handled);
+                    if (!handled) _out.WriteLine("unknown command " + words[0]);
                     break;
             }
         }
@@ -111,6 +113,11 @@ public class Commands
             _out.WriteLine("bad arguments: " + line.Trim());
         }
     }
+
+    /// <summary>
+    /// The structure generator's editor commands (Commands.Structure.cs).
+    /// </summary>
+    partial void Structure(string[] words, ref bool handled);
 
     void Press(string key, int frames)
     {
