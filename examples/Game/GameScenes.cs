@@ -38,8 +38,8 @@ public static class GameScenes
         EngineHost.RegisterScene("Level_Tutorial", BuildTutorial);
         foreach (var e in Elements)
         {
-            EngineHost.RegisterScene("Level_" + e + "1", Empty);
-            EngineHost.RegisterScene(e.ToUpperInvariant(), Empty);
+            EngineHost.RegisterScene("Level_" + e + "1", LevelScenes.BuildLevel);
+            EngineHost.RegisterScene(e.ToUpperInvariant(), LevelScenes.BuildElement);
         }
         for (int i = 2; i <= 7; i++) EngineHost.RegisterScene("Level_Air_" + i, Empty);
         EngineHost.RegisterScene("Choose_Item", Empty);

@@ -162,13 +162,26 @@ namespace UnityEngine
             {
                 if (original is ISerializationCallbackReceiver r0) r0.OnBeforeSerialize();
                 var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-                var copy = (Object)ObjectCopier.CloneUninitialized(original);
-                copy.m_id = Interlocked.Increment(ref s_nextId);
-                copy.m_destroyed = false; copy.m_destroyPending = false; copy.m_destroyCts = null;
+                Object copy;
+                bool engineType = original.GetType().Assembly == typeof(Object).Assembly;
+                if (engineType)
+                {
+                    // the stand-in's own assets (Mesh, Material ...): every field, deep
+                    copy = (Object)ObjectCopier.CloneUninitialized(original);
+                    copy.m_id = Interlocked.Increment(ref s_nextId);
+                    copy.m_destroyed = false; copy.m_destroyPending = false; copy.m_destroyCts = null;
+                    lock (s_live) s_live[copy.m_id] = copy;
+                }
+                else
+                {
+                    // project types (ScriptableObjects): constructed, then the serialized fields copied
+                    try { copy = (Object)Activator.CreateInstance(original.GetType(), true); }
+                    catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
+                }
                 map0[original] = copy;
-                ObjectCopier.CopyFields(original, copy, map0, true);
+                ObjectCopier.CopyFields(original, copy, map0, engineType);
                 copy.m_name = original.name + "(Clone)";
-                lock (s_live) s_live[copy.m_id] = copy;
+                copy.hideFlags = original.hideFlags;
                 if (copy is ISerializationCallbackReceiver r1) r1.OnAfterDeserialize();
                 if (copy is ScriptableObject so) so.RunCreateMessages();
                 return copy;
@@ -296,13 +309,16 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in src) c[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
                 return c;
             }
-            // Serializable plain classes (and the stand-in's own, e.g. UnityEvent) are copied by value; others shared.
+            // Serializable plain classes are copied as the engine serializes them (serialized fields only, others left
+            // at their defaults); the stand-in's own (e.g. UnityEvent) copy every field; other classes are shared.
             if (t.IsSerializable || t.Assembly == s_engine && !(v is Type) && !(v is MemberInfo))
             {
                 if (t.Assembly == s_engine && t.Namespace != null && t.Namespace.StartsWith("System")) return v;
                 object c;
                 try { c = RuntimeHelpers.GetUninitializedObject(t); } catch { return v; }
                 map[v] = c;
+                bool project = t.Assembly != s_engine && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
+                if (project) { foreach (var f in FieldsOf(t)) f.SetValue(c, CopyValue(f.GetValue(v), map)); return c; }
                 for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                     foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         f.SetValue(c, CopyValue(f.GetValue(v), map));

@@ -136,7 +136,7 @@ namespace Unity.Entities
         public abstract void Set(object value);
         public abstract Box Clone();
         public virtual void Remap(Func<Entity, Entity> map) { var v = Get(); if (v != null && EntityRemap.HasEntities(v.GetType())) Set(EntityRemap.Remap(v, map)); }
-        internal static Box Create(Type t, object value) => (Box)Activator.CreateInstance(typeof(Box<>).MakeGenericType(t), value);
+        internal static Box Create(Type t, object value) => (Box)Activator.CreateInstance(typeof(Box<>).MakeGenericType(t), new object[] { value });
     }
 
     internal sealed class Box<T> : Box

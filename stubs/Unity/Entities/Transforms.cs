@@ -62,10 +62,7 @@ namespace Unity.Transforms
     }
 
     public struct Parent : IComponentData { public Entity Value; }
-    public struct PreviousParent : IComponentData { public Entity Value; }
-    [InternalBufferCapacity(8)] public struct Child : IBufferElementData { public Entity Value; }
     public struct PostTransformMatrix : IComponentData { public float4x4 Value; }
-    public struct ParentTransform : IComponentData { public float4x4 Value; }
 
     internal static class TransformMath
     {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine core math: Bounds (axis-aligned box), Rect, Ray, Plane.
+// Stand-in for UnityEngine core math: Bounds (axis-aligned box), Rect, Ray.
 using System;
 using System.Globalization;
 

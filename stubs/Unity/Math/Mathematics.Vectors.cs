@@ -1,4 +1,4 @@
-// Stand-in for Unity.Mathematics (package): float2/float3/float4, int2/int3/int4, bool2/bool3/bool4 vector types.
+// Stand-in for Unity.Mathematics (package): float2/float3/float4 and the bool2/bool3/bool4 their comparisons give.
 using System;
 using System.Globalization;
 

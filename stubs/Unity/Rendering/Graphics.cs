@@ -15,12 +15,12 @@ namespace UnityEngine
             RenderTexture.active = dest;
             Texture.Resample(source, dest);
         }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest, mat, -1);
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
         {
             if (mat == null) throw new ArgumentNullException(nameof(mat));
             Blit(source, dest);
         }
+
         public static void CopyTexture(Texture src, Texture dst)
         {
             if (src == null || dst == null) throw new ArgumentNullException(src == null ? nameof(src) : nameof(dst));
@@ -38,26 +38,17 @@ namespace UnityEngine
             if (srcMip == 0 && dstMip == 0) Texture.CopyRegion(src, srcX, srcY, srcWidth, srcHeight, dst, dstX, dstY);
         }
 
-        public static void SetRenderTarget(RenderTexture rt) => RenderTexture.active = rt;
         public static void ExecuteCommandBuffer(CommandBuffer buffer)
         {
             if (buffer == null) throw new ArgumentNullException(nameof(buffer));
             buffer.Execute();
         }
 
-        static void Need(Mesh mesh, Material material)
+        // Drawing is plain: arguments are checked as the engine does, nothing is drawn.
+        public static void DrawMeshInstanced(Mesh mesh, int submeshIndex, Material material, Matrix4x4[] matrices)
         {
             if (mesh == null) throw new ArgumentNullException(nameof(mesh));
             if (material == null) throw new ArgumentNullException(nameof(material));
-        }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock properties = null, bool castShadows = true, bool receiveShadows = true)
-            => Need(mesh, material);
-        public static void DrawMeshInstanced(Mesh mesh, int submeshIndex, Material material, Matrix4x4[] matrices)
-            => DrawMeshInstanced(mesh, submeshIndex, material, matrices, matrices?.Length ?? 0);
-        public static void DrawMeshInstanced(Mesh mesh, int submeshIndex, Material material, Matrix4x4[] matrices, int count, MaterialPropertyBlock properties = null,
-            ShadowCastingMode castShadows = ShadowCastingMode.On, bool receiveShadows = true, int layer = 0, Camera camera = null)
-        {
-            Need(mesh, material);
             if (matrices == null) throw new ArgumentNullException(nameof(matrices));
         }
     }
@@ -74,33 +65,18 @@ namespace UnityEngine
         }
     }
 
-    public sealed class MaterialPropertyBlock
-    {
-        readonly Dictionary<int, object> _v = new Dictionary<int, object>();
-        public bool isEmpty => _v.Count == 0;
-        public void Clear() => _v.Clear();
-        public void SetFloat(string name, float value) => _v[Shader.PropertyToID(name)] = value;
-        public void SetColor(string name, Color value) => _v[Shader.PropertyToID(name)] = value;
-        public void SetTexture(string name, Texture value) => _v[Shader.PropertyToID(name)] = value;
-    }
-
-    public enum ComputeBufferType { Default = 0, Raw = 1, Append = 2, Counter = 4, Constant = 8, Structured = 16, IndirectArguments = 256 }
-
     public sealed class ComputeBuffer : IDisposable
     {
         byte[] _data;
-        public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default) { }
-        public ComputeBuffer(int count, int stride, ComputeBufferType type)
+        public ComputeBuffer(int count, int stride)
         {
             if (count <= 0 || stride <= 0) throw new ArgumentException("ComputeBuffer count and stride must be positive");
-            this.count = count; this.stride = stride; _data = new byte[count * stride];
+            this.count = count; _data = new byte[count * stride];
         }
         public int count { get; }
-        public int stride { get; }
-        public bool IsValid() => _data != null;
-        public void Release() => _data = null;
-        public void Dispose() => Release();
-
+        public void Dispose() => _data = null;
+        public void SetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), true);
+        public void GetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), false);
         // Element bytes are copied as laid out in memory (blittable element types), as many as fit in both.
         void Copy(Array a, bool toBuffer)
         {
@@ -109,8 +85,6 @@ namespace UnityEngine
             try { if (toBuffer) Marshal.Copy(h.AddrOfPinnedObject(), _data, 0, bytes); else Marshal.Copy(_data, 0, h.AddrOfPinnedObject(), bytes); }
             finally { h.Free(); }
         }
-        public void SetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), true);
-        public void GetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), false);
     }
 
     // Kernels are found by name and parameters recorded; Dispatch does nothing (no GPU).
@@ -124,18 +98,12 @@ namespace UnityEngine
         public int FindKernel(string name)
         {
             if (string.IsNullOrEmpty(name)) throw new ArgumentException("Kernel name must not be empty");
-            int i = _kernels.IndexOf(name);
-            if (i < 0) { _kernels.Add(name); i = _kernels.Count - 1; }
-            return i;
+            if (!_kernels.Contains(name)) _kernels.Add(name);
+            return _kernels.IndexOf(name);
         }
-        public void GetKernelThreadGroupSizes(int kernelIndex, out uint x, out uint y, out uint z) { x = 8; y = 8; z = 1; }
-
-        void Set(string key, object v) => _values[key] = v;
-        public void SetFloat(string name, float val) => Set(name, val);
-        public void SetInt(string name, int val) => Set(name, val);
-        public void SetVector(string name, Vector4 val) => Set(name, val);
-        public void SetTexture(int kernelIndex, string name, Texture texture) => Set(kernelIndex + ":" + name, texture);
-        public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => Set(kernelIndex + ":" + name, buffer);
+        public void SetVector(string name, Vector4 val) => _values[name] = val;
+        public void SetTexture(int kernelIndex, string name, Texture texture) => _values[kernelIndex + ":" + name] = texture;
+        public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => _values[kernelIndex + ":" + name] = buffer;
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {
             if (kernelIndex < 0 || kernelIndex >= _kernels.Count) throw new ArgumentException("Kernel index (" + kernelIndex + ") out of range");
@@ -145,7 +113,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Material skybox { get; set; }
-        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
     }
 
     public static class SystemInfo
@@ -157,17 +124,15 @@ namespace UnityEngine
             DefaultFormat.Shadow => GraphicsFormat.D16_UNorm,
             _ => GraphicsFormat.R8G8B8A8_SRGB
         };
-        public static bool supportsComputeShaders => true;
     }
 
-    // Statics owned by the rendering stand-in; EngineHost.Reset may call this.
+    // Statics owned by the rendering stand-in; EngineHost.Reset calls this.
     internal static class RenderingStandIn
     {
         public static void Reset()
         {
             RenderTexture.ResetStatics();
             RenderSettings.skybox = null;
-            RenderSettings.ambientLight = new Color(0.212f, 0.227f, 0.259f, 1f);
             GraphicsSettings.renderPipelineAsset = null;
         }
     }
@@ -177,39 +142,29 @@ namespace UnityEngine.Rendering
 {
     public struct RenderTargetIdentifier
     {
-        internal readonly Texture tex;
-        internal readonly BuiltinRenderTextureType type;
-        public RenderTargetIdentifier(Texture tex) { this.tex = tex; type = BuiltinRenderTextureType.None; }
-        public RenderTargetIdentifier(BuiltinRenderTextureType type) { tex = null; this.type = type; }
+        internal readonly RenderTexture rt;
+        public RenderTargetIdentifier(Texture tex) { rt = tex as RenderTexture; }
         public static implicit operator RenderTargetIdentifier(Texture tex) => new RenderTargetIdentifier(tex);
-        public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) => new RenderTargetIdentifier(type);
-        internal RenderTexture Target => tex as RenderTexture ?? (type == BuiltinRenderTextureType.CurrentActive ? RenderTexture.active : null);
     }
 
-    // Records commands; Graphics.ExecuteCommandBuffer runs them: target setup, clears and blits are real, draws leave targets as they are.
+    // Records commands; Graphics.ExecuteCommandBuffer runs them: target setup and clears are real, draws leave targets as they are.
     public class CommandBuffer : IDisposable
     {
         readonly List<Action> _cmds = new List<Action>();
         RenderTexture[] _colors = new RenderTexture[0];
         RenderTexture _depth;
 
-        public string name { get; set; } = "";
-        public int sizeInBytes => _cmds.Count * 16;
-        public void Clear() => _cmds.Clear();
-        public void Release() => _cmds.Clear();
-        public void Dispose() => Release();
+        public void Dispose() => _cmds.Clear();
         internal void Execute()
         {
             _colors = RenderTexture.active != null ? new[] { RenderTexture.active } : new RenderTexture[0]; _depth = null;
             foreach (var c in _cmds) c();
         }
 
-        public void SetRenderTarget(RenderTargetIdentifier rt) => SetRenderTarget(new[] { rt }, rt);
-        public void SetRenderTarget(RenderTargetIdentifier color, RenderTargetIdentifier depth) => SetRenderTarget(new[] { color }, depth);
         public void SetRenderTarget(RenderTargetIdentifier[] colors, RenderTargetIdentifier depth)
         {
-            var cols = (RenderTargetIdentifier[])colors.Clone();
-            _cmds.Add(() => { _colors = Array.FindAll(Array.ConvertAll(cols, i => i.Target), t => t != null); _depth = depth.Target; });
+            var cols = Array.FindAll(Array.ConvertAll(colors, i => i.rt), t => t != null);
+            _cmds.Add(() => { _colors = cols; _depth = depth.rt; });
         }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1.0f) => _cmds.Add(() =>
         {
@@ -217,25 +172,21 @@ namespace UnityEngine.Rendering
             if (clearDepth && _depth != null && _depth._pf.Depth) _depth.Fill(new Color(depth, depth, depth, 1f));
         });
         public void SetViewProjectionMatrices(Matrix4x4 view, Matrix4x4 proj) { }
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1, MaterialPropertyBlock properties = null)
+        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1)
         {
             if (mesh == null) throw new ArgumentNullException(nameof(mesh));
             if (material == null) throw new ArgumentNullException(nameof(material));
             if (submeshIndex < 0 || submeshIndex >= Math.Max(1, mesh.subMeshCount)) throw new ArgumentOutOfRangeException(nameof(submeshIndex), "Invalid submesh index " + submeshIndex);
         }
-        public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest) => _cmds.Add(() => Texture.Resample(source.tex ?? source.Target, dest.Target));
-        public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat, int pass = -1) => Blit(source, dest);
     }
 
     public abstract class RenderPipelineAsset : ScriptableObject
     {
         public virtual Shader defaultShader => null;
-        public virtual Material defaultMaterial => null;
     }
 
     public static class GraphicsSettings
     {
         public static RenderPipelineAsset renderPipelineAsset { get; set; }
-        public static RenderPipelineAsset defaultRenderPipeline { get => renderPipelineAsset; set => renderPipelineAsset = value; }
     }
 }

@@ -10,28 +10,17 @@ namespace UnityEngine
     {
         Vector3[] _v = new Vector3[0], _n = new Vector3[0];
         Vector4[] _t = new Vector4[0];
-        Color[] _c = new Color[0];
-        Vector4[][] _uv = new Vector4[8][];
+        Vector2[][] _uv = new Vector2[8][];
         int[] _ib = new int[0];
         SubMeshDescriptor[] _sm = { new SubMeshDescriptor(0, 0) };
         Matrix4x4[] _bind = new Matrix4x4[0];
         BoneWeight[] _bw = new BoneWeight[0];
         Bounds _bounds;
-        bool _readable = true;
 
         public Mesh() { }
 
-        internal Mesh Duplicate(string newName)
-        {
-            var m = new Mesh();
-            m._v = _v; m._n = _n; m._t = _t; m._c = _c; m._uv = _uv; m._ib = _ib; m._sm = _sm;
-            m._bind = _bind; m._bw = _bw; m._bounds = _bounds; m.indexFormat = indexFormat; m.name = newName;
-            return m;
-        }
-
         public IndexFormat indexFormat { get; set; } = IndexFormat.UInt16;
         public int vertexCount => _v.Length;
-        public bool isReadable => _readable;
         public Bounds bounds { get => _bounds; set => _bounds = value; }
 
         public Vector3[] vertices
@@ -47,9 +36,8 @@ namespace UnityEngine
                     int n = v.Length;
                     if (_n.Length > 0) _n = Resized(_n, n);
                     if (_t.Length > 0) _t = Resized(_t, n);
-                    if (_c.Length > 0) _c = Resized(_c, n);
                     if (_bw.Length > 0) _bw = Resized(_bw, n);
-                    var uv = (Vector4[][])_uv.Clone();
+                    var uv = (Vector2[][])_uv.Clone();
                     for (int i = 0; i < 8; i++) if (uv[i] != null) uv[i] = Resized(uv[i], n);
                     _uv = uv;
                 }
@@ -71,45 +59,28 @@ namespace UnityEngine
         }
         public Vector3[] normals { get => (Vector3[])_n.Clone(); set => _n = Attr(value, "normals") ?? _n; }
         public Vector4[] tangents { get => (Vector4[])_t.Clone(); set => _t = Attr(value, "tangents") ?? _t; }
-        public Color[] colors { get => (Color[])_c.Clone(); set => _c = Attr(value, "colors") ?? _c; }
-        public Color32[] colors32 { get => Array.ConvertAll(_c, c => (Color32)c); set => colors = value == null ? null : Array.ConvertAll(value, c => (Color)c); }
         public BoneWeight[] boneWeights { get => (BoneWeight[])_bw.Clone(); set => _bw = Attr(value, "boneWeights") ?? _bw; }
         public Matrix4x4[] bindposes { get => (Matrix4x4[])_bind.Clone(); set => _bind = value == null ? new Matrix4x4[0] : (Matrix4x4[])value.Clone(); }
 
-        public Vector2[] uv { get => GetUV2(0); set => SetUV(0, Widen(value)); }
-        public Vector2[] uv2 { get => GetUV2(1); set => SetUV(1, Widen(value)); }
-        public Vector2[] uv3 { get => GetUV2(2); set => SetUV(2, Widen(value)); }
-        public Vector2[] uv4 { get => GetUV2(3); set => SetUV(3, Widen(value)); }
-        public Vector2[] uv5 { get => GetUV2(4); set => SetUV(4, Widen(value)); }
-        public Vector2[] uv6 { get => GetUV2(5); set => SetUV(5, Widen(value)); }
-        public Vector2[] uv7 { get => GetUV2(6); set => SetUV(6, Widen(value)); }
-        public Vector2[] uv8 { get => GetUV2(7); set => SetUV(7, Widen(value)); }
-        Vector2[] GetUV2(int ch) => _uv[ch] == null ? new Vector2[0] : Array.ConvertAll(_uv[ch], v => new Vector2(v.x, v.y));
-        static Vector4[] Widen(Vector2[] a) => a == null ? null : Array.ConvertAll(a, v => new Vector4(v.x, v.y, 0f, 0f));
-        static Vector4[] Widen(Vector3[] a) => a == null ? null : Array.ConvertAll(a, v => new Vector4(v.x, v.y, v.z, 0f));
-        void SetUV(int ch, Vector4[] data)
+        public Vector2[] uv { get => GetUV(0); set => SetUVs(0, value); }
+        public Vector2[] uv2 { get => GetUV(1); set => SetUVs(1, value); }
+        public Vector2[] uv3 { get => GetUV(2); set => SetUVs(2, value); }
+        public Vector2[] uv4 { get => GetUV(3); set => SetUVs(3, value); }
+        public Vector2[] uv5 { get => GetUV(4); set => SetUVs(4, value); }
+        public Vector2[] uv6 { get => GetUV(5); set => SetUVs(5, value); }
+        public Vector2[] uv7 { get => GetUV(6); set => SetUVs(6, value); }
+        public Vector2[] uv8 { get => GetUV(7); set => SetUVs(7, value); }
+        Vector2[] GetUV(int ch) => _uv[ch] == null ? new Vector2[0] : (Vector2[])_uv[ch].Clone();
+        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); if (_uv[channel] != null) uvs.AddRange(_uv[channel]); }
+        public void SetUVs(int channel, Vector2[] uvs)
         {
-            if (ch < 0 || ch > 7) throw new ArgumentException("The uv channel must be in the range 0..7");
-            var a = Attr(data, "uv");
+            if (channel < 0 || channel > 7) throw new ArgumentException("The uv channel must be in the range 0..7");
+            var a = Attr(uvs, "uv");
             if (a == null) return;
-            var uv = (Vector4[][])_uv.Clone();
-            uv[ch] = a.Length == 0 ? null : a;
+            var uv = (Vector2[][])_uv.Clone();
+            uv[channel] = a.Length == 0 ? null : a;
             _uv = uv;
         }
-        public void SetUVs(int channel, Vector2[] uvs) => SetUV(channel, Widen(uvs));
-        public void SetUVs(int channel, Vector3[] uvs) => SetUV(channel, Widen(uvs));
-        public void SetUVs(int channel, Vector4[] uvs) => SetUV(channel, uvs);
-        public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, uvs?.ToArray());
-        public void SetUVs(int channel, List<Vector3> uvs) => SetUVs(channel, uvs?.ToArray());
-        public void SetUVs(int channel, List<Vector4> uvs) => SetUVs(channel, uvs?.ToArray());
-        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); if (_uv[channel] != null) foreach (var v in _uv[channel]) uvs.Add(new Vector2(v.x, v.y)); }
-        public void GetUVs(int channel, List<Vector3> uvs) { uvs.Clear(); if (_uv[channel] != null) foreach (var v in _uv[channel]) uvs.Add(new Vector3(v.x, v.y, v.z)); }
-        public void GetUVs(int channel, List<Vector4> uvs) { uvs.Clear(); if (_uv[channel] != null) uvs.AddRange(_uv[channel]); }
-        public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(_v); }
-        public void SetVertices(List<Vector3> v) => vertices = v?.ToArray();
-        public void GetNormals(List<Vector3> n) { n.Clear(); n.AddRange(_n); }
-        public void SetNormals(List<Vector3> n) => normals = n?.ToArray();
-        public void SetColors(List<Color> c) => colors = c?.ToArray();
 
         // ---- submeshes and indices ----
         public int subMeshCount
@@ -134,19 +105,17 @@ namespace UnityEngine
             if (index < 0 || index >= _sm.Length) throw new IndexOutOfRangeException("Specified sub mesh is out of range. Must be greater or equal to 0 and less than subMeshCount.");
             return _sm[index];
         }
-        public void SetSubMesh(int index, SubMeshDescriptor desc, MeshUpdateFlags flags = MeshUpdateFlags.Default)
+        void SetSubMesh(int index, SubMeshDescriptor desc)
         {
             if (index < 0 || index >= _sm.Length) throw new IndexOutOfRangeException("Specified sub mesh is out of range. Must be greater or equal to 0 and less than subMeshCount.");
             if (desc.indexStart < 0 || desc.indexCount < 0 || desc.indexStart + desc.indexCount > _ib.Length) throw new ArgumentException("Specified sub mesh index range is out of the index buffer bounds");
-            if ((flags & MeshUpdateFlags.DontRecalculateBounds) == 0) SubBounds(ref desc);
+            SubBounds(ref desc);
             var s = (SubMeshDescriptor[])_sm.Clone(); s[index] = desc; _sm = s;
         }
-        public void SetSubMeshes(SubMeshDescriptor[] desc, MeshUpdateFlags flags = MeshUpdateFlags.Default) => SetSubMeshes(desc, 0, desc.Length, flags);
-        public void SetSubMeshes(List<SubMeshDescriptor> desc, MeshUpdateFlags flags = MeshUpdateFlags.Default) => SetSubMeshes(desc.ToArray(), flags);
-        public void SetSubMeshes(SubMeshDescriptor[] desc, int start, int count, MeshUpdateFlags flags = MeshUpdateFlags.Default)
+        public void SetSubMeshes(SubMeshDescriptor[] desc)
         {
-            _sm = new SubMeshDescriptor[count];
-            for (int i = 0; i < count; i++) { _sm[i] = new SubMeshDescriptor(0, 0); SetSubMesh(i, desc[start + i], flags); }
+            _sm = new SubMeshDescriptor[desc.Length];
+            for (int i = 0; i < desc.Length; i++) SetSubMesh(i, desc[i]);
         }
         void SubBounds(ref SubMeshDescriptor d)
         {
@@ -163,10 +132,6 @@ namespace UnityEngine
         }
 
         public MeshTopology GetTopology(int submesh) { if (!CheckSub(submesh, "getting topology")) return MeshTopology.Triangles; return _sm[submesh].topology; }
-        public uint GetIndexStart(int submesh) => CheckSub(submesh, "getting index start") ? (uint)_sm[submesh].indexStart : 0u;
-        public uint GetIndexCount(int submesh) => CheckSub(submesh, "getting index count") ? (uint)_sm[submesh].indexCount : 0u;
-        public uint GetBaseVertex(int submesh) => CheckSub(submesh, "getting base vertex") ? (uint)_sm[submesh].baseVertex : 0u;
-
         public int[] GetIndices(int submesh, bool applyBaseVertex = true)
         {
             if (!CheckSub(submesh, "getting indices")) return new int[0];
@@ -175,7 +140,6 @@ namespace UnityEngine
             for (int i = 0; i < r.Length; i++) r[i] = _ib[d.indexStart + i] + (applyBaseVertex ? d.baseVertex : 0);
             return r;
         }
-        public void GetIndices(List<int> indices, int submesh, bool applyBaseVertex = true) { indices.Clear(); indices.AddRange(GetIndices(submesh, applyBaseVertex)); }
 
         public int[] GetTriangles(int submesh, bool applyBaseVertex = true)
         {
@@ -213,8 +177,6 @@ namespace UnityEngine
         }
 
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true, int baseVertex = 0) => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, baseVertex);
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true, int baseVertex = 0) => SetTriangles(triangles?.ToArray(), submesh, calculateBounds, baseVertex);
-        public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds = true, int baseVertex = 0) => SetIndices(indices?.ToArray(), topology, submesh, calculateBounds, baseVertex);
         bool Valid(int[] idx, MeshTopology topology, int baseVertex, string what)
         {
             int per = topology switch { MeshTopology.Triangles => 3, MeshTopology.Quads => 4, MeshTopology.Lines => 2, _ => 1 };
@@ -245,7 +207,7 @@ namespace UnityEngine
         }
 
         // ---- recalculation ----
-        public void RecalculateBounds(MeshUpdateFlags flags = MeshUpdateFlags.Default)
+        public void RecalculateBounds()
         {
             var b = new Bounds();
             if (_v.Length > 0)
@@ -271,7 +233,7 @@ namespace UnityEngine
         }
 
         // Area-weighted face normals (cross(b-a, c-a), the engine's clockwise front faces) averaged per vertex index.
-        public void RecalculateNormals(MeshUpdateFlags flags = MeshUpdateFlags.Default)
+        public void RecalculateNormals()
         {
             var n = new Vector3[_v.Length];
             foreach (var (a, b, c) in AllTriangles())
@@ -283,7 +245,7 @@ namespace UnityEngine
             _n = n;
         }
 
-        public void RecalculateTangents(MeshUpdateFlags flags = MeshUpdateFlags.Default)
+        public void RecalculateTangents()
         {
             int count = _v.Length;
             var s = new Vector3[count]; var t = new Vector3[count];
@@ -317,12 +279,11 @@ namespace UnityEngine
 
         public void Clear(bool keepVertexLayout = true)
         {
-            _v = new Vector3[0]; _n = new Vector3[0]; _t = new Vector4[0]; _c = new Color[0]; _uv = new Vector4[8][];
+            _v = new Vector3[0]; _n = new Vector3[0]; _t = new Vector4[0]; _uv = new Vector2[8][];
             _bw = new BoneWeight[0]; _ib = new int[0]; _sm = new[] { new SubMeshDescriptor(0, 0) }; _bounds = new Bounds();
         }
-        public void MarkDynamic() { }
         public void MarkModified() { }
-        public void UploadMeshData(bool markNoLongerReadable) { if (markNoLongerReadable) _readable = false; }
+        public void UploadMeshData(bool markNoLongerReadable) { }
     }
 }
 

@@ -14,10 +14,6 @@ namespace UnityEngine
         ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15,
         R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25, R16 = 28
     }
-    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    [System.Flags] public enum MaterialGlobalIlluminationFlags { None = 0, RealtimeEmissive = 1, BakedEmissive = 2, EmissiveIsBlack = 4, AnyEmissive = 3 }
 
     public struct BoneWeight
     {
@@ -29,11 +25,6 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
-    [System.Flags] public enum MeshUpdateFlags { Default = 0, DontValidateIndices = 1, DontResetBoneBounds = 2, DontNotifyMeshUsers = 4, DontRecalculateBounds = 8 }
-    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
-    public enum ShaderPropertyType { Color = 0, Vector = 1, Float = 2, Range = 3, Texture = 4, Int = 5 }
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-    public enum BuiltinRenderTextureType { None = 0, CurrentActive = 1, CameraTarget = 2, Depth = 3 }
 
     public struct SubMeshDescriptor
     {
@@ -66,7 +57,6 @@ namespace UnityEngine.Experimental.Rendering
         public readonly string Layout; public readonly int Size; public readonly bool Depth;
         public PixelFormat(string layout, int size, bool depth = false) { Layout = layout; Size = size; Depth = depth; }
         public bool Has(char c) => Layout.IndexOf(c) >= 0;
-        public int BytesPerPixel => Layout.Length * Size;
 
         public static PixelFormat Of(TextureFormat f) => f switch
         {
@@ -100,18 +90,6 @@ namespace UnityEngine.Experimental.Rendering
             _ => new("RGBA", 1)
         };
 
-        public GraphicsFormat ToGraphics(bool srgb)
-        {
-            if (Depth) return GraphicsFormat.D32_SFloat;
-            if (Size == 1) return Layout switch
-            {
-                "R" => srgb ? GraphicsFormat.R8_SRGB : GraphicsFormat.R8_UNorm, "RG" => srgb ? GraphicsFormat.R8G8_SRGB : GraphicsFormat.R8G8_UNorm,
-                "RGB" => srgb ? GraphicsFormat.R8G8B8_SRGB : GraphicsFormat.R8G8B8_UNorm, "BGRA" => srgb ? GraphicsFormat.B8G8R8A8_SRGB : GraphicsFormat.B8G8R8A8_UNorm,
-                _ => srgb ? GraphicsFormat.R8G8B8A8_SRGB : GraphicsFormat.R8G8B8A8_UNorm
-            };
-            if (Size == 2) return Layout switch { "R" => GraphicsFormat.R16_SFloat, "RG" => GraphicsFormat.R16G16_SFloat, "RGB" => GraphicsFormat.B10G11R11_UFloatPack32, _ => GraphicsFormat.R16G16B16A16_SFloat };
-            return Layout switch { "R" => GraphicsFormat.R32_SFloat, "RG" => GraphicsFormat.R32G32_SFloat, _ => GraphicsFormat.R32G32B32A32_SFloat };
-        }
         public TextureFormat ToTexture()
         {
             if (Size == 1) return Layout switch { "R" => TextureFormat.R8, "RG" => TextureFormat.RG16, "RGB" => TextureFormat.RGB24, "BGRA" => TextureFormat.BGRA32, "ARGB" => TextureFormat.ARGB32, "A" => TextureFormat.Alpha8, _ => TextureFormat.RGBA32 };

@@ -2,13 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
     internal sealed class ShaderProp
     {
-        public string Name; public ShaderPropertyType Type; public Vector4 Vec; public float Float; public string TexDefault = "";
+        public string Name; public char Kind; public Vector4 Vec; public float Float;   // Kind: C colour, V vector, F float, R range, T texture
     }
 
     internal sealed class ShaderDef
@@ -17,29 +16,17 @@ namespace UnityEngine
         public int Queue = 2000;
         public string[] Passes;
         public List<ShaderProp> Props = new List<ShaderProp>();
-        public Dictionary<string, string> Tags = new Dictionary<string, string>();
 
-        // props: "name:kind=default" separated by spaces; kind C colour, V vector, F float, R range, I int, T texture.
-        public ShaderDef(string name, string passes, string props, string tags = "RenderType=Opaque")
+        // props: "name:kind=default" separated by spaces (texture defaults are names, read as 0).
+        public ShaderDef(string name, string passes, string props)
         {
             Name = name; Passes = passes.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            foreach (var t in tags.Split(' ', StringSplitOptions.RemoveEmptyEntries)) { var kv = t.Split('='); Tags[kv[0]] = kv[1]; }
             foreach (var p in props.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
                 int c = p.IndexOf(':'), e = p.IndexOf('=');
-                var prop = new ShaderProp { Name = p.Substring(0, c) };
-                string val = e < 0 ? "" : p.Substring(e + 1);
-                switch (p[c + 1])
-                {
-                    case 'C': case 'V':
-                        prop.Type = p[c + 1] == 'C' ? ShaderPropertyType.Color : ShaderPropertyType.Vector;
-                        var f = Array.ConvertAll(val.Split(','), s => float.Parse(s, CultureInfo.InvariantCulture));
-                        prop.Vec = new Vector4(f[0], f[1], f[2], f[3]); break;
-                    case 'T': prop.Type = ShaderPropertyType.Texture; prop.TexDefault = val; break;
-                    default:
-                        prop.Type = p[c + 1] == 'R' ? ShaderPropertyType.Range : p[c + 1] == 'I' ? ShaderPropertyType.Int : ShaderPropertyType.Float;
-                        prop.Float = float.Parse(val, CultureInfo.InvariantCulture); break;
-                }
+                var prop = new ShaderProp { Name = p.Substring(0, c), Kind = p[c + 1] };
+                var f = Array.ConvertAll(p.Substring(e + 1).Split(','), v => float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var x) ? x : 0f);
+                if (prop.Kind == 'C' || prop.Kind == 'V') prop.Vec = new Vector4(f[0], f[1], f[2], f[3]); else prop.Float = f[0];
                 Props.Add(prop);
             }
         }
@@ -55,15 +42,15 @@ namespace UnityEngine
         // The built-in shaders and the shaders the SDK and game ask for by name.
         public static ShaderDef Builtin(string name) => name switch
         {
-            "Standard" => new ShaderDef(name, StdPasses, StdCommon + "_Metallic:R=0 _MetallicGlossMap:T=white " + StdRest, "RenderType=Opaque PerformanceChecks=False"),
-            "Standard (Specular setup)" => new ShaderDef(name, StdPasses, StdCommon + "_SpecColor:C=0.2,0.2,0.2,1 _SpecGlossMap:T=white " + StdRest, "RenderType=Opaque PerformanceChecks=False"),
+            "Standard" => new ShaderDef(name, StdPasses, StdCommon + "_Metallic:R=0 _MetallicGlossMap:T=white " + StdRest),
+            "Standard (Specular setup)" => new ShaderDef(name, StdPasses, StdCommon + "_SpecColor:C=0.2,0.2,0.2,1 _SpecGlossMap:T=white " + StdRest),
             "Evnotec/CommonPacker" => new ShaderDef(name, "P0 P1 P2 P3 P4 P5 P6 P7 P8", Packer),
             "Evnotec/URPPacker" => new ShaderDef(name, "P0 P1", Packer),
             "Evnotec/BuiltInPacker" => new ShaderDef(name, "P0 P1", Packer),
             "Evnotec/ImpostorPacker" => new ShaderDef(name, "P0 P1 P2 P3 P4 P5 P6 P7 P8", Packer + " _Factor:F=0 _Frames:F=16 _DilateAlpha:F=0"),
             "Shader Graphs/ImpostorGraph" => new ShaderDef(name, "UniversalForward GBuffer ShadowCaster DepthOnly DepthNormals Meta",
                 "_Clip:R=0.5 _ImpostorAlbedoOcclusion:T=white _ImpostorMetallicSmoothness:T=white _ImpostorNormals:T=bump _ImpostorEmission:T=black " +
-                "_ImpostorDepth:T=white _FullOcta:F=1 _PreciseMesh:F=0 _ImpostorFramesCount:F=16 _OctahedronDiameter:F=1", "RenderType=Opaque RenderPipeline=UniversalPipeline") { MainTex = "_ImpostorAlbedoOcclusion" },
+                "_ImpostorDepth:T=white _FullOcta:F=1 _PreciseMesh:F=0 _ImpostorFramesCount:F=16 _OctahedronDiameter:F=1") { MainTex = "_ImpostorAlbedoOcclusion" },
             _ => null
         };
     }
@@ -101,15 +88,7 @@ namespace UnityEngine
         }
         internal static string IDToName(int id) { lock (s_ids) return id > 0 && id < s_names.Count ? s_names[id] : null; }
 
-        public int passCount => Def.Passes.Length;
         public int renderQueue => Def.Queue;
-        public bool isSupported => true;
         internal int FindPass(string pass) => Array.FindIndex(Def.Passes, p => string.Equals(p, pass, StringComparison.OrdinalIgnoreCase));
-
-        public int GetPropertyCount() => Def.Props.Count;
-        public int FindPropertyIndex(string propertyName) => Def.Props.FindIndex(p => p.Name == propertyName);
-        ShaderProp Prop(int i) => i >= 0 && i < Def.Props.Count ? Def.Props[i] : throw new ArgumentOutOfRangeException(nameof(i), "Property index is out of bounds");
-        public string GetPropertyName(int propertyIndex) => Prop(propertyIndex).Name;
-        public ShaderPropertyType GetPropertyType(int propertyIndex) => Prop(propertyIndex).Type;
     }
 }
