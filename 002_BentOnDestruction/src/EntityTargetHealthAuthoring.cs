@@ -36,7 +36,8 @@ public class EntityTargetHealthBaker : Baker<EntityTargetHealthAuthoring>
             RateMin = authoring.RateMin,
             RateMax = authoring.RateMax,
             WasFiring = 0,
-            IsFiring = 0
+            IsFiring = 0,
+            RandomValue = new Unity.Mathematics.Random((uint)entity.Index + 1)
         });
 
         // The Animator is held as a managed component, so Burst jobs cannot read it.

@@ -198,8 +198,10 @@ public partial class Commands
             var line = new StringBuilder($"Entity({entity.Index}) {em.GetName(entity)}: {string.Join(", ", types)}");
             if (em.HasComponent<Unity.Transforms.LocalTransform>(entity))
             {
-                var pos = em.GetComponentData<Unity.Transforms.LocalTransform>(entity).Position;
-                line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##}, {2:0.##})", pos.x, pos.y, pos.z));
+                var local = em.GetComponentData<Unity.Transforms.LocalTransform>(entity);
+                var e = ((Quaternion)local.Rotation).eulerAngles;
+                line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##}, {2:0.##}) rotation ({3:0.#}, {4:0.#}, {5:0.#})",
+                    local.Position.x, local.Position.y, local.Position.z, e.x + 0f, e.y + 0f, e.z + 0f));
             }
             if (em.HasComponent<HealthComponent>(entity))
                 line.Append(" health " + em.GetComponentData<HealthComponent>(entity).Health.ToString(CultureInfo.InvariantCulture));

@@ -20,10 +20,10 @@ using UnityEngine.UI;
 /// </summary>
 public static class LevelScenes
 {
-    public const uint MeanieCategory = 2; // physics category of the meanies; their own bullets pass through them
-    public static readonly Vector3 ViewPosition = new Vector3(0f, 1.5f, 0f);
-    public static readonly Vector3[] MeaniePositions = { new Vector3(0f, 0f, 12f), new Vector3(0f, 0f, 20f) };
-    public static readonly Vector3 TargetPosition = new Vector3(-2f, 9.6f, -2f);
+    const uint MeanieCategory = 2; // physics category of the meanies; their own bullets pass through them
+    static readonly Vector3 ViewPosition = new Vector3(0f, 1.5f, 0f);
+    static readonly Vector3[] MeaniePositions = { new Vector3(0f, 0f, 12f), new Vector3(0f, 0f, 20f) };
+    static readonly Vector3 TargetPosition = new Vector3(-2f, 9.6f, -2f);
 
     public static void BuildLevel(Scene scene)
     {
@@ -63,7 +63,7 @@ public static class LevelScenes
         // Prefabs that exist only for baking (they become prefab entities).
         var bullet = Ball("Bullet", 0.5f, 90, ~0u);
         var bulletAuthoring = bullet.AddComponent<BulletAuthoring>();
-        bulletAuthoring.BulletPrefab = bullet;
+        bulletAuthoring.BulletPrefab = bullet; // BulletBaker bakes no BulletDamage without it
         bulletAuthoring.Damage = 10;
         var enemyBullet = Ball("EnemyBullet", 0.25f, 180, ~MeanieCategory);
         enemyBullet.AddComponent<EnemyBulletAuthoring>().Damage = 25;

@@ -129,6 +129,7 @@ public class LevelTests : GameHost
         RunUntil(() => With<MeanieBulletDamage>().Length > 0, 140);
         var health = Get<EntityTargetHealth>(target);
         Assert.InRange(health.Rate, health.RateMin + 0.62f, health.RateMax + 0.62f);
+        Assert.True(health.Rate > health.RateMin + 0.621f); // the baked generator is seeded
         var v = Get<PhysicsVelocity>(With<MeanieBulletDamage>()[0]).Linear;
         Assert.Equal(health.Strength, math.length(v), 3);
 
