@@ -335,11 +335,11 @@ namespace Unity.Entities
     [UpdateAfter(typeof(BeginSimulationEntityCommandBufferSystem))]
     public class FixedStepSimulationSystemGroup : ComponentSystemGroup
     {
-        float? m_Timestep;
+        float m_Timestep = 1f / 60f;
         double m_LastStepTime;
         bool m_Started;
-        /// <summary>The fixed step: Time.fixedDeltaTime unless set here.</summary>
-        public float Timestep { get => m_Timestep ?? UnityEngine.Time.fixedDeltaTime; set => m_Timestep = Math.Clamp(value, 0.0001f, 10f); }
+        /// <summary>The fixed step, 1/60 s by default as the engine documents.</summary>
+        public float Timestep { get => m_Timestep; set => m_Timestep = Math.Clamp(value, 0.0001f, 10f); }
 
         protected override void OnUpdate()
         {
