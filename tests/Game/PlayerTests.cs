@@ -87,6 +87,12 @@ public class PlayerTests : GameHost
     public void G12_WhilePausedNothingMovesAndResumeGivesControlBack()
     {
         LoadLevel();
+        Hold(KeyCode.Escape, 1);
+        Assert.True(GamepadPauseMenu.IsGamePaused && Find("PauseMenu").activeSelf);
+        Hold(KeyCode.Escape, 1);
+        Assert.False(GamepadPauseMenu.IsGamePaused || Find("PauseMenu").activeSelf);
+
+        // The rule itself, with time running: IsGamePaused alone stops keys, mouse and gamepad.
         var before = Body;
         var view = ViewForward;
         GamepadPauseMenu.IsGamePaused = true;
