@@ -26,19 +26,19 @@ public partial class Commands
 {
     readonly List<Entity> _baked = new List<Entity>();
 
-    partial void Structure(string[] w, ref bool handled)
+    partial void Structure(string[] words, ref bool handled)
     {
         handled = true;
-        var cmd = w[0].ToLowerInvariant();
+        var cmd = words[0].ToLowerInvariant();
         try
         {
-            if (cmd == "box") Box(w);
-            else if (cmd == "structure") RunNodeParser(w);
+            if (cmd == "box") Box(words);
+            else if (cmd == "structure") RunNodeParser(words);
             else if (cmd != "add" && cmd != "menu" && cmd != "mesh") handled = false;
-            else if (Find(w[1]) == null) _out.WriteLine("no object " + w[1]);
-            else if (cmd == "add") AddComponentByName(Find(w[1]), w[2]);
-            else if (cmd == "menu") Menu(Find(w[1]), string.Join(" ", w.Skip(2)).Trim('"'));
-            else MeshTool(Find(w[1]), w[2]);
+            else if (Find(words[1]) == null) _out.WriteLine("no object " + words[1]);
+            else if (cmd == "add") AddComponentByName(Find(words[1]), words[2]);
+            else if (cmd == "menu") Menu(Find(words[1]), string.Join(" ", words.Skip(2)).Trim('"'));
+            else MeshTool(Find(words[1]), words[2]);
         }
         catch (Exception e) when (!(e is IndexOutOfRangeException || e is FormatException))
         {

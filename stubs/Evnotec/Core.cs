@@ -19,11 +19,11 @@ namespace UnityEngine.Evnotec.Core
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
 
-    public class EntityList : TypedList<uint> { public EntityList() { } public EntityList(int n) : base(n) { } public EntityList(uint[] a) : base(a) { } }
+    public class EntityList : TypedList<uint> { public EntityList() { } public EntityList(uint[] a) : base(a) { } }
     public class StringList : TypedList<string> { public StringList() { } public StringList(int n) : base(n) { } public StringList(string[] a) : base(a) { } }
     public class ByteList : TypedList<byte> { public ByteList() { } public ByteList(int n) : base(n) { } public ByteList(byte[] a) : base(a) { } }
-    public class IntList : TypedList<int> { public IntList() { } public IntList(int n) : base(n) { } public IntList(int[] a) : base(a) { } }
-    public class PropertyValueList : TypedList<PropertyValue> { public PropertyValueList() { } public PropertyValueList(int n) : base(n) { } public PropertyValueList(PropertyValue[] a) : base(a) { } }
+    public class IntList : TypedList<int> { public IntList() { } public IntList(int[] a) : base(a) { } }
+    public class PropertyValueList : TypedList<PropertyValue> { public PropertyValueList() { } public PropertyValueList(PropertyValue[] a) : base(a) { } }
 
     // Colour channels in 0..1.
     public struct Color

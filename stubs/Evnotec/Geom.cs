@@ -69,11 +69,11 @@ namespace UnityEngine.Evnotec.Geom
         public override string ToString() => $"[{low} - {high}]";
     }
 
-    public class Point2List : TypedList<Point2> { public Point2List() { } public Point2List(int n) : base(n) { } public Point2List(Point2[] a) : base(a) { } }
-    public class Point3List : TypedList<Point3> { public Point3List() { } public Point3List(int n) : base(n) { } public Point3List(Point3[] a) : base(a) { } }
-    public class Point4List : TypedList<Point4> { public Point4List() { } public Point4List(int n) : base(n) { } public Point4List(Point4[] a) : base(a) { } }
-    public class Point2ListList : TypedList<Point2List> { public Point2ListList() { } public Point2ListList(int n) : base(n) { } public Point2ListList(Point2List[] a) : base(a) { } }
-    public class Matrix4List : TypedList<Matrix4> { public Matrix4List() { } public Matrix4List(int n) : base(n) { } public Matrix4List(Matrix4[] a) : base(a) { } }
+    public class Point2List : TypedList<Point2> { public Point2List() { } public Point2List(Point2[] a) : base(a) { } }
+    public class Point3List : TypedList<Point3> { public Point3List() { } public Point3List(Point3[] a) : base(a) { } }
+    public class Point4List : TypedList<Point4> { public Point4List() { } public Point4List(Point4[] a) : base(a) { } }
+    public class Point2ListList : TypedList<Point2List> { public Point2ListList() { } public Point2ListList(Point2List[] a) : base(a) { } }
+    public class Matrix4List : TypedList<Matrix4> { public Matrix4List() { } public Matrix4List(int n) : base(n) { } }
 
     public class GeomInterface : Utils.InterfaceBase { internal GeomInterface(API.Store s) : base(s) { } }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.Evnotec.Material
     public struct MaterialTexture
     {
         public uint image;
-        public int channel;
         public Point2 offset, tilling;
     }
 
@@ -56,9 +55,9 @@ namespace UnityEngine.Evnotec.Material
     }
 
     public class MaterialDefinitionList : TypedList<MaterialDefinition> { public MaterialDefinitionList() { } public MaterialDefinitionList(int n) : base(n) { } public MaterialDefinitionList(MaterialDefinition[] a) : base(a) { } }
-    public class ImageDefinitionList : TypedList<ImageDefinition> { public ImageDefinitionList() { } public ImageDefinitionList(int n) : base(n) { } public ImageDefinitionList(ImageDefinition[] a) : base(a) { } }
+    public class ImageDefinitionList : TypedList<ImageDefinition> { public ImageDefinitionList() { } public ImageDefinitionList(int n) : base(n) { } }
     public class MaterialList : TypedList<uint> { public MaterialList() { } public MaterialList(int n) : base(n) { } public MaterialList(uint[] a) : base(a) { } }
-    public class ImageList : TypedList<uint> { public ImageList() { } public ImageList(int n) : base(n) { } public ImageList(uint[] a) : base(a) { } }
+    public class ImageList : TypedList<uint> { public ImageList() { } public ImageList(int n) : base(n) { } }
 
     // Materials and images keep their definitions; their "Name" property is the definition's name.
     public class MaterialInterface : Utils.InterfaceBase

@@ -24,10 +24,10 @@ namespace UnityEngine.Evnotec.Polygonal
         public uint externalId;
     }
 
-    public class DressedPolyList : TypedList<DressedPoly> { public DressedPolyList() { } public DressedPolyList(int n) : base(n) { } public DressedPolyList(DressedPoly[] a) : base(a) { } }
-    public class StylizedLineList : TypedList<StylizedLine> { public StylizedLineList() { } public StylizedLineList(int n) : base(n) { } public StylizedLineList(StylizedLine[] a) : base(a) { } }
-    public class MeshDefinitionList : TypedList<MeshDefinition> { public MeshDefinitionList() { } public MeshDefinitionList(int n) : base(n) { } public MeshDefinitionList(MeshDefinition[] a) : base(a) { } }
-    public class MeshList : TypedList<uint> { public MeshList() { } public MeshList(int n) : base(n) { } public MeshList(uint[] a) : base(a) { } }
+    public class DressedPolyList : TypedList<DressedPoly> { public DressedPolyList() { } public DressedPolyList(DressedPoly[] a) : base(a) { } }
+    public class StylizedLineList : TypedList<StylizedLine> { public StylizedLineList() { } public StylizedLineList(StylizedLine[] a) : base(a) { } }
+    public class MeshDefinitionList : TypedList<MeshDefinition> { public MeshDefinitionList() { } public MeshDefinitionList(MeshDefinition[] a) : base(a) { } }
+    public class MeshList : TypedList<uint> { public MeshList() { } public MeshList(int n) : base(n) { } }
 
     // Per-vertex arrays are parallel to vertices; uvs holds one Point2List per channel named in uvChannels;
     // skinning: jointIndices/jointWeights (4 per vertex) index into joints, inverseBindMatrices parallel to joints.

@@ -10,15 +10,15 @@ namespace UnityEngine.Evnotec.Scene
     using UnityEngine.Evnotec.Geom;
 
     public enum ComponentType { Mesh, Metadata, Joint }
-    public enum PropertyType { String, Int, Double, Bool }
+    public enum PropertyType { }
     public enum VisibilityMode { AllOccurrences, VisibleOccurrences }
 
-    public class OccurrenceList : TypedList<uint> { public OccurrenceList() { } public OccurrenceList(int n) : base(n) { } public OccurrenceList(uint[] a) : base(a) { } }
-    public class ComponentList : TypedList<uint> { public ComponentList() { } public ComponentList(int n) : base(n) { } public ComponentList(uint[] a) : base(a) { } }
-    public class MetadataList : TypedList<uint> { public MetadataList() { } public MetadataList(int n) : base(n) { } public MetadataList(uint[] a) : base(a) { } }
+    public class OccurrenceList : TypedList<uint> { public OccurrenceList() { } public OccurrenceList(uint[] a) : base(a) { } }
+    public class ComponentList : TypedList<uint> { public ComponentList() { } public ComponentList(uint[] a) : base(a) { } }
+    public class MetadataList : TypedList<uint> { public MetadataList() { } public MetadataList(uint[] a) : base(a) { } }
     public class JointList : TypedList<uint> { public JointList() { } public JointList(int n) : base(n) { } public JointList(uint[] a) : base(a) { } }
-    public class MetadataDefinitionList : TypedList<MetadataDefinition> { public MetadataDefinitionList() { } public MetadataDefinitionList(int n) : base(n) { } public MetadataDefinitionList(MetadataDefinition[] a) : base(a) { } }
-    public class JointDefinitionList : TypedList<JointDefinition> { public JointDefinitionList() { } public JointDefinitionList(int n) : base(n) { } public JointDefinitionList(JointDefinition[] a) : base(a) { } }
+    public class MetadataDefinitionList : TypedList<MetadataDefinition> { public MetadataDefinitionList() { } public MetadataDefinitionList(int n) : base(n) { } }
+    public class JointDefinitionList : TypedList<JointDefinition> { public JointDefinitionList() { } public JointDefinitionList(int n) : base(n) { } }
 
     // The properties of one metadata component, in the order they were added.
     public class MetadataDefinition { public PropertyValueList _base = new PropertyValueList(); }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Unity.Mathematics;
 using Unity.Transforms;
 using UnityEngine;
@@ -10,21 +9,18 @@ using UnityEngine;
 namespace Unity.Entities
 {
     [Flags]
-    public enum TransformUsageFlags { None = 0, Renderable = 1, Dynamic = 2, WorldSpace = 4, NonUniformScale = 8, ManualOverride = 16 }
+    public enum TransformUsageFlags { None = 0, Dynamic = 2, WorldSpace = 4, NonUniformScale = 8, ManualOverride = 16 }
 
     public abstract class IBaker
     {
         internal BakeContext m_Ctx;
         internal GameObject m_GameObject;
-        internal Component m_Authoring;
         internal abstract Type AuthoringType { get; }
         internal abstract void InvokeBake(Component authoring);
         EntityManager EM => m_Ctx.EM;
 
         public Entity GetEntity(TransformUsageFlags flags) => m_Ctx.EntityFor(m_GameObject, flags);
         public Entity GetEntity(GameObject authoring, TransformUsageFlags flags) => authoring == null ? Entity.Null : m_Ctx.EntityFor(authoring, flags);
-        public Entity GetEntity(Component authoring, TransformUsageFlags flags) => authoring == null ? Entity.Null : m_Ctx.EntityFor(authoring.gameObject, flags);
-        public Entity GetEntityWithoutDependency() => m_Ctx.EntityFor(m_GameObject, TransformUsageFlags.None);
         public Entity CreateAdditionalEntity(TransformUsageFlags transformUsageFlags, bool bakingOnlyEntity = false, string entityName = "")
         {
             var e = EM.CreateEntity();
@@ -41,40 +37,9 @@ namespace Unity.Entities
         }
         public void AddComponent<T>(Entity entity) { Added(entity, typeof(T)); EM.AddComponent(entity, typeof(T)); }
         public void AddComponent<T>(Entity entity, in T component) where T : IComponentData { Added(entity, typeof(T)); EM.AddComponentData(entity, component); }
-        public void AddComponent(Entity entity, ComponentType componentType) { Added(entity, componentType.GetManagedType()); EM.AddComponent(entity, componentType); }
         public void AddComponentObject<T>(Entity entity, T component) where T : class { Added(entity, component.GetType()); EM.AddComponentObject(entity, component); }
         public void AddSharedComponent<T>(Entity entity, T component) where T : struct, ISharedComponentData => EM.AddSharedComponent(entity, component);
-        public void AddSharedComponentManaged<T>(Entity entity, T component) where T : struct, ISharedComponentData => EM.AddSharedComponentManaged(entity, component);
-        public void SetSharedComponent<T>(Entity entity, T component) where T : struct, ISharedComponentData => EM.SetSharedComponent(entity, component);
-        public void SetSharedComponentManaged<T>(Entity entity, T component) where T : struct, ISharedComponentData => EM.SetSharedComponent(entity, component);
         public DynamicBuffer<T> AddBuffer<T>(Entity entity) where T : struct, IBufferElementData { Added(entity, typeof(T)); return EM.AddBuffer<T>(entity); }
-        public DynamicBuffer<T> SetBuffer<T>(Entity entity) where T : struct, IBufferElementData { var b = EM.GetBuffer<T>(entity); b.Clear(); return b; }
-        public void AppendToBuffer<T>(Entity entity, T element) where T : struct, IBufferElementData => EM.GetBuffer<T>(entity).Add(element);
-        public void SetComponent<T>(Entity entity, in T component) where T : IComponentData => EM.SetComponentData(entity, component);
-        public void SetComponentEnabled<T>(Entity entity, bool enabled) where T : struct, IEnableableComponent => EM.SetComponentEnabled<T>(entity, enabled);
-
-        public T GetComponent<T>() where T : Component => m_GameObject.GetComponent<T>();
-        public T GetComponent<T>(GameObject gameObject) where T : Component => gameObject == null ? null : gameObject.GetComponent<T>();
-        public T GetComponent<T>(Component component) where T : Component => component == null ? null : component.GetComponent<T>();
-        public T[] GetComponents<T>() where T : Component => m_GameObject.GetComponents<T>();
-        public T[] GetComponents<T>(GameObject gameObject) where T : Component => gameObject.GetComponents<T>();
-        public T GetComponentInParent<T>() where T : Component => m_GameObject.GetComponentInParent<T>(true);
-        public T GetComponentInChildren<T>() where T : Component => m_GameObject.GetComponentInChildren<T>(true);
-        public T[] GetComponentsInChildren<T>() where T : Component => m_GameObject.GetComponentsInChildren<T>(true);
-        public GameObject GetParent() => m_GameObject.transform.parent == null ? null : m_GameObject.transform.parent.gameObject;
-        public GameObject GetParent(GameObject gameObject) => gameObject.transform.parent == null ? null : gameObject.transform.parent.gameObject;
-        public int GetChildCount() => m_GameObject.transform.childCount;
-        public GameObject GetChild(int childIndex) => m_GameObject.transform.GetChild(childIndex).gameObject;
-        public GameObject[] GetChildren(bool includeChildrenRecursively = false) => BakeContext.Descendants(m_GameObject, includeChildrenRecursively).Skip(1).ToArray();
-        public string GetName() => m_GameObject.name;
-        public string GetName(GameObject gameObject) => gameObject.name;
-        public int GetLayer() => m_GameObject.layer;
-        public bool IsActive() => m_Ctx.IsActive(m_GameObject);
-        public bool IsActive(GameObject gameObject) => m_Ctx.IsActive(gameObject);
-        public bool IsActiveAndEnabled() => IsActive() && (!(m_Authoring is Behaviour b) || b.enabled);
-        public bool IsStatic() => false;
-        public bool IsBakingForEditor() => false;
-        public T DependsOn<T>(T dependency) where T : UnityEngine.Object => dependency;
     }
 
     public abstract class Baker<TAuthoringType> : IBaker where TAuthoringType : Component
@@ -136,12 +101,6 @@ namespace Unity.Entities
 
         internal bool IsPrefabObject(GameObject go) => m_PrefabRoot.ContainsKey(go);
         internal void AddToPrefab(GameObject go, Entity e) => m_PrefabGroup[m_PrefabRoot[go]].Add(e);
-        internal bool IsActive(GameObject go)
-        {
-            if (!m_PrefabRoot.TryGetValue(go, out var root)) return go.activeInHierarchy;
-            for (var t = go.transform; t != null && t.gameObject != root; t = t.parent) if (!t.gameObject.activeSelf) return false;
-            return true;
-        }
 
         Entity NewEntity(GameObject go)
         {
@@ -230,7 +189,7 @@ namespace Unity.Entities
                     if (!m_Bakers.TryGetValue(bt, out var baker)) m_Bakers[bt] = baker = (IBaker)Activator.CreateInstance(bt, true);
                     var at = baker.AuthoringType;
                     if (at != c.GetType() && !(bt.IsDefined(typeof(BakeDerivedTypesAttribute), true) && at.IsInstanceOfType(c))) continue;
-                    baker.m_Ctx = this; baker.m_GameObject = go; baker.m_Authoring = c;
+                    baker.m_Ctx = this; baker.m_GameObject = go;
                     try { baker.InvokeBake(c); }
                     catch (Exception e) { UnityEngine.Debug.LogException(e); }
                 }

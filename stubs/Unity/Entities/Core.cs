@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.Collections;
 
 namespace Unity.Core
 {
@@ -34,7 +33,6 @@ namespace Unity.Entities
     public interface IBufferElementData { }
     public interface ISharedComponentData : IQueryTypeParameter { }
     public interface IEnableableComponent { }
-    public interface ICleanupComponentData : IComponentData { }
     public interface IQueryTypeParameter { }
     public interface IAspect : IQueryTypeParameter { }
 
@@ -48,7 +46,6 @@ namespace Unity.Entities
     {
         public Entity Value;
         public static implicit operator LinkedEntityGroup(Entity e) => new LinkedEntityGroup { Value = e };
-        public static implicit operator Entity(LinkedEntityGroup e) => e.Value;
     }
 
     public struct ComponentType : IEquatable<ComponentType>
@@ -57,43 +54,25 @@ namespace Unity.Entities
         internal Type m_Type;
         public AccessMode AccessModeType;
         public ComponentType(Type type, AccessMode accessModeType = AccessMode.ReadWrite) { m_Type = type; AccessModeType = accessModeType; }
-        public static ComponentType ReadWrite<T>() => new ComponentType(typeof(T));
         public static ComponentType ReadOnly<T>() => new ComponentType(typeof(T), AccessMode.ReadOnly);
-        public static ComponentType Exclude<T>() => new ComponentType(typeof(T), AccessMode.Exclude);
-        public static ComponentType ReadWrite(Type t) => new ComponentType(t);
-        public static ComponentType ReadOnly(Type t) => new ComponentType(t, AccessMode.ReadOnly);
-        public static ComponentType Exclude(Type t) => new ComponentType(t, AccessMode.Exclude);
         public static implicit operator ComponentType(Type type) => new ComponentType(type);
         public Type GetManagedType() => m_Type;
-        public bool IsBuffer => typeof(IBufferElementData).IsAssignableFrom(m_Type);
-        public bool IsSharedComponent => typeof(ISharedComponentData).IsAssignableFrom(m_Type);
-        public bool IsManagedComponent => m_Type != null && !m_Type.IsValueType;
-        public bool IsZeroSized => m_Type != null && m_Type.IsValueType && m_Type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Length == 0;
-        public bool IsEnableable => typeof(IEnableableComponent).IsAssignableFrom(m_Type);
         public bool Equals(ComponentType o) => m_Type == o.m_Type && AccessModeType == o.AccessModeType;
         public override bool Equals(object obj) => obj is ComponentType o && Equals(o);
         public override int GetHashCode() => m_Type?.GetHashCode() ?? 0;
-        public static bool operator ==(ComponentType a, ComponentType b) => a.Equals(b);
-        public static bool operator !=(ComponentType a, ComponentType b) => !a.Equals(b);
         public override string ToString() => m_Type?.Name ?? "None";
     }
-
-
 
     /// <summary>Immutable shared data by reference (here a managed box).</summary>
     public struct BlobAssetReference<T> : IEquatable<BlobAssetReference<T>> where T : struct
     {
         internal Box<T> m_Box;
         public static BlobAssetReference<T> Create(T value) => new BlobAssetReference<T> { m_Box = new Box<T>(value) };
-        public static BlobAssetReference<T> Null => default;
         public bool IsCreated => m_Box != null;
         public ref T Value => ref m_Box.Value;
-        public void Dispose() { m_Box = null; }
         public bool Equals(BlobAssetReference<T> other) => m_Box == other.m_Box;
         public override bool Equals(object obj) => obj is BlobAssetReference<T> o && Equals(o);
         public override int GetHashCode() => m_Box?.GetHashCode() ?? 0;
-        public static bool operator ==(BlobAssetReference<T> a, BlobAssetReference<T> b) => a.Equals(b);
-        public static bool operator !=(BlobAssetReference<T> a, BlobAssetReference<T> b) => !a.Equals(b);
     }
 
     // ---- attributes ----
@@ -117,14 +96,14 @@ namespace Unity.Entities
     [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)] public sealed class TemporaryBakingTypeAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)] public sealed class BakingTypeAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class BakeDerivedTypesAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)] public sealed class InternalBufferCapacityAttribute : Attribute { public InternalBufferCapacityAttribute(int capacity) { Capacity = capacity; } public int Capacity { get; } }
+    [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)] public sealed class InternalBufferCapacityAttribute : Attribute { public InternalBufferCapacityAttribute(int capacity) { } }
 
     [AttributeUsage(AttributeTargets.Parameter)] public sealed class EntityIndexInQueryAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Parameter)] public sealed class ChunkIndexInQueryAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAllAttribute : Attribute { public WithAllAttribute(params Type[] types) { Types = types; } public Type[] Types { get; } }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithNoneAttribute : Attribute { public WithNoneAttribute(params Type[] types) { Types = types; } public Type[] Types { get; } }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAnyAttribute : Attribute { public WithAnyAttribute(params Type[] types) { Types = types; } public Type[] Types { get; } }
-    [AttributeUsage(AttributeTargets.Struct)] public sealed class WithOptionsAttribute : Attribute { public WithOptionsAttribute(EntityQueryOptions options) { Options = options; } public EntityQueryOptions Options { get; } }
+    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAllAttribute : Attribute { public Type[] Types { get; } }
+    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithNoneAttribute : Attribute { public Type[] Types { get; } }
+    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAnyAttribute : Attribute { public Type[] Types { get; } }
+    [AttributeUsage(AttributeTargets.Struct)] public sealed class WithOptionsAttribute : Attribute { public EntityQueryOptions Options { get; } }
     /// <summary>Marks an aspect field whose component may be missing.</summary>
     [AttributeUsage(AttributeTargets.Field)] public sealed class OptionalAttribute : Attribute { }
 
@@ -168,7 +147,6 @@ namespace Unity.Entities
         internal RefRW(Box<T> box) { m_Box = box; }
         public ref T ValueRW => ref m_Box.Value;
         public ref readonly T ValueRO => ref m_Box.Value;
-        public bool IsValid => m_Box != null;
     }
 
     public struct RefRO<T> : IQueryTypeParameter where T : struct, IComponentData
@@ -176,42 +154,23 @@ namespace Unity.Entities
         internal Box<T> m_Box;
         internal RefRO(Box<T> box) { m_Box = box; }
         public ref readonly T ValueRO => ref m_Box.Value;
-        public bool IsValid => m_Box != null;
     }
-
-
 
     public struct DynamicBuffer<T> : IQueryTypeParameter, IEnumerable<T> where T : struct
     {
         internal BufferBox<T> m_Box;
         internal DynamicBuffer(BufferBox<T> box) { m_Box = box; }
-        public bool IsCreated => m_Box != null;
         public int Length { get => m_Box.Count; set => ResizeUninitialized(value); }
-        public int Capacity { get => m_Box.Items.Length; set => EnsureCapacity(value); }
-        public bool IsEmpty => m_Box.Count == 0;
         public T this[int index]
         {
             get { Check(index); return m_Box.Items[index]; }
             set { Check(index); m_Box.Items[index] = value; }
         }
         void Check(int index) { if ((uint)index >= (uint)m_Box.Count) throw new IndexOutOfRangeException($"Index {index} is out of range in DynamicBuffer of '{m_Box.Count}' Length."); }
-        public ref T ElementAt(int index) { Check(index); return ref m_Box.Items[index]; }
         public void EnsureCapacity(int length) { if (m_Box.Items.Length < length) Array.Resize(ref m_Box.Items, Math.Max(length, m_Box.Items.Length * 2)); }
         public void ResizeUninitialized(int length) { EnsureCapacity(length); if (length < m_Box.Count) Array.Clear(m_Box.Items, length, m_Box.Count - length); m_Box.Count = length; }
-        public void Resize(int length, NativeArrayOptions options) => ResizeUninitialized(length);
         public int Add(T elem) { EnsureCapacity(m_Box.Count + 1); m_Box.Items[m_Box.Count] = elem; return m_Box.Count++; }
-        public void AddRange(NativeArray<T> newElems) { foreach (var e in newElems) Add(e); }
-        public void Insert(int index, T elem) { EnsureCapacity(m_Box.Count + 1); Array.Copy(m_Box.Items, index, m_Box.Items, index + 1, m_Box.Count - index); m_Box.Items[index] = elem; m_Box.Count++; }
-        public void RemoveAt(int index) { Check(index); Array.Copy(m_Box.Items, index + 1, m_Box.Items, index, m_Box.Count - index - 1); m_Box.Items[--m_Box.Count] = default; }
-        public void RemoveRange(int index, int count) { for (int i = 0; i < count; i++) RemoveAt(index); }
-        public void RemoveAtSwapBack(int index) { Check(index); m_Box.Items[index] = m_Box.Items[m_Box.Count - 1]; m_Box.Items[--m_Box.Count] = default; }
         public void Clear() { Array.Clear(m_Box.Items, 0, m_Box.Count); m_Box.Count = 0; }
-        public void TrimExcess() { }
-        public void CopyFrom(DynamicBuffer<T> v) { ResizeUninitialized(v.Length); Array.Copy(v.m_Box.Items, m_Box.Items, v.Length); }
-        public void CopyFrom(NativeArray<T> v) { ResizeUninitialized(v.Length); for (int i = 0; i < v.Length; i++) m_Box.Items[i] = v[i]; }
-        public void CopyFrom(T[] v) { ResizeUninitialized(v.Length); Array.Copy(v, m_Box.Items, v.Length); }
-        public NativeArray<T> AsNativeArray() { var a = new T[m_Box.Count]; Array.Copy(m_Box.Items, a, a.Length); return new NativeArray<T>(a); }
-        public NativeArray<T> ToNativeArray(Allocator allocator) => AsNativeArray();
         public IEnumerator<T> GetEnumerator() { for (int i = 0; i < m_Box.Count; i++) yield return m_Box.Items[i]; }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -22,10 +22,7 @@ namespace Unity.Entities
         readonly Queue<int> m_Free = new Queue<int>();
 
         internal EntityManager(World world) { m_World = world; }
-        public World World => m_World;
-        public WorldUnmanaged WorldUnmanaged => m_World.Unmanaged;
         public bool IsCreated => m_World != null && m_World.IsCreated;
-        public EntityQuery UniversalQuery => new EntityQuery(this, new QueryDesc { Options = EntityQueryOptions.IncludePrefab | EntityQueryOptions.IncludeDisabledEntities });
 
         // ---- records ----
         internal EntityRecord Rec(Entity e) => e.Index > 0 && e.Index < m_Records.Count && m_Records[e.Index] is { Alive: true } r && r.Version == e.Version ? r : null;
@@ -60,12 +57,6 @@ namespace Unity.Entities
             r.Version++; r.Alive = true; r.Name = ""; r.Components.Clear();
             return new Entity { Index = index, Version = r.Version };
         }
-        public Entity CreateEntity(params ComponentType[] types)
-        {
-            var e = CreateEntity();
-            foreach (var t in types) AddComponent(e, t);
-            return e;
-        }
 
         public bool Exists(Entity entity) => Rec(entity) != null;
 
@@ -91,8 +82,6 @@ namespace Unity.Entities
             r.Alive = false; r.Components.Clear();
             m_Free.Enqueue(e.Index);
         }
-        public void DestroyEntity(NativeArray<Entity> entities) { foreach (var e in entities.ToArray()) DestroyEntity(e); }
-        public void DestroyEntity(EntityQuery query) { foreach (var e in query.Match()) DestroyEntity(e); }
 
         public Entity Instantiate(Entity srcEntity)
         {
@@ -119,13 +108,6 @@ namespace Unity.Entities
                     foreach (var box in Rec(n).Components.Values) box.Remap(x => map.TryGetValue(x, out var y) ? y : x);
             return map[srcEntity];
         }
-        public NativeArray<Entity> Instantiate(Entity srcEntity, int instanceCount, Allocator allocator)
-        {
-            var a = new Entity[instanceCount];
-            for (int i = 0; i < instanceCount; i++) a[i] = Instantiate(srcEntity);
-            return new NativeArray<Entity>(a);
-        }
-        public void Instantiate(Entity srcEntity, NativeArray<Entity> outputEntities) { for (int i = 0; i < outputEntities.Length; i++) outputEntities[i] = Instantiate(srcEntity); }
 
         // ---- add / remove ----
         public bool AddComponent<T>(Entity entity) => AddComponent(entity, typeof(T));
@@ -137,8 +119,6 @@ namespace Unity.Entities
             r.Components[t] = NewBox(t, null);
             return true;
         }
-        public void AddComponent<T>(EntityQuery query) { foreach (var e in query.Match()) AddComponent<T>(e); }
-        public void AddComponent(EntityQuery query, ComponentType type) { foreach (var e in query.Match()) AddComponent(e, type); }
         public bool AddComponentData<T>(Entity entity, T componentData) where T : IComponentData
         {
             var t = TypeOf(componentData);
@@ -156,7 +136,6 @@ namespace Unity.Entities
             if (r.Components.TryGetValue(t, out var b)) b.Set(componentData); else r.Components[t] = Box.Create(t, componentData);
         }
         public void AddSharedComponent<T>(Entity entity, T componentData) where T : struct, ISharedComponentData => AddBoxed(entity, typeof(T), componentData);
-        public void AddSharedComponentManaged<T>(Entity entity, T componentData) where T : struct, ISharedComponentData => AddBoxed(entity, typeof(T), componentData);
         public DynamicBuffer<T> AddBuffer<T>(Entity entity) where T : struct, IBufferElementData
         {
             var r = RecOrThrow(entity);
@@ -172,10 +151,7 @@ namespace Unity.Entities
         }
         static Type TypeOf<T>(T value) => typeof(T).IsInterface || typeof(T).IsAbstract ? value.GetType() : typeof(T);
 
-        public bool RemoveComponent<T>(Entity entity) => RemoveComponent(entity, typeof(T));
         public bool RemoveComponent(Entity entity, ComponentType type) { var r = Rec(entity); return r != null && r.Components.Remove(type.GetManagedType()); }
-        public void RemoveComponent<T>(EntityQuery query) { foreach (var e in query.Match()) RemoveComponent<T>(e); }
-        public void RemoveComponent(NativeArray<Entity> entities, ComponentType type) { foreach (var e in entities.ToArray()) RemoveComponent(e, type); }
 
         // ---- access ----
         public bool HasComponent<T>(Entity entity) => HasComponent(entity, typeof(T));
@@ -184,7 +160,6 @@ namespace Unity.Entities
             var r = Rec(entity);
             return r != null && (r.Components.ContainsKey(type.GetManagedType()) || type.GetManagedType() == typeof(Simulate));
         }
-        public bool HasBuffer<T>(Entity entity) where T : struct, IBufferElementData => HasComponent(entity, typeof(T));
         public T GetComponentData<T>(Entity entity) => (T)GetBox(entity, typeof(T)).Get();
         public void SetComponentData<T>(Entity entity, T componentData) where T : IComponentData
         {
@@ -192,28 +167,7 @@ namespace Unity.Entities
             if (b is Box<T> bt) bt.Value = componentData; else b.Set(componentData);
         }
         public T GetComponentObject<T>(Entity entity) => (T)GetBox(entity, typeof(T)).Get();
-        public T GetComponentObject<T>(Entity entity, ComponentType componentType) => (T)GetBox(entity, componentType.GetManagedType()).Get();
-        public void SetComponentObject(Entity entity, ComponentType componentType, object componentObject) => GetBox(entity, componentType.GetManagedType()).Set(componentObject);
-        public T GetSharedComponent<T>(Entity entity) where T : struct, ISharedComponentData => (T)GetBox(entity, typeof(T)).Get();
-        public T GetSharedComponentManaged<T>(Entity entity) where T : struct, ISharedComponentData => (T)GetBox(entity, typeof(T)).Get();
-        public void SetSharedComponent<T>(Entity entity, T componentData) where T : struct, ISharedComponentData => AddBoxed(entity, typeof(T), componentData);
-        public void SetSharedComponentManaged<T>(Entity entity, T componentData) where T : struct, ISharedComponentData => AddBoxed(entity, typeof(T), componentData);
         public DynamicBuffer<T> GetBuffer<T>(Entity entity, bool isReadOnly = false) where T : struct, IBufferElementData => new DynamicBuffer<T>((BufferBox<T>)GetBox(entity, typeof(T)));
-        public RefRW<T> GetComponentDataRW<T>(Entity entity) where T : struct, IComponentData => new RefRW<T>(GetBox<T>(entity));
-        public T GetAspect<T>(Entity entity) where T : struct, IAspect => (T)Aspects.Create(typeof(T), this, entity);
-
-        public bool IsComponentEnabled<T>(Entity entity) => IsComponentEnabled(entity, typeof(T));
-        public bool IsComponentEnabled(Entity entity, ComponentType type) => GetBox(entity, type.GetManagedType()).Enabled;
-        public void SetComponentEnabled<T>(Entity entity, bool value) => SetComponentEnabled(entity, typeof(T), value);
-        public void SetComponentEnabled(Entity entity, ComponentType type, bool value) => GetBox(entity, type.GetManagedType()).Enabled = value;
-
-        public bool IsEnabled(Entity entity) => !HasComponent<Disabled>(entity);
-        public void SetEnabled(Entity entity, bool enabled)
-        {
-            var list = new List<Entity> { entity };
-            if (HasComponent<LinkedEntityGroup>(entity)) foreach (var e in GetBuffer<LinkedEntityGroup>(entity)) if (e.Value != entity && Exists(e.Value)) list.Add(e.Value);
-            foreach (var e in list) { if (enabled) RemoveComponent<Disabled>(e); else AddComponent<Disabled>(e); }
-        }
 
         // ---- names, listing, queries ----
         public string GetName(Entity entity) => Rec(entity)?.Name ?? "";
@@ -221,16 +175,8 @@ namespace Unity.Entities
         public NativeArray<Entity> GetAllEntities(Allocator allocator = Allocator.Temp) => new NativeArray<Entity>(AllEntities().ToArray());
         public NativeArray<ComponentType> GetComponentTypes(Entity entity, Allocator allocator = Allocator.Temp) =>
             new NativeArray<ComponentType>(RecOrThrow(entity).Components.Keys.Select(t => new ComponentType(t)).ToArray());
-        public int GetComponentCount(Entity entity) => RecOrThrow(entity).Components.Count;
 
         public EntityQuery CreateEntityQuery(params ComponentType[] requiredComponents) => new EntityQuery(this, QueryDesc.From(requiredComponents));
-        public EntityQuery CreateEntityQuery(params EntityQueryDesc[] queriesDesc) => new EntityQuery(this, QueryDesc.From(queriesDesc[0]));
-        public EntityQuery CreateEntityQuery(in EntityQueryBuilder builder) => builder.Build(this);
-
-        public void CompleteAllTrackedJobs() { }
-        public void CompleteDependencyBeforeRO<T>() { }
-        public void CompleteDependencyBeforeRW<T>() { }
-        public EntityManagerDebug Debug => new EntityManagerDebug(this);
 
         internal bool Matches(Entity e, QueryDesc q) => Rec(e) is { } r && Matches(r, q);
         internal static bool Matches(EntityRecord r, QueryDesc q)
@@ -255,13 +201,6 @@ namespace Unity.Entities
                 if (m_Records[i] is { Alive: true } r && Matches(r, q)) list.Add(new Entity { Index = i, Version = r.Version });
             return list;
         }
-    }
-
-    public readonly struct EntityManagerDebug
-    {
-        readonly EntityManager m_Manager;
-        public EntityManagerDebug(EntityManager m) { m_Manager = m; }
-        public int EntityCount => m_Manager.AllEntities().Count();
     }
 
     /// <summary>Deep-enough copies and entity remapping of component values (instantiate, command-buffer playback).</summary>

@@ -11,8 +11,7 @@ namespace Unity.Entities
     [Flags]
     public enum EntityQueryOptions
     {
-        Default = 0, IncludePrefab = 1, IncludeDisabledEntities = 2, FilterWriteGroup = 4, IgnoreComponentEnabledState = 8,
-        IncludeSystems = 16, IncludeMetaChunks = 32
+        Default = 0, IncludePrefab = 1, IncludeDisabledEntities = 2, IgnoreComponentEnabledState = 8,
     }
 
     internal sealed class QueryDesc
@@ -53,19 +52,10 @@ namespace Unity.Entities
         internal List<Entity> Match() => m_Manager.Query(m_Desc);
 
         public int CalculateEntityCount() => Match().Count;
-        public int CalculateEntityCountWithoutFiltering() => Match().Count;
-        public int CalculateChunkCount() => Match().Count;
         public bool IsEmpty => Match().Count == 0;
-        public bool IsEmptyIgnoreFilter => IsEmpty;
-        public bool Matches(Entity e) => m_Manager.Matches(e, m_Desc);
         public NativeArray<Entity> ToEntityArray(Allocator allocator) => new NativeArray<Entity>(Match().ToArray());
         public NativeArray<T> ToComponentDataArray<T>(Allocator allocator) where T : struct, IComponentData =>
             new NativeArray<T>(Match().Select(e => m_Manager.GetComponentData<T>(e)).ToArray());
-        public void CopyFromComponentDataArray<T>(NativeArray<T> componentDataArray) where T : struct, IComponentData
-        {
-            var list = Match();
-            for (int i = 0; i < list.Count; i++) m_Manager.SetComponentData(list[i], componentDataArray[i]);
-        }
         Entity Single(Type t)
         {
             var list = Match();
@@ -75,7 +65,6 @@ namespace Unity.Entities
         public T GetSingleton<T>() => m_Manager.GetComponentData<T>(Single(typeof(T)));
         public Entity GetSingletonEntity() => Single(m_Desc.All.FirstOrDefault());
         public RefRW<T> GetSingletonRW<T>() where T : struct, IComponentData => new RefRW<T>(m_Manager.GetBox<T>(Single(typeof(T))));
-        public DynamicBuffer<T> GetSingletonBuffer<T>(bool isReadOnly = false) where T : struct, IBufferElementData => m_Manager.GetBuffer<T>(Single(typeof(T)));
         public void SetSingleton<T>(T value) where T : IComponentData => m_Manager.SetComponentData(Single(typeof(T)), value);
         public bool HasSingleton<T>() => Match().Count == 1;
         public bool TryGetSingleton<T>(out T value)
@@ -90,22 +79,6 @@ namespace Unity.Entities
             value = list.Count == 1 ? list[0] : Entity.Null;
             return list.Count == 1;
         }
-        public bool TryGetSingletonRW<T>(out RefRW<T> value) where T : struct, IComponentData
-        {
-            var list = Match();
-            value = list.Count == 1 ? new RefRW<T>(m_Manager.GetBox<T>(list[0])) : default;
-            return list.Count == 1;
-        }
-        public bool TryGetSingletonBuffer<T>(out DynamicBuffer<T> value, bool isReadOnly = false) where T : struct, IBufferElementData
-        {
-            var list = Match();
-            value = list.Count == 1 ? m_Manager.GetBuffer<T>(list[0]) : default;
-            return list.Count == 1;
-        }
-        public void SetChangedVersionFilter(ComponentType componentType) { }
-        public void AddChangedVersionFilter(ComponentType componentType) { }
-        public void ResetFilter() { }
-        public void CompleteDependency() { }
         public void Dispose() { }
     }
 
@@ -114,31 +87,13 @@ namespace Unity.Entities
         QueryDesc m_Desc;
         internal QueryDesc D => m_Desc ??= new QueryDesc();
         public EntityQueryBuilder(Allocator allocator) { m_Desc = new QueryDesc(); }
-        internal EntityQueryBuilder(QueryDesc desc) { m_Desc = desc; }
         public EntityQueryBuilder WithAll<T1>() { D.Add(D.All, typeof(T1)); return this; }
         public EntityQueryBuilder WithAll<T1,T2>() { D.Add(D.All, typeof(T1), typeof(T2)); return this; }
-        public EntityQueryBuilder WithAll<T1,T2,T3>() { D.Add(D.All, typeof(T1), typeof(T2), typeof(T3)); return this; }
         public EntityQueryBuilder WithAll<T1,T2,T3,T4>() { D.Add(D.All, typeof(T1), typeof(T2), typeof(T3), typeof(T4)); return this; }
-        public EntityQueryBuilder WithAll<T1,T2,T3,T4,T5>() { D.Add(D.All, typeof(T1), typeof(T2), typeof(T3), typeof(T4), typeof(T5)); return this; }
-        public EntityQueryBuilder WithAllRW<T1>() { D.Add(D.All, typeof(T1)); return this; }
-        public EntityQueryBuilder WithAny<T1>() { D.Add(D.Any, typeof(T1)); return this; }
-        public EntityQueryBuilder WithAny<T1,T2>() { D.Add(D.Any, typeof(T1), typeof(T2)); return this; }
-        public EntityQueryBuilder WithNone<T1>() { D.Add(D.None, typeof(T1)); return this; }
-        public EntityQueryBuilder WithNone<T1,T2>() { D.Add(D.None, typeof(T1), typeof(T2)); return this; }
-        public EntityQueryBuilder WithNone<T1,T2,T3>() { D.Add(D.None, typeof(T1), typeof(T2), typeof(T3)); return this; }
-        public EntityQueryBuilder WithNone<T1,T2,T3,T4>() { D.Add(D.None, typeof(T1), typeof(T2), typeof(T3), typeof(T4)); return this; }
-        public EntityQueryBuilder WithNone<T1,T2,T3,T4,T5>() { D.Add(D.None, typeof(T1), typeof(T2), typeof(T3), typeof(T4), typeof(T5)); return this; }
-        public EntityQueryBuilder WithAspect<TAspect>() where TAspect : struct, IAspect { D.Add(D.All, Aspects.Required(typeof(TAspect)).ToArray()); return this; }
         public EntityQueryBuilder WithOptions(EntityQueryOptions options) { D.Options = options; return this; }
-        public EntityQueryBuilder WithAll(ComponentType t) { D.Add(D.All, t.GetManagedType()); return this; }
-        public EntityQueryBuilder WithNone(ComponentType t) { D.Add(D.None, t.GetManagedType()); return this; }
-        public EntityQueryBuilder AddAdditionalQuery() => this;
         public EntityQuery Build(EntityManager entityManager) => new EntityQuery(entityManager, D);
-        public EntityQuery Build(ref SystemState systemState) => systemState.RegisterQuery(D);
-        public EntityQuery Build(SystemBase systemBase) => systemBase.CheckedStateRef.RegisterQuery(D);
         /// <summary>SystemAPI.QueryBuilder().Build(): the query of the system that is updating.</summary>
         public EntityQuery Build() => SystemAPI.State.RegisterQuery(D);
-        public void Reset() { m_Desc = new QueryDesc(); }
         public void Dispose() { }
     }
 
@@ -190,19 +145,7 @@ namespace Unity.Entities
     {
         internal QueryDesc m_Desc = new QueryDesc();
         public TSelf WithAll<T1>() { m_Desc.Add(m_Desc.All, typeof(T1)); return (TSelf)this; }
-        public TSelf WithAll<T1,T2>() { m_Desc.Add(m_Desc.All, typeof(T1), typeof(T2)); return (TSelf)this; }
-        public TSelf WithAll<T1,T2,T3>() { m_Desc.Add(m_Desc.All, typeof(T1), typeof(T2), typeof(T3)); return (TSelf)this; }
-        public TSelf WithAll<T1,T2,T3,T4>() { m_Desc.Add(m_Desc.All, typeof(T1), typeof(T2), typeof(T3), typeof(T4)); return (TSelf)this; }
-        public TSelf WithAny<T1>() { m_Desc.Add(m_Desc.Any, typeof(T1)); return (TSelf)this; }
-        public TSelf WithAny<T1,T2>() { m_Desc.Add(m_Desc.Any, typeof(T1), typeof(T2)); return (TSelf)this; }
         public TSelf WithNone<T1>() { m_Desc.Add(m_Desc.None, typeof(T1)); return (TSelf)this; }
-        public TSelf WithNone<T1,T2>() { m_Desc.Add(m_Desc.None, typeof(T1), typeof(T2)); return (TSelf)this; }
-        public TSelf WithNone<T1,T2,T3>() { m_Desc.Add(m_Desc.None, typeof(T1), typeof(T2), typeof(T3)); return (TSelf)this; }
-        public TSelf WithNone<T1,T2,T3,T4>() { m_Desc.Add(m_Desc.None, typeof(T1), typeof(T2), typeof(T3), typeof(T4)); return (TSelf)this; }
-        public TSelf WithOptions(EntityQueryOptions options) { m_Desc.Options = options; return (TSelf)this; }
-        public TSelf WithChangeFilter<T1>() => (TSelf)this;
-        public TSelf WithChangeFilter<T1, T2>() => (TSelf)this;
-        public TSelf WithSharedComponentFilter<T1>(T1 sharedComponent) => (TSelf)this;
         internal IEnumerable<(EntityManager, Entity)> Iterate()
         {
             var state = SystemAPI.State;
@@ -229,40 +172,7 @@ namespace Unity.Entities
     public sealed class QueryEnumerable<T1,T2> : QueryEnumerableBase<QueryEnumerable<T1,T2>>, IEnumerable<(T1, T2)>
     {
         internal QueryEnumerable() { Access<T1>.Require(m_Desc); Access<T2>.Require(m_Desc); }
-        public QueryEnumerableWithEntity<T1,T2> WithEntityAccess() => new QueryEnumerableWithEntity<T1,T2>(m_Desc);
         public IEnumerator<(T1, T2)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1,T2> : QueryEnumerableBase<QueryEnumerableWithEntity<T1,T2>>, IEnumerable<(T1, T2, Entity)>
-    {
-        internal QueryEnumerableWithEntity(QueryDesc d) { m_Desc = d; }
-        public IEnumerator<(T1, T2, Entity)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e), e); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerable<T1,T2,T3> : QueryEnumerableBase<QueryEnumerable<T1,T2,T3>>, IEnumerable<(T1, T2, T3)>
-    {
-        internal QueryEnumerable() { Access<T1>.Require(m_Desc); Access<T2>.Require(m_Desc); Access<T3>.Require(m_Desc); }
-        public QueryEnumerableWithEntity<T1,T2,T3> WithEntityAccess() => new QueryEnumerableWithEntity<T1,T2,T3>(m_Desc);
-        public IEnumerator<(T1, T2, T3)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e), Access<T3>.Get(em, e)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1,T2,T3> : QueryEnumerableBase<QueryEnumerableWithEntity<T1,T2,T3>>, IEnumerable<(T1, T2, T3, Entity)>
-    {
-        internal QueryEnumerableWithEntity(QueryDesc d) { m_Desc = d; }
-        public IEnumerator<(T1, T2, T3, Entity)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e), Access<T3>.Get(em, e), e); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerable<T1,T2,T3,T4> : QueryEnumerableBase<QueryEnumerable<T1,T2,T3,T4>>, IEnumerable<(T1, T2, T3, T4)>
-    {
-        internal QueryEnumerable() { Access<T1>.Require(m_Desc); Access<T2>.Require(m_Desc); Access<T3>.Require(m_Desc); Access<T4>.Require(m_Desc); }
-        public QueryEnumerableWithEntity<T1,T2,T3,T4> WithEntityAccess() => new QueryEnumerableWithEntity<T1,T2,T3,T4>(m_Desc);
-        public IEnumerator<(T1, T2, T3, T4)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e), Access<T3>.Get(em, e), Access<T4>.Get(em, e)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1,T2,T3,T4> : QueryEnumerableBase<QueryEnumerableWithEntity<T1,T2,T3,T4>>, IEnumerable<(T1, T2, T3, T4, Entity)>
-    {
-        internal QueryEnumerableWithEntity(QueryDesc d) { m_Desc = d; }
-        public IEnumerator<(T1, T2, T3, T4, Entity)> GetEnumerator() { foreach (var (em, e) in Iterate()) yield return (Access<T1>.Get(em, e), Access<T2>.Get(em, e), Access<T3>.Get(em, e), Access<T4>.Get(em, e), e); }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -9,8 +9,6 @@ using Unity.Jobs;
 
 namespace Unity.Entities
 {
-    [Flags] public enum WorldFlags { None = 0, Live = 1, Editor = 2, Game = 4 | Live, Simulation = 8 | Game, Staging = 16, Shadow = 32, Streaming = 64, Conversion = 128 }
-
     public class World : IDisposable
     {
         static readonly List<World> s_All = new List<World>();
@@ -20,14 +18,13 @@ namespace Unity.Entities
         readonly List<ComponentSystemBase> m_Systems = new List<ComponentSystemBase>();
         readonly Stack<TimeData> m_TimeStack = new Stack<TimeData>();
         TimeData m_Time;
-        public World(string name, WorldFlags flags = WorldFlags.Simulation)
+        public World(string name)
         {
-            Name = name; Flags = flags; IsCreated = true;
+            Name = name; IsCreated = true;
             EntityManager = new EntityManager(this);
             s_All.Add(this);
         }
         public string Name { get; }
-        public WorldFlags Flags { get; }
         public bool IsCreated { get; private set; }
         public EntityManager EntityManager { get; private set; }
         public WorldUnmanaged Unmanaged => new WorldUnmanaged(this);
@@ -54,27 +51,7 @@ namespace Unity.Entities
         internal ComponentSystemBase GetOrCreate(Type t) => Find(t) ?? Create(t);
 
         public T GetOrCreateSystemManaged<T>() where T : ComponentSystemBase => (T)GetOrCreate(typeof(T));
-        public ComponentSystemBase GetOrCreateSystemManaged(Type type) => GetOrCreate(type);
         public T GetExistingSystemManaged<T>() where T : ComponentSystemBase => (T)Find(typeof(T));
-        public ComponentSystemBase GetExistingSystemManaged(Type type) => Find(type);
-        public T CreateSystemManaged<T>() where T : ComponentSystemBase, new() => (T)Create(typeof(T));
-        public ComponentSystemBase CreateSystemManaged(Type type) => Create(type);
-        public SystemHandle CreateSystem<T>() => new SystemHandle(Create(typeof(T)));
-        public SystemHandle CreateSystem(Type type) => new SystemHandle(Create(type));
-        public SystemHandle GetOrCreateSystem<T>() => new SystemHandle(GetOrCreate(typeof(T)));
-        public SystemHandle GetOrCreateSystem(Type type) => new SystemHandle(GetOrCreate(type));
-        public SystemHandle GetExistingSystem<T>() => new SystemHandle(Find(typeof(T)));
-        public SystemHandle GetExistingSystem(Type type) => new SystemHandle(Find(type));
-        public void DestroySystemManaged(ComponentSystemBase system) { if (m_Systems.Remove(system)) system.Destroy(); }
-        public void DestroySystem(SystemHandle handle) { if (handle.m_System != null) DestroySystemManaged(handle.m_System); }
-
-        /// <summary>Updates the root groups: initialization, simulation, presentation.</summary>
-        public void Update()
-        {
-            GetExistingSystemManaged<InitializationSystemGroup>()?.Update();
-            GetExistingSystemManaged<SimulationSystemGroup>()?.Update();
-            GetExistingSystemManaged<PresentationSystemGroup>()?.Update();
-        }
 
         public void Dispose()
         {
@@ -94,28 +71,6 @@ namespace Unity.Entities
         readonly World m_World;
         internal WorldUnmanaged(World world) { m_World = world; }
         public TimeData Time => m_World.Time;
-        public EntityManager EntityManager => m_World.EntityManager;
-        public string Name => m_World.Name;
-        public bool IsCreated => m_World != null && m_World.IsCreated;
-        public float MaximumDeltaTime => m_World.MaximumDeltaTime;
-        public Allocator UpdateAllocator => Allocator.Temp;
-        public ref T GetUnsafeSystemRef<T>(SystemHandle handle) where T : struct => ref System.Runtime.CompilerServices.Unsafe.Unbox<T>(((UnmanagedSystem)handle.m_System).Instance);
-        public ref SystemState ResolveSystemStateRef(SystemHandle handle) => ref handle.m_System.m_StateRef[0];
-        public SystemHandle GetExistingUnmanagedSystem<T>() where T : struct, ISystem => m_World.GetExistingSystem<T>();
-        public ref SystemState GetExistingSystemState<T>() => ref m_World.Find(typeof(T)).m_StateRef[0];
-    }
-
-    public readonly struct SystemHandle : IEquatable<SystemHandle>
-    {
-        internal readonly ComponentSystemBase m_System;
-        internal SystemHandle(ComponentSystemBase system) { m_System = system; }
-        public static SystemHandle Null => default;
-        public void Update(WorldUnmanaged world) => m_System?.Update();
-        public bool Equals(SystemHandle other) => m_System == other.m_System;
-        public override bool Equals(object obj) => obj is SystemHandle h && Equals(h);
-        public override int GetHashCode() => m_System?.GetHashCode() ?? 0;
-        public static bool operator ==(SystemHandle a, SystemHandle b) => a.Equals(b);
-        public static bool operator !=(SystemHandle a, SystemHandle b) => !a.Equals(b);
     }
 
     /// <summary>Per-system state (a class here; the engine passes a struct by ref, which reads the same).</summary>
@@ -132,15 +87,7 @@ namespace Unity.Entities
         public World World => m_System.World;
         public WorldUnmanaged WorldUnmanaged => World.Unmanaged;
         public EntityManager EntityManager => World.EntityManager;
-        public bool Enabled { get => m_System.Enabled; set => m_System.Enabled = value; }
         public JobHandle Dependency { get; set; }
-        public SystemHandle SystemHandle => new SystemHandle(m_System);
-        public Allocator WorldUpdateAllocator => Allocator.Temp;
-        public Type DebugName => m_System.SystemType;
-        public uint GlobalSystemVersion => 1;
-        public uint LastSystemVersion => 0;
-        public void CompleteDependency() { }
-        public EntityQuery[] EntityQueries => m_Queries.ToArray();
 
         internal EntityQuery RegisterQuery(QueryDesc d)
         {
@@ -152,7 +99,6 @@ namespace Unity.Entities
         }
         public EntityQuery GetEntityQuery(params ComponentType[] componentTypes) => RegisterQuery(QueryDesc.From(componentTypes));
         public EntityQuery GetEntityQuery(params EntityQueryDesc[] queryDesc) => RegisterQuery(QueryDesc.From(queryDesc[0]));
-        public EntityQuery GetEntityQuery(in EntityQueryBuilder builder) => RegisterQuery(builder.D);
 
         /// <summary>The system updates only while an entity with T exists (or, for a system type, while that system exists).</summary>
         public void RequireForUpdate<T>() => RequireForUpdate(typeof(T));
@@ -162,7 +108,6 @@ namespace Unity.Entities
             else m_RequiredQueries.Add(RegisterQuery(QueryDesc.From(new ComponentType[] { t })));
         }
         public void RequireForUpdate(EntityQuery query) { if (!m_Queries.Contains(query)) m_Queries.Add(query); m_RequiredQueries.Add(query); }
-        public void RequireAnyForUpdate(params EntityQuery[] queries) => m_RequireAny.Add(queries);
 
         public ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => new ComponentLookup<T>(EntityManager, isReadOnly);
 
@@ -202,11 +147,7 @@ namespace Unity.Entities
         internal SystemState State => m_StateRef[0];
         public bool Enabled { get; set; } = true;
         public World World => m_World;
-        public WorldUnmanaged WorldUnmanaged => m_World.Unmanaged;
         public EntityManager EntityManager => m_World.EntityManager;
-        public ref SystemState CheckedStateRef => ref m_StateRef[0];
-        public SystemHandle SystemHandle => new SystemHandle(this);
-        public EntityQuery[] EntityQueries => State.EntityQueries;
 
         protected virtual void OnCreate() { }
         protected virtual void OnStartRunning() { }
@@ -251,10 +192,8 @@ namespace Unity.Entities
 
         protected internal EntityQuery GetEntityQuery(params ComponentType[] componentTypes) => State.GetEntityQuery(componentTypes);
         protected internal EntityQuery GetEntityQuery(params EntityQueryDesc[] queryDesc) => State.GetEntityQuery(queryDesc);
-        protected internal EntityQuery GetEntityQuery(in EntityQueryBuilder builder) => State.GetEntityQuery(builder);
         protected internal void RequireForUpdate<T>() => State.RequireForUpdate<T>();
         protected internal void RequireForUpdate(EntityQuery query) => State.RequireForUpdate(query);
-        protected internal void RequireAnyForUpdate(params EntityQuery[] queries) => State.RequireAnyForUpdate(queries);
         protected internal ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => State.GetComponentLookup<T>(isReadOnly);
     }
 
@@ -263,14 +202,7 @@ namespace Unity.Entities
         protected abstract void OnUpdate();
         internal override void CallUpdate() => OnUpdate();
         public JobHandle Dependency { get => State.Dependency; set => State.Dependency = value; }
-        public void CompleteDependency() { }
         protected internal ForEachLambdaJobDescription Entities => new ForEachLambdaJobDescription(State);
-        protected internal T GetComponent<T>(Entity entity) where T : struct, IComponentData => EntityManager.GetComponentData<T>(entity);
-        protected internal void SetComponent<T>(Entity entity, T component) where T : struct, IComponentData => EntityManager.SetComponentData(entity, component);
-        protected internal bool HasComponent<T>(Entity entity) => EntityManager.HasComponent<T>(entity);
-        protected internal bool HasBuffer<T>(Entity entity) where T : struct, IBufferElementData => EntityManager.HasBuffer<T>(entity);
-        protected internal DynamicBuffer<T> GetBuffer<T>(Entity entity, bool isReadOnly = false) where T : struct, IBufferElementData => EntityManager.GetBuffer<T>(entity);
-        protected internal bool Exists(Entity entity) => EntityManager.Exists(entity);
     }
 
     /// <summary>Holds one boxed ISystem struct, so its fields persist between updates.</summary>
@@ -294,11 +226,7 @@ namespace Unity.Entities
         readonly List<ComponentSystemBase> m_Systems = new List<ComponentSystemBase>();
         bool m_Dirty;
         public bool EnableSystemSorting { get; set; } = true;
-        public IReadOnlyList<ComponentSystemBase> ManagedSystems => m_Systems;
         public void AddSystemToUpdateList(ComponentSystemBase sys) { if (sys != null && sys != this && !m_Systems.Contains(sys)) { m_Systems.Add(sys); m_Dirty = true; } }
-        public void AddSystemToUpdateList(SystemHandle sys) => AddSystemToUpdateList(sys.m_System);
-        public void RemoveSystemFromUpdateList(ComponentSystemBase sys) => m_Systems.Remove(sys);
-        public void RemoveSystemFromUpdateList(SystemHandle sys) => m_Systems.Remove(sys.m_System);
         public void SortSystems()
         {
             if (EnableSystemSorting) SystemSorter.Sort(m_Systems);
@@ -363,19 +291,18 @@ namespace Unity.Entities
     public class LateSimulationSystemGroup : ComponentSystemGroup { }
 
     // ---- command-buffer systems ----
-    public interface IECBSingleton { }
 
     public abstract class EntityCommandBufferSystem : SystemBase
     {
         internal readonly List<EntityCommandBuffer> m_Pending = new List<EntityCommandBuffer>();
-        public EntityCommandBuffer CreateCommandBuffer() => Register(m_Pending);
-        internal static EntityCommandBuffer Register(List<EntityCommandBuffer> pending)
+        public EntityCommandBuffer CreateCommandBuffer()
         {
             var b = new EntityCommandBuffer(Allocator.TempJob);
-            pending.Add(b);
+            m_Pending.Add(b);
             return b;
         }
         public void AddJobHandleForProducer(JobHandle producerJob) { }
+        // The singleton entities keep the engine's entity numbering (seeds derive from entity indices).
         protected void RegisterSingleton<T>(T singleton) where T : struct, IComponentData
         {
             var e = EntityManager.CreateEntity();
@@ -399,44 +326,44 @@ namespace Unity.Entities
     [UpdateInGroup(typeof(InitializationSystemGroup), OrderFirst = true)]
     public class BeginInitializationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(InitializationSystemGroup), OrderLast = true)]
     public class EndInitializationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(SimulationSystemGroup), OrderFirst = true)]
     public class BeginSimulationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(SimulationSystemGroup), OrderLast = true)]
     public class EndSimulationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(FixedStepSimulationSystemGroup), OrderFirst = true)]
     public class BeginFixedStepSimulationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(FixedStepSimulationSystemGroup), OrderLast = true)]
     public class EndFixedStepSimulationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
     [UpdateInGroup(typeof(PresentationSystemGroup), OrderFirst = true)]
     public class BeginPresentationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal List<EntityCommandBuffer> m_Pending; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => Register(m_Pending); }
-        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton { m_Pending = m_Pending }); }
+        public struct Singleton : IComponentData { }
+        protected override void OnCreate() { base.OnCreate(); RegisterSingleton(new Singleton()); }
     }
 
     /// <summary>Orders a group's systems: OrderFirst, then the rest, then OrderLast; UpdateBefore/After among siblings; by name otherwise.</summary>
@@ -490,7 +417,7 @@ namespace Unity.Entities
         /// <summary>Creates the default world with every system of the loaded assemblies, sorted into their groups.</summary>
         public static World Initialize(string defaultWorldName, bool editorWorld = false)
         {
-            var world = new World(defaultWorldName, editorWorld ? WorldFlags.Editor : WorldFlags.Game);
+            var world = new World(defaultWorldName);
             World.DefaultGameObjectInjectionWorld = world;
             AddSystemsToRootLevelSystemGroups(world, GetAllSystems());
             ScriptBehaviourUpdateOrder.AppendWorldToCurrentPlayerLoop(world);

@@ -11,43 +11,11 @@ namespace Unity.Transforms
         public float Scale;
         public quaternion Rotation;
 
-        public static readonly LocalTransform Identity = new LocalTransform { Scale = 1f, Rotation = quaternion.identity };
         public static LocalTransform FromPosition(float3 position) => new LocalTransform { Position = position, Scale = 1f, Rotation = quaternion.identity };
         public static LocalTransform FromPosition(float x, float y, float z) => FromPosition(new float3(x, y, z));
         public static LocalTransform FromRotation(quaternion rotation) => new LocalTransform { Scale = 1f, Rotation = rotation };
-        public static LocalTransform FromScale(float scale) => new LocalTransform { Scale = scale, Rotation = quaternion.identity };
-        public static LocalTransform FromPositionRotation(float3 position, quaternion rotation) => new LocalTransform { Position = position, Scale = 1f, Rotation = rotation };
-        public static LocalTransform FromPositionRotationScale(float3 position, quaternion rotation, float scale) => new LocalTransform { Position = position, Scale = scale, Rotation = rotation };
-        public static LocalTransform FromMatrix(float4x4 matrix)
-        {
-            var c0 = new float3(matrix.c0.x, matrix.c0.y, matrix.c0.z);
-            return FromPositionRotationScale(new float3(matrix.c3.x, matrix.c3.y, matrix.c3.z), TransformMath.RotationOf(matrix), math.length(c0));
-        }
 
-        public float3 Right() => math.mul(Rotation, new float3(1, 0, 0));
-        public float3 Up() => math.mul(Rotation, new float3(0, 1, 0));
-        public float3 Forward() => math.mul(Rotation, new float3(0, 0, 1));
-        public float3 Left() => -Right();
-        public float3 Down() => -Up();
-        public float3 Back() => -Forward();
         public float4x4 ToMatrix() => float4x4.TRS(Position, Rotation, new float3(Scale, Scale, Scale));
-        public float4x4 ToInverseMatrix() => math.inverse(ToMatrix());
-        public float3 TransformPoint(float3 point) => Position + math.mul(Rotation, point * Scale);
-        public float3 InverseTransformPoint(float3 point) => math.mul(math.inverse(Rotation), point - Position) / Scale;
-        public float3 TransformDirection(float3 direction) => math.mul(Rotation, direction);
-        public float3 InverseTransformDirection(float3 direction) => math.mul(math.inverse(Rotation), direction);
-        public quaternion TransformRotation(quaternion rotation) => math.mul(Rotation, rotation);
-        public LocalTransform TransformTransform(in LocalTransform t) => new LocalTransform { Position = TransformPoint(t.Position), Scale = Scale * t.Scale, Rotation = math.mul(Rotation, t.Rotation) };
-        public LocalTransform WithPosition(float3 position) { var t = this; t.Position = position; return t; }
-        public LocalTransform WithPosition(float x, float y, float z) => WithPosition(new float3(x, y, z));
-        public LocalTransform WithRotation(quaternion rotation) { var t = this; t.Rotation = rotation; return t; }
-        public LocalTransform WithScale(float scale) { var t = this; t.Scale = scale; return t; }
-        public LocalTransform Translate(float3 translation) => WithPosition(Position + translation);
-        public LocalTransform ApplyScale(float scale) => WithScale(Scale * scale);
-        public LocalTransform Rotate(quaternion rotation) => WithRotation(math.mul(rotation, Rotation));
-        public LocalTransform RotateX(float angle) => Rotate(quaternion.RotateX(angle));
-        public LocalTransform RotateY(float angle) => Rotate(quaternion.RotateY(angle));
-        public LocalTransform RotateZ(float angle) => Rotate(quaternion.RotateZ(angle));
         public override string ToString() => $"LocalTransform(Position={Position}, Rotation={Rotation}, Scale={Scale})";
     }
 
@@ -55,9 +23,6 @@ namespace Unity.Transforms
     {
         public float4x4 Value;
         public float3 Position => new float3(Value.c3.x, Value.c3.y, Value.c3.z);
-        public float3 Right => math.normalize(new float3(Value.c0.x, Value.c0.y, Value.c0.z));
-        public float3 Up => math.normalize(new float3(Value.c1.x, Value.c1.y, Value.c1.z));
-        public float3 Forward => math.normalize(new float3(Value.c2.x, Value.c2.y, Value.c2.z));
         public quaternion Rotation => TransformMath.RotationOf(Value);
     }
 

@@ -6,94 +6,33 @@ namespace Unity.Mathematics
     public static partial class math
     {
         public const float PI = 3.14159265358979323846f;
-        public const float PI2 = PI * 2f;
-        public const float E = 2.71828182845904523536f;
-        public const float EPSILON = 1.1920928955078125e-7f;
-        public const float INFINITY = float.PositiveInfinity;
         public const float FLT_MIN_NORMAL = 1.175494351e-38f;
-        public const float TODEGREES = 57.29577951308232f;
         public const float TORADIANS = 0.017453292519943296f;
 
         // Scalars
         public static float abs(float v) => MathF.Abs(v);
-        public static int abs(int v) => Math.Abs(v);
-        public static double abs(double v) => Math.Abs(v);
-        public static float min(float a, float b) => MathF.Min(a, b);
         public static float max(float a, float b) => MathF.Max(a, b);
-        public static int min(int a, int b) => Math.Min(a, b);
         public static int max(int a, int b) => Math.Max(a, b);
-        public static uint min(uint a, uint b) => Math.Min(a, b);
-        public static uint max(uint a, uint b) => Math.Max(a, b);
-        public static double min(double a, double b) => Math.Min(a, b);
-        public static double max(double a, double b) => Math.Max(a, b);
         public static float clamp(float v, float lo, float hi) => MathF.Min(MathF.Max(lo, v), hi);
-        public static int clamp(int v, int lo, int hi) => Math.Min(Math.Max(lo, v), hi);
-        public static double clamp(double v, double lo, double hi) => Math.Min(Math.Max(lo, v), hi);
         public static float saturate(float v) => clamp(v, 0f, 1f);
         public static float lerp(float a, float b, float s) => a + (b - a) * s;
-        public static double lerp(double a, double b, double s) => a + (b - a) * s;
-        public static float floor(float v) => MathF.Floor(v);
         public static float ceil(float v) => MathF.Ceiling(v);
-        public static float round(float v) => MathF.Round(v);
-        public static double floor(double v) => Math.Floor(v);
-        public static double ceil(double v) => Math.Ceiling(v);
-        public static double round(double v) => Math.Round(v);
-        public static float frac(float v) => v - MathF.Floor(v);
-        public static float sign(float v) => v > 0 ? 1f : v < 0 ? -1f : 0f;
-        public static int sign(int v) => Math.Sign(v);
-        public static float sqrt(float v) => MathF.Sqrt(v);
-        public static double sqrt(double v) => Math.Sqrt(v);
         public static float sin(float v) => MathF.Sin(v);
         public static float cos(float v) => MathF.Cos(v);
-        public static float tan(float v) => MathF.Tan(v);
-        public static double sin(double v) => Math.Sin(v);
-        public static double cos(double v) => Math.Cos(v);
-        public static float asin(float v) => MathF.Asin(v);
-        public static float acos(float v) => MathF.Acos(v);
-        public static float atan(float v) => MathF.Atan(v);
-        public static float atan2(float y, float x) => MathF.Atan2(y, x);
-        public static float pow(float a, float b) => MathF.Pow(a, b);
-        public static float exp(float v) => MathF.Exp(v);
-        public static float log(float v) => MathF.Log(v);
         public static float radians(float v) => v * TORADIANS;
-        public static float degrees(float v) => v * TODEGREES;
-        public static float select(float a, float b, bool c) => c ? b : a;
-        public static int select(int a, int b, bool c) => c ? b : a;
-        public static bool isnan(float v) => float.IsNaN(v);
-        public static bool isfinite(float v) => float.IsFinite(v);
         public static float3 cross(float3 a, float3 b) => new float3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
         // Directions (left-handed, y up, z forward)
         public static float3 up() => new float3(0, 1, 0);
-        public static float3 down() => new float3(0, -1, 0);
         public static float3 forward() => new float3(0, 0, 1);
-        public static float3 back() => new float3(0, 0, -1);
-        public static float3 right() => new float3(1, 0, 0);
-        public static float3 left() => new float3(-1, 0, 0);
-        public static float3 forward(quaternion q) => mul(q, new float3(0, 0, 1));
-        public static float3 up(quaternion q) => mul(q, new float3(0, 1, 0));
-        public static float3 right(quaternion q) => mul(q, new float3(1, 0, 0));
 
         // Matrices
-        public static float3 mul(float3x3 m, float3 v) => m.c0 * v.x + m.c1 * v.y + m.c2 * v.z;
-        public static float3 mul(float3 v, float3x3 m) => new float3(dot(v, m.c0), dot(v, m.c1), dot(v, m.c2));
         public static float4 mul(float4x4 m, float4 v) => m.c0 * v.x + m.c1 * v.y + m.c2 * v.z + m.c3 * v.w;
-        public static float4 mul(float4 v, float4x4 m) => new float4(dot(v, m.c0), dot(v, m.c1), dot(v, m.c2), dot(v, m.c3));
-        public static float3x3 mul(float3x3 a, float3x3 b) => new float3x3(mul(a, b.c0), mul(a, b.c1), mul(a, b.c2));
         public static float4x4 mul(float4x4 a, float4x4 b) => new float4x4(mul(a, b.c0), mul(a, b.c1), mul(a, b.c2), mul(a, b.c3));
         public static float3 transform(float4x4 m, float3 p) => (m.c0 * p.x + m.c1 * p.y + m.c2 * p.z + m.c3).xyz;
         public static float3 rotate(float4x4 m, float3 d) => (m.c0 * d.x + m.c1 * d.y + m.c2 * d.z).xyz;
-        public static float3 rotate(float3x3 m, float3 d) => mul(m, d);
-        public static float3x3 transpose(float3x3 m) => new float3x3(new float3(m.c0.x, m.c1.x, m.c2.x), new float3(m.c0.y, m.c1.y, m.c2.y), new float3(m.c0.z, m.c1.z, m.c2.z));
         public static float4x4 transpose(float4x4 m) => new float4x4(new float4(m.c0.x, m.c1.x, m.c2.x, m.c3.x), new float4(m.c0.y, m.c1.y, m.c2.y, m.c3.y),
                                                                     new float4(m.c0.z, m.c1.z, m.c2.z, m.c3.z), new float4(m.c0.w, m.c1.w, m.c2.w, m.c3.w));
-        public static float determinant(float3x3 m) => dot(m.c0, cross(m.c1, m.c2));
-        public static float3x3 inverse(float3x3 m)
-        {
-            float3 r0 = cross(m.c1, m.c2), r1 = cross(m.c2, m.c0), r2 = cross(m.c0, m.c1);
-            float inv = 1f / dot(m.c0, r0);
-            return transpose(new float3x3(r0 * inv, r1 * inv, r2 * inv));
-        }
         public static float determinant(float4x4 m) { Inverse4(m, out float d, false); return d; }
         public static float4x4 inverse(float4x4 m) => Inverse4(m, out _, true);
         internal static float4x4 Inverse4(float4x4 m, out float det, bool invert)
@@ -127,19 +66,9 @@ namespace Unity.Mathematics
             return v + q.value.w * t + cross(u, t);
         }
         public static float3 rotate(quaternion q, float3 v) => mul(q, v);
-        public static quaternion conjugate(quaternion q) => new quaternion(-q.value.x, -q.value.y, -q.value.z, q.value.w);
         public static quaternion inverse(quaternion q) { float4 v = q.value; float l = dot(v, v); return new quaternion(-v.x / l, -v.y / l, -v.z / l, v.w / l); }
-        public static float dot(quaternion a, quaternion b) => dot(a.value, b.value);
-        public static float length(quaternion q) => length(q.value);
-        public static float lengthsq(quaternion q) => lengthsq(q.value);
         public static quaternion normalize(quaternion q) => new quaternion(normalize(q.value));
         public static quaternion normalizesafe(quaternion q) { float l = dot(q.value, q.value); return l > FLT_MIN_NORMAL ? new quaternion(q.value * (1f / MathF.Sqrt(l))) : quaternion.identity; }
-        public static quaternion normalizesafe(quaternion q, quaternion defaultvalue) { float l = dot(q.value, q.value); return l > FLT_MIN_NORMAL ? new quaternion(q.value * (1f / MathF.Sqrt(l))) : defaultvalue; }
-        public static quaternion nlerp(quaternion a, quaternion b, float t)
-        {
-            float4 bv = dot(a.value, b.value) < 0 ? -b.value : b.value;
-            return normalize(new quaternion(a.value + (bv - a.value) * t));
-        }
         public static quaternion slerp(quaternion a, quaternion b, float t)
         {
             float4 bv = b.value; float d = dot(a.value, bv);
@@ -148,94 +77,31 @@ namespace Unity.Mathematics
             float th = MathF.Acos(d), s = MathF.Sin(th);
             return new quaternion(a.value * (MathF.Sin((1 - t) * th) / s) + bv * (MathF.Sin(t * th) / s));
         }
-        public static float angle(quaternion a, quaternion b) { float d = MathF.Min(MathF.Abs(dot(a, b)), 1f); return 2f * MathF.Acos(d); }
 
         // Rigid transforms
         public static RigidTransform mul(RigidTransform a, RigidTransform b) => new RigidTransform(mul(a.rot, b.rot), mul(a.rot, b.pos) + a.pos);
-        public static float4 mul(RigidTransform a, float4 v) => new float4(mul(a.rot, v.xyz) + a.pos * v.w, v.w);
         public static float3 transform(RigidTransform a, float3 p) => mul(a.rot, p) + a.pos;
-        public static float3 rotate(RigidTransform a, float3 d) => mul(a.rot, d);
         public static RigidTransform inverse(RigidTransform t) { var r = inverse(t.rot); return new RigidTransform(r, -mul(r, t.pos)); }
 
         // Component-wise vector functions (float2/float3/float4)
-        public static float2 abs(float2 v) => new float2(MathF.Abs(v.x), MathF.Abs(v.y));
-        public static float2 floor(float2 v) => new float2(MathF.Floor(v.x), MathF.Floor(v.y));
-        public static float2 round(float2 v) => new float2(MathF.Round(v.x), MathF.Round(v.y));
-        public static float2 sign(float2 v) => new float2(sign(v.x), sign(v.y));
         public static float2 radians(float2 v) => new float2(v.x * TORADIANS, v.y * TORADIANS);
-        public static float2 degrees(float2 v) => new float2(v.x * TODEGREES, v.y * TODEGREES);
-        public static float2 saturate(float2 v) => new float2(saturate(v.x), saturate(v.y));
-        public static float2 min(float2 a, float2 b) => new float2(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y));
-        public static float2 max(float2 a, float2 b) => new float2(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y));
-        public static float2 clamp(float2 v, float2 lo, float2 hi) => min(max(lo, v), hi);
-        public static float2 lerp(float2 a, float2 b, float s) => a + (b - a) * s;
-        public static float2 lerp(float2 a, float2 b, float2 s) => a + (b - a) * s;
-        public static float2 select(float2 a, float2 b, bool c) => c ? b : a;
-        public static float2 select(float2 a, float2 b, bool2 c) => new float2(c.x ? b.x : a.x, c.y ? b.y : a.y);
-        public static float dot(float2 a, float2 b) => a.x * b.x + a.y * b.y;
-        public static float lengthsq(float2 v) => dot(v, v);
-        public static float length(float2 v) => MathF.Sqrt(dot(v, v));
-        public static float distance(float2 a, float2 b) => length(b - a);
-        public static float distancesq(float2 a, float2 b) => lengthsq(b - a);
-        public static float2 normalize(float2 v) => v * (1f / MathF.Sqrt(dot(v, v)));
-        public static float2 normalizesafe(float2 v, float2 defaultvalue = default) { float l = dot(v, v); return l > FLT_MIN_NORMAL ? v * (1f / MathF.Sqrt(l)) : defaultvalue; }
-        public static bool any(bool2 b) => b.x || b.y;
-        public static bool all(bool2 b) => b.x && b.y;
         public static float3 abs(float3 v) => new float3(MathF.Abs(v.x), MathF.Abs(v.y), MathF.Abs(v.z));
-        public static float3 floor(float3 v) => new float3(MathF.Floor(v.x), MathF.Floor(v.y), MathF.Floor(v.z));
-        public static float3 ceil(float3 v) => new float3(MathF.Ceiling(v.x), MathF.Ceiling(v.y), MathF.Ceiling(v.z));
-        public static float3 round(float3 v) => new float3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
-        public static float3 frac(float3 v) => new float3(frac(v.x), frac(v.y), frac(v.z));
-        public static float3 sign(float3 v) => new float3(sign(v.x), sign(v.y), sign(v.z));
-        public static float3 sqrt(float3 v) => new float3(MathF.Sqrt(v.x), MathF.Sqrt(v.y), MathF.Sqrt(v.z));
-        public static float3 sin(float3 v) => new float3(MathF.Sin(v.x), MathF.Sin(v.y), MathF.Sin(v.z));
-        public static float3 cos(float3 v) => new float3(MathF.Cos(v.x), MathF.Cos(v.y), MathF.Cos(v.z));
         public static float3 radians(float3 v) => new float3(v.x * TORADIANS, v.y * TORADIANS, v.z * TORADIANS);
-        public static float3 degrees(float3 v) => new float3(v.x * TODEGREES, v.y * TODEGREES, v.z * TODEGREES);
-        public static float3 saturate(float3 v) => new float3(saturate(v.x), saturate(v.y), saturate(v.z));
         public static float3 min(float3 a, float3 b) => new float3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         public static float3 max(float3 a, float3 b) => new float3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
         public static float3 clamp(float3 v, float3 lo, float3 hi) => min(max(lo, v), hi);
         public static float3 lerp(float3 a, float3 b, float s) => a + (b - a) * s;
-        public static float3 lerp(float3 a, float3 b, float3 s) => a + (b - a) * s;
-        public static float3 select(float3 a, float3 b, bool c) => c ? b : a;
-        public static float3 select(float3 a, float3 b, bool3 c) => new float3(c.x ? b.x : a.x, c.y ? b.y : a.y, c.z ? b.z : a.z);
         public static float dot(float3 a, float3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static float lengthsq(float3 v) => dot(v, v);
         public static float length(float3 v) => MathF.Sqrt(dot(v, v));
-        public static float distance(float3 a, float3 b) => length(b - a);
-        public static float distancesq(float3 a, float3 b) => lengthsq(b - a);
         public static float3 normalize(float3 v) => v * (1f / MathF.Sqrt(dot(v, v)));
         public static float3 normalizesafe(float3 v, float3 defaultvalue = default) { float l = dot(v, v); return l > FLT_MIN_NORMAL ? v * (1f / MathF.Sqrt(l)) : defaultvalue; }
         public static bool any(bool3 b) => b.x || b.y || b.z;
         public static bool all(bool3 b) => b.x && b.y && b.z;
-        public static float csum(float3 v) => v.x + v.y + v.z;
         public static float cmin(float3 v) => MathF.Min(MathF.Min(v.x, v.y), v.z);
         public static float cmax(float3 v) => MathF.Max(MathF.Max(v.x, v.y), v.z);
-        public static bool3 isnan(float3 v) => new bool3(float.IsNaN(v.x), float.IsNaN(v.y), float.IsNaN(v.z));
-        public static float4 abs(float4 v) => new float4(MathF.Abs(v.x), MathF.Abs(v.y), MathF.Abs(v.z), MathF.Abs(v.w));
-        public static float4 floor(float4 v) => new float4(MathF.Floor(v.x), MathF.Floor(v.y), MathF.Floor(v.z), MathF.Floor(v.w));
-        public static float4 round(float4 v) => new float4(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z), MathF.Round(v.w));
-        public static float4 sign(float4 v) => new float4(sign(v.x), sign(v.y), sign(v.z), sign(v.w));
-        public static float4 radians(float4 v) => new float4(v.x * TORADIANS, v.y * TORADIANS, v.z * TORADIANS, v.w * TORADIANS);
-        public static float4 degrees(float4 v) => new float4(v.x * TODEGREES, v.y * TODEGREES, v.z * TODEGREES, v.w * TODEGREES);
-        public static float4 saturate(float4 v) => new float4(saturate(v.x), saturate(v.y), saturate(v.z), saturate(v.w));
-        public static float4 min(float4 a, float4 b) => new float4(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z), MathF.Min(a.w, b.w));
-        public static float4 max(float4 a, float4 b) => new float4(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z), MathF.Max(a.w, b.w));
-        public static float4 clamp(float4 v, float4 lo, float4 hi) => min(max(lo, v), hi);
-        public static float4 lerp(float4 a, float4 b, float s) => a + (b - a) * s;
-        public static float4 lerp(float4 a, float4 b, float4 s) => a + (b - a) * s;
-        public static float4 select(float4 a, float4 b, bool c) => c ? b : a;
-        public static float4 select(float4 a, float4 b, bool4 c) => new float4(c.x ? b.x : a.x, c.y ? b.y : a.y, c.z ? b.z : a.z, c.w ? b.w : a.w);
         public static float dot(float4 a, float4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         public static float lengthsq(float4 v) => dot(v, v);
-        public static float length(float4 v) => MathF.Sqrt(dot(v, v));
-        public static float distance(float4 a, float4 b) => length(b - a);
-        public static float distancesq(float4 a, float4 b) => lengthsq(b - a);
         public static float4 normalize(float4 v) => v * (1f / MathF.Sqrt(dot(v, v)));
-        public static float4 normalizesafe(float4 v, float4 defaultvalue = default) { float l = dot(v, v); return l > FLT_MIN_NORMAL ? v * (1f / MathF.Sqrt(l)) : defaultvalue; }
-        public static bool any(bool4 b) => b.x || b.y || b.z || b.w;
-        public static bool all(bool4 b) => b.x && b.y && b.z && b.w;
-
     }
 }

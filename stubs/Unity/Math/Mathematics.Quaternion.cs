@@ -3,7 +3,7 @@ using System;
 
 namespace Unity.Mathematics
 {
-    public enum RotationOrder : byte { XYZ, XZY, YXZ, YZX, ZXY, ZYX, Default = ZXY }
+    public enum RotationOrder : byte { XYZ, XZY, YXZ, YZX, ZXY, ZYX }
 
     [Serializable]
     public struct quaternion : IEquatable<quaternion>
@@ -12,7 +12,6 @@ namespace Unity.Mathematics
         public static readonly quaternion identity = new quaternion(0, 0, 0, 1);
         public quaternion(float x, float y, float z, float w) { value = new float4(x, y, z, w); }
         public quaternion(float4 value) { this.value = value; }
-        public quaternion(float4x4 m) : this(new float3x3(m)) { }
         // From a rotation matrix; columns are normalised first so a scaled basis still gives a unit rotation.
         public quaternion(float3x3 m)
         {
@@ -41,10 +40,6 @@ namespace Unity.Mathematics
         public static quaternion EulerYZX(float3 r) => math.mul(RotateX(r.x), math.mul(RotateZ(r.z), RotateY(r.y)));
         public static quaternion EulerZXY(float3 r) => math.mul(RotateY(r.y), math.mul(RotateX(r.x), RotateZ(r.z)));
         public static quaternion EulerZYX(float3 r) => math.mul(RotateX(r.x), math.mul(RotateY(r.y), RotateZ(r.z)));
-        public static quaternion EulerXYZ(float x, float y, float z) => EulerXYZ(new float3(x, y, z));
-        public static quaternion EulerZXY(float x, float y, float z) => EulerZXY(new float3(x, y, z));
-        public static quaternion EulerZYX(float x, float y, float z) => EulerZYX(new float3(x, y, z));
-        public static quaternion Euler(float x, float y, float z, RotationOrder order = RotationOrder.ZXY) => Euler(new float3(x, y, z), order);
         public static quaternion Euler(float3 xyz, RotationOrder order = RotationOrder.ZXY) => order switch
         {
             RotationOrder.XYZ => EulerXYZ(xyz), RotationOrder.XZY => EulerXZY(xyz), RotationOrder.YXZ => EulerYXZ(xyz),
@@ -71,7 +66,6 @@ namespace Unity.Mathematics
 
         public static implicit operator quaternion(UnityEngine.Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
         public static implicit operator UnityEngine.Quaternion(quaternion q) => new UnityEngine.Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
-        public static implicit operator quaternion(float4 v) => new quaternion(v);
         public bool Equals(quaternion o) => value.Equals(o.value);
         public override bool Equals(object o) => o is quaternion q && Equals(q);
         public override int GetHashCode() => value.GetHashCode();

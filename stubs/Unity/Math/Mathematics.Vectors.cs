@@ -10,27 +10,8 @@ namespace Unity.Mathematics
         public float x, y;
         public static readonly float2 zero;
         public float2(float x, float y) { this.x = x; this.y = y; }
-        public float2(float v) { x = y = v; }
-        public float this[int i] { get => i switch { 0 => x, 1 => y, _ => throw new IndexOutOfRangeException() }; set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
-        public static implicit operator float2(float v) => new float2(v);
         public static implicit operator float2(UnityEngine.Vector2 v) => new float2(v.x, v.y);
-        public static implicit operator UnityEngine.Vector2(float2 v) => new UnityEngine.Vector2(v.x, v.y);
         public static float2 operator +(float2 a, float2 b) => new float2(a.x + b.x, a.y + b.y);
-        public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
-        public static float2 operator *(float2 a, float2 b) => new float2(a.x * b.x, a.y * b.y);
-        public static float2 operator /(float2 a, float2 b) => new float2(a.x / b.x, a.y / b.y);
-        public static float2 operator *(float2 a, float b) => new float2(a.x * b, a.y * b);
-        public static float2 operator *(float a, float2 b) => new float2(a * b.x, a * b.y);
-        public static float2 operator /(float2 a, float b) => new float2(a.x / b, a.y / b);
-        public static float2 operator +(float2 a, float b) => new float2(a.x + b, a.y + b);
-        public static float2 operator -(float2 a, float b) => new float2(a.x - b, a.y - b);
-        public static float2 operator -(float2 a) => new float2(-a.x, -a.y);
-        public static bool2 operator ==(float2 a, float2 b) => new bool2(a.x == b.x, a.y == b.y);
-        public static bool2 operator !=(float2 a, float2 b) => new bool2(a.x != b.x, a.y != b.y);
-        public static bool2 operator <(float2 a, float2 b) => new bool2(a.x < b.x, a.y < b.y);
-        public static bool2 operator >(float2 a, float2 b) => new bool2(a.x > b.x, a.y > b.y);
-        public static bool2 operator <=(float2 a, float2 b) => new bool2(a.x <= b.x, a.y <= b.y);
-        public static bool2 operator >=(float2 a, float2 b) => new bool2(a.x >= b.x, a.y >= b.y);
         public bool Equals(float2 o) => x.Equals(o.x) && y.Equals(o.y);
         public override bool Equals(object o) => o is float2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
@@ -43,32 +24,19 @@ namespace Unity.Mathematics
         public float x, y, z;
         public static readonly float3 zero;
         public float3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public float3(float2 xy, float z) { x = xy.x; y = xy.y; this.z = z; }
-        public float3(float x, float2 yz) { this.x = x; y = yz.x; z = yz.y; }
         public float3(float v) { x = y = z = v; }
-        public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float2 xz { get => new float2(x, z); set { x = value.x; z = value.y; } }
-        public float2 yz { get => new float2(y, z); set { y = value.x; z = value.y; } }
-        public float3 xyz { get => this; set => this = value; }
-        public float this[int i] { get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException(); } } }
         public static implicit operator float3(float v) => new float3(v);
         public static implicit operator float3(UnityEngine.Vector3 v) => new float3(v.x, v.y, v.z);
         public static implicit operator UnityEngine.Vector3(float3 v) => new UnityEngine.Vector3(v.x, v.y, v.z);
         public static float3 operator +(float3 a, float3 b) => new float3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static float3 operator -(float3 a, float3 b) => new float3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static float3 operator *(float3 a, float3 b) => new float3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static float3 operator /(float3 a, float3 b) => new float3(a.x / b.x, a.y / b.y, a.z / b.z);
         public static float3 operator *(float3 a, float b) => new float3(a.x * b, a.y * b, a.z * b);
         public static float3 operator *(float a, float3 b) => new float3(a * b.x, a * b.y, a * b.z);
         public static float3 operator /(float3 a, float b) => new float3(a.x / b, a.y / b, a.z / b);
-        public static float3 operator /(float a, float3 b) => new float3(a / b.x, a / b.y, a / b.z);
         public static float3 operator +(float3 a, float b) => new float3(a.x + b, a.y + b, a.z + b);
         public static float3 operator -(float3 a, float b) => new float3(a.x - b, a.y - b, a.z - b);
         public static float3 operator -(float3 a) => new float3(-a.x, -a.y, -a.z);
-        public static bool3 operator ==(float3 a, float3 b) => new bool3(a.x == b.x, a.y == b.y, a.z == b.z);
-        public static bool3 operator !=(float3 a, float3 b) => new bool3(a.x != b.x, a.y != b.y, a.z != b.z);
-        public static bool3 operator <(float3 a, float3 b) => new bool3(a.x < b.x, a.y < b.y, a.z < b.z);
-        public static bool3 operator >(float3 a, float3 b) => new bool3(a.x > b.x, a.y > b.y, a.z > b.z);
         public static bool3 operator <=(float3 a, float3 b) => new bool3(a.x <= b.x, a.y <= b.y, a.z <= b.z);
         public static bool3 operator >=(float3 a, float3 b) => new bool3(a.x >= b.x, a.y >= b.y, a.z >= b.z);
         public bool Equals(float3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
@@ -81,32 +49,15 @@ namespace Unity.Mathematics
     public struct float4 : IEquatable<float4>
     {
         public float x, y, z, w;
-        public static readonly float4 zero;
         public float4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public float4(float3 xyz, float w) { x = xyz.x; y = xyz.y; z = xyz.z; this.w = w; }
-        public float4(float2 xy, float2 zw) { x = xy.x; y = xy.y; z = zw.x; w = zw.y; }
-        public float4(float2 xy, float z, float w) { x = xy.x; y = xy.y; this.z = z; this.w = w; }
-        public float4(float v) { x = y = z = w = v; }
         public float3 xyz { get => new float3(x, y, z); set { x = value.x; y = value.y; z = value.z; } }
-        public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float this[int i] { get => i switch { 0 => x, 1 => y, 2 => z, 3 => w, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException(); } } }
-        public static implicit operator float4(float v) => new float4(v);
         public static implicit operator float4(UnityEngine.Vector4 v) => new float4(v.x, v.y, v.z, v.w);
         public static implicit operator UnityEngine.Vector4(float4 v) => new UnityEngine.Vector4(v.x, v.y, v.z, v.w);
         public static float4 operator +(float4 a, float4 b) => new float4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static float4 operator -(float4 a, float4 b) => new float4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static float4 operator *(float4 a, float4 b) => new float4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        public static float4 operator /(float4 a, float4 b) => new float4(a.x / b.x, a.y / b.y, a.z / b.z, a.w / b.w);
         public static float4 operator *(float4 a, float b) => new float4(a.x * b, a.y * b, a.z * b, a.w * b);
-        public static float4 operator *(float a, float4 b) => b * a;
-        public static float4 operator /(float4 a, float b) => new float4(a.x / b, a.y / b, a.z / b, a.w / b);
         public static float4 operator -(float4 a) => new float4(-a.x, -a.y, -a.z, -a.w);
-        public static bool4 operator ==(float4 a, float4 b) => new bool4(a.x == b.x, a.y == b.y, a.z == b.z, a.w == b.w);
-        public static bool4 operator !=(float4 a, float4 b) => new bool4(a.x != b.x, a.y != b.y, a.z != b.z, a.w != b.w);
-        public static bool4 operator <(float4 a, float4 b) => new bool4(a.x < b.x, a.y < b.y, a.z < b.z, a.w < b.w);
-        public static bool4 operator >(float4 a, float4 b) => new bool4(a.x > b.x, a.y > b.y, a.z > b.z, a.w > b.w);
-        public static bool4 operator <=(float4 a, float4 b) => new bool4(a.x <= b.x, a.y <= b.y, a.z <= b.z, a.w <= b.w);
-        public static bool4 operator >=(float4 a, float4 b) => new bool4(a.x >= b.x, a.y >= b.y, a.z >= b.z, a.w >= b.w);
         public bool Equals(float4 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is float4 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -114,44 +65,13 @@ namespace Unity.Mathematics
     }
 
     [Serializable]
-    public struct bool2 : IEquatable<bool2>
-    {
-        public bool x, y;
-        public bool2(bool x, bool y) { this.x = x; this.y = y; }
-        public static bool2 operator &(bool2 a, bool2 b) => new bool2(a.x & b.x, a.y & b.y);
-        public static bool2 operator |(bool2 a, bool2 b) => new bool2(a.x | b.x, a.y | b.y);
-        public static bool2 operator !(bool2 a) => new bool2(!a.x, !a.y);
-        public bool Equals(bool2 o) => x == o.x && y == o.y;
-        public override bool Equals(object o) => o is bool2 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"bool2({x}, {y})";
-    }
-
-    [Serializable]
     public struct bool3 : IEquatable<bool3>
     {
         public bool x, y, z;
         public bool3(bool x, bool y, bool z) { this.x = x; this.y = y; this.z = z; }
-        public static bool3 operator &(bool3 a, bool3 b) => new bool3(a.x & b.x, a.y & b.y, a.z & b.z);
-        public static bool3 operator |(bool3 a, bool3 b) => new bool3(a.x | b.x, a.y | b.y, a.z | b.z);
-        public static bool3 operator !(bool3 a) => new bool3(!a.x, !a.y, !a.z);
         public bool Equals(bool3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is bool3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => $"bool3({x}, {y}, {z})";
-    }
-
-    [Serializable]
-    public struct bool4 : IEquatable<bool4>
-    {
-        public bool x, y, z, w;
-        public bool4(bool x, bool y, bool z, bool w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static bool4 operator &(bool4 a, bool4 b) => new bool4(a.x & b.x, a.y & b.y, a.z & b.z, a.w & b.w);
-        public static bool4 operator |(bool4 a, bool4 b) => new bool4(a.x | b.x, a.y | b.y, a.z | b.z, a.w | b.w);
-        public static bool4 operator !(bool4 a) => new bool4(!a.x, !a.y, !a.z, !a.w);
-        public bool Equals(bool4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
-        public override bool Equals(object o) => o is bool4 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-        public override string ToString() => $"bool4({x}, {y}, {z}, {w})";
     }
 }

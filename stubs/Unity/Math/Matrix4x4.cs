@@ -40,36 +40,11 @@ namespace UnityEngine
             }
         }
         public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-        public Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-        public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-        public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
         public Matrix4x4 inverse => Inverse(this);
         public Matrix4x4 transpose => Transpose(this);
         public float determinant => math.determinant((float4x4)this);
-        // Rotation of the upper 3x3 part with its scale removed (a negative determinant flips the z axis).
-        public Quaternion rotation
-        {
-            get
-            {
-                float3 c0 = ((float4)GetColumn(0)).xyz, c1 = ((float4)GetColumn(1)).xyz, c2 = ((float4)GetColumn(2)).xyz;
-                if (math.dot(math.cross(c0, c1), c2) < 0) c2 = -c2;
-                return new quaternion(new float3x3(c0, c1, c2));
-            }
-        }
-        public Vector3 lossyScale
-        {
-            get
-            {
-                float3 c0 = ((float4)GetColumn(0)).xyz, c1 = ((float4)GetColumn(1)).xyz, c2 = ((float4)GetColumn(2)).xyz;
-                float sz = math.length(c2);
-                if (math.dot(math.cross(c0, c1), c2) < 0) sz = -sz;
-                return new Vector3(math.length(c0), math.length(c1), sz);
-            }
-        }
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => float4x4.TRS(pos, math.normalizesafe((quaternion)q), s);
-        public static Matrix4x4 Translate(Vector3 v) => TRS(v, Quaternion.identity, Vector3.one);
         public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
         public static Matrix4x4 Scale(Vector3 v) => TRS(Vector3.zero, Quaternion.identity, v);
         public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -114,13 +89,10 @@ namespace UnityEngine
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => math.mul((float4x4)a, (float4x4)b);
         public static Vector4 operator *(Matrix4x4 m, Vector4 v) => math.mul((float4x4)m, (float4)v);
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.GetColumn(0) == b.GetColumn(0) && a.GetColumn(1) == b.GetColumn(1) && a.GetColumn(2) == b.GetColumn(2) && a.GetColumn(3) == b.GetColumn(3);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
         public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (!this[i].Equals(o[i])) return false; return true; }
         public override bool Equals(object o) => o is Matrix4x4 m && Equals(m);
         public override int GetHashCode() => HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3));
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             format ??= "F5"; p ??= CultureInfo.InvariantCulture;

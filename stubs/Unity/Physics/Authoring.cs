@@ -7,8 +7,7 @@ using UnityEngine;
 namespace Unity.Physics.Authoring
 {
     public enum BodyMotionType { Dynamic, Kinematic, Static }
-    public enum BodySmoothing { None, Interpolation, Extrapolation }
-    public enum ShapeType { Box = 0, Capsule = 1, Sphere = 2, Cylinder = 3, Plane = 4, ConvexHull = 5, Mesh = 6 }
+    public enum ShapeType { Box = 0, Sphere = 2, ConvexHull = 5, Mesh = 6 }
 
     public struct PhysicsMaterialCoefficient
     {
@@ -20,13 +19,11 @@ namespace Unity.Physics.Authoring
     {
         public uint Value;
         public static PhysicsCategoryTags Everything => new PhysicsCategoryTags { Value = unchecked((uint)~0) };
-        public static PhysicsCategoryTags Nothing => new PhysicsCategoryTags { Value = 0 };
     }
 
     public sealed class PhysicsBodyAuthoring : MonoBehaviour
     {
         public BodyMotionType MotionType = BodyMotionType.Dynamic;
-        public BodySmoothing Smoothing = BodySmoothing.None;
         float m_Mass = 1f;
         public float Mass { get => MotionType == BodyMotionType.Dynamic ? m_Mass : float.PositiveInfinity; set => m_Mass = math.max(0.001f, value); }
         public float LinearDamping = 0.01f;
@@ -35,8 +32,6 @@ namespace Unity.Physics.Authoring
         public float3 InitialAngularVelocity;
         public float GravityFactor = 1f;
         public uint WorldIndex;
-        public bool OverrideDefaultMassDistribution;
-        public MassDistribution CustomMassDistribution;
     }
 
     public sealed class PhysicsShapeAuthoring : MonoBehaviour
@@ -67,10 +62,7 @@ namespace Unity.Physics.Authoring
             m_Size = new float3(m_Radius * 2f);
         }
 
-        public void SetMesh(UnityEngine.Mesh mesh = null) { m_ShapeType = ShapeType.Mesh; CustomMesh = mesh; }
-
         public BoxGeometry GetBoxProperties() => new BoxGeometry { Center = m_Center, Size = m_Size, Orientation = m_Orientation };
-        public SphereGeometry GetSphereProperties(out quaternion orientation) { orientation = m_Orientation; return new SphereGeometry { Center = m_Center, Radius = m_Radius }; }
 
         // The shape in this object's local space (the capsule's axis is its orientation's z).
         internal Collider Describe()
@@ -186,12 +178,6 @@ namespace Unity.Physics.Authoring
         }
 
         public static PhysicsCollider Make(Collider col) => new PhysicsCollider { Value = BlobAssetReference<Collider>.Create(col) };
-
-        public static MassProperties BodyMass(GameObject body)
-        {
-            var s = FirstOwnShape(body) ?? FirstDescendantShape(body);
-            return s == null ? MassProperties.UnitSphere : DescribeIn(s, body).MassProperties;
-        }
     }
 
     // Bakes the shape of an object that is its own body or a static body; a body's baker takes shapes from its children.
@@ -227,9 +213,8 @@ namespace Unity.Physics.Authoring
                 AddSharedComponent(entity, new PhysicsWorldIndex(worldIndex));
             }
             if (!moving) return;
-            var mp = ShapeBaking.BodyMass(go);
             AddComponent(entity, new PhysicsVelocity { Linear = linear, Angular = angular });
-            AddComponent(entity, dynamic ? PhysicsMass.CreateDynamic(mp, mass) : PhysicsMass.CreateKinematic(mp));
+            AddComponent(entity, dynamic ? PhysicsMass.CreateDynamic(default, mass) : PhysicsMass.CreateKinematic(default));
             if (dynamic)
             {
                 AddComponent(entity, new PhysicsDamping { Linear = linearDamping, Angular = angularDamping });

@@ -60,17 +60,6 @@ namespace Unity.CharacterController
         }
     }
 
-    public struct KinematicCharacterHit : IBufferElementData
-    {
-        public Entity Entity;
-        public int RigidBodyIndex;
-        public ColliderKey ColliderKey;
-        public float3 Position;
-        public float3 Normal;
-        public Unity.Physics.Material Material;
-        public bool IsGroundedOnHit;
-    }
-
     public struct KinematicVelocityProjectionHit : IBufferElementData
     {
         public Entity Entity;
@@ -92,21 +81,9 @@ namespace Unity.CharacterController
     [Serializable]
     public struct BasicStepAndSlopeHandlingParameters
     {
-        public bool StepHandling;
-        public float MaxStepHeight;
-        public float ExtraStepChecksDistance;
-        public float CharacterWidthForStepGroundingCheck;
-        public bool PreventGroundingWhenMovingTowardsNoGrounding;
-        public bool HasMaxDownwardSlopeChangeAngle;
-        public float MaxDownwardSlopeChangeAngle;
         public bool ConstrainVelocityToGroundPlane;
 
-        public static BasicStepAndSlopeHandlingParameters GetDefault() => new BasicStepAndSlopeHandlingParameters
-        {
-            StepHandling = false, MaxStepHeight = 0.5f, ExtraStepChecksDistance = 0.1f, CharacterWidthForStepGroundingCheck = 1f,
-            PreventGroundingWhenMovingTowardsNoGrounding = true, HasMaxDownwardSlopeChangeAngle = false, MaxDownwardSlopeChangeAngle = 90f,
-            ConstrainVelocityToGroundPlane = true
-        };
+        public static BasicStepAndSlopeHandlingParameters GetDefault() => new BasicStepAndSlopeHandlingParameters { ConstrainVelocityToGroundPlane = true };
     }
 
     [Serializable]
@@ -118,12 +95,11 @@ namespace Unity.CharacterController
         public float MaxGroundedSlopeAngle;
         public bool DetectMovementCollisions;
         public byte MaxOverlapDecollisionIterations;
-        public float Mass;
 
         public static AuthoringKinematicCharacterProperties GetDefault() => new AuthoringKinematicCharacterProperties
         {
             EvaluateGrounding = true, SnapToGround = true, GroundSnappingDistance = 0.5f, MaxGroundedSlopeAngle = 60f,
-            DetectMovementCollisions = true, MaxOverlapDecollisionIterations = 2, Mass = 1f
+            DetectMovementCollisions = true, MaxOverlapDecollisionIterations = 2
         };
     }
 
@@ -135,13 +111,12 @@ namespace Unity.CharacterController
         public float MaxGroundedSlopeDotProduct;
         public bool DetectMovementCollisions;
         public byte MaxOverlapDecollisionIterations;
-        public float Mass;
 
         public KinematicCharacterProperties(AuthoringKinematicCharacterProperties a)
         {
             EvaluateGrounding = a.EvaluateGrounding; SnapToGround = a.SnapToGround; GroundSnappingDistance = a.GroundSnappingDistance;
             MaxGroundedSlopeDotProduct = math.cos(math.radians(a.MaxGroundedSlopeAngle));
-            DetectMovementCollisions = a.DetectMovementCollisions; MaxOverlapDecollisionIterations = a.MaxOverlapDecollisionIterations; Mass = a.Mass;
+            DetectMovementCollisions = a.DetectMovementCollisions; MaxOverlapDecollisionIterations = a.MaxOverlapDecollisionIterations;
         }
     }
 
@@ -149,10 +124,8 @@ namespace Unity.CharacterController
     {
         public bool IsGrounded;
         public float3 RelativeVelocity;
-        public Entity ParentEntity;
         public float3 GroundingUp;
         public BasicHit GroundHit;
-        public float LastPhysicsUpdateDeltaTime;
         public bool WasGroundedBeforeCharacterUpdate;
 
         public KinematicCharacterBody(bool isGrounded) : this()
@@ -162,8 +135,6 @@ namespace Unity.CharacterController
 
         public static KinematicCharacterBody GetDefault() => new KinematicCharacterBody(false);
 
-        public bool HasBecomeGrounded() => !WasGroundedBeforeCharacterUpdate && IsGrounded;
-        public bool HasBecomeUngrounded() => WasGroundedBeforeCharacterUpdate && !IsGrounded;
         public void Unground() { IsGrounded = false; GroundHit = default; }
     }
 
@@ -171,7 +142,6 @@ namespace Unity.CharacterController
     {
         bool CanCollideWithHit(ref C context, ref KinematicCharacterUpdateContext baseContext, in BasicHit hit);
         bool IsGroundedOnHit(ref C context, ref KinematicCharacterUpdateContext baseContext, in BasicHit hit, int groundingEvaluationType);
-        void OverrideDynamicHitMasses(ref C context, ref KinematicCharacterUpdateContext baseContext, ref PhysicsMass characterMass, ref PhysicsMass otherMass, BasicHit hit);
         void ProjectVelocityOnHits(ref C context, ref KinematicCharacterUpdateContext baseContext, ref float3 velocity, ref bool characterIsGrounded, ref BasicHit characterGroundHit, in DynamicBuffer<KinematicVelocityProjectionHit> velocityProjectionHits, float3 originalVelocityDirection);
     }
 
@@ -193,12 +163,6 @@ namespace Unity.CharacterController
     {
         public static bool IsCollidable(in Unity.Physics.Material material) =>
             material.CollisionResponse == CollisionResponsePolicy.Collide || material.CollisionResponse == CollisionResponsePolicy.CollideRaiseCollisionEvents;
-
-        public static bool IsBodyDynamic(in PhysicsWorld physicsWorld, int rigidBodyIndex)
-        {
-            var d = physicsWorld.Data;
-            return d != null && rigidBodyIndex >= 0 && rigidBodyIndex < d.Bodies.Count && d.Bodies[rigidBodyIndex].IsDynamic;
-        }
     }
 
     public static class MathUtilities
@@ -216,8 +180,6 @@ namespace Unity.CharacterController
             characterBody.RelativeVelocity += jumpVelocity;
             characterBody.Unground();
         }
-
-        public static void AccelerateVelocity(ref float3 velocity, float3 acceleration, float deltaTime) => velocity += acceleration * deltaTime;
     }
 
     public static class KinematicCharacterUtilities
@@ -228,7 +190,6 @@ namespace Unity.CharacterController
             var entity = baker.GetEntity(TransformUsageFlags.Dynamic);
             baker.AddComponent(entity, new KinematicCharacterProperties(authoringProperties));
             baker.AddComponent(entity, KinematicCharacterBody.GetDefault());
-            baker.AddBuffer<KinematicCharacterHit>(entity);
             baker.AddBuffer<KinematicVelocityProjectionHit>(entity);
             var go = authoring.gameObject;
             bool isBody = go.GetComponent<UnityEngine.Rigidbody>() != null || go.GetComponent<Unity.Physics.Authoring.PhysicsBodyAuthoring>() != null;
@@ -244,7 +205,7 @@ namespace Unity.CharacterController
             if (!isBody)
             {
                 baker.AddComponent(entity, new PhysicsVelocity());
-                baker.AddComponent(entity, PhysicsMass.CreateKinematic(MassProperties.UnitSphere));
+                baker.AddComponent(entity, PhysicsMass.CreateKinematic(default));
                 baker.AddComponent(entity, new PhysicsGravityFactor { Value = 0f });
             }
         }
@@ -258,7 +219,6 @@ namespace Unity.CharacterController
         public readonly RefRO<KinematicCharacterProperties> CharacterProperties;
         public readonly RefRW<KinematicCharacterBody> CharacterBody;
         public readonly RefRW<PhysicsCollider> PhysicsCollider;
-        public readonly DynamicBuffer<KinematicCharacterHit> CharacterHitsBuffer;
         public readonly DynamicBuffer<KinematicVelocityProjectionHit> VelocityProjectionHits;
 
         const float k_Skin = 0.01f;
@@ -266,10 +226,8 @@ namespace Unity.CharacterController
         public void Update_Initialize<T, C>(in T processor, ref C context, ref KinematicCharacterUpdateContext baseContext, ref KinematicCharacterBody characterBody, float deltaTime)
             where T : struct, IKinematicCharacterProcessor<C> where C : struct
         {
-            CharacterHitsBuffer.Clear();
             VelocityProjectionHits.Clear();
             characterBody.WasGroundedBeforeCharacterUpdate = characterBody.IsGrounded;
-            characterBody.LastPhysicsUpdateDeltaTime = deltaTime;
             characterBody.IsGrounded = false;
             characterBody.GroundHit = default;
         }
@@ -370,11 +328,6 @@ namespace Unity.CharacterController
                 VelocityProjectionHits.Add(new KinematicVelocityProjectionHit(hit, grounded));
                 processor.ProjectVelocityOnHits(ref context, ref baseContext, ref velocity, ref characterBody.IsGrounded, ref characterBody.GroundHit, in VelocityProjectionHits, originalDirection);
                 if (grounded && !characterBody.IsGrounded) { characterBody.IsGrounded = true; characterBody.GroundHit = hit; }
-                CharacterHitsBuffer.Add(new KinematicCharacterHit
-                {
-                    Entity = hit.Entity, RigidBodyIndex = hit.RigidBodyIndex, ColliderKey = hit.ColliderKey, Position = hit.Position, Normal = hit.Normal,
-                    Material = hit.Material, IsGroundedOnHit = grounded
-                });
             }
             return moved;
         }

@@ -8,10 +8,10 @@ namespace Unity.Physics
 {
     public enum JointType : byte
     {
-        Custom, LimitedDOF, BallAndSocket, Fixed, Hinge, LimitedHinge, Prismatic, LimitedDistance
+        LimitedDOF, LimitedHinge
     }
 
-    public enum ConstraintType : byte { Linear, Angular, RotationMotor, AngularVelocityMotor, PositionMotor, LinearVelocityMotor }
+    public enum ConstraintType : byte { Linear, Angular, RotationMotor }
 
     public struct Constraint
     {
@@ -22,14 +22,11 @@ namespace Unity.Physics
         public float SpringFrequency;
         public float DampingRatio;
         public float3 MaxImpulse;
-        public bool EnableImpulseEvents;
-        public float3 Target;
 
         public const float DefaultSpringFrequency = 74341.31f;
         public const float DefaultDampingRatio = 2530.126f;
         public static readonly float3 DefaultMaxImpulse = new float3(float.PositiveInfinity);
 
-        public int Dimension => (ConstrainedAxes.x ? 1 : 0) + (ConstrainedAxes.y ? 1 : 0) + (ConstrainedAxes.z ? 1 : 0);
         public bool IsMotor => Type >= ConstraintType.RotationMotor;
 
         static Constraint Make(ConstraintType type, bool3 axes, float min, float max) => new Constraint
@@ -67,8 +64,6 @@ namespace Unity.Physics
             Length++;
             this[Length - 1] = c;
         }
-
-        public void Clear() { Length = 0; m0 = m1 = m2 = default; }
     }
 
     public struct BodyFrame
@@ -85,9 +80,6 @@ namespace Unity.Physics
             PerpendicularAxis = math.rotate(transform.rot, new float3(0, 1, 0));
             Position = transform.pos;
         }
-
-        public static implicit operator BodyFrame(RigidTransform transform) => new BodyFrame(transform);
-
     }
 
     public struct PhysicsJoint : IComponentData
@@ -117,16 +109,6 @@ namespace Unity.Physics
             foreach (var c in constraints) list.Add(c);
             return new PhysicsJoint { BodyAFromJoint = a, BodyBFromJoint = b, JointType = type, m_Constraints = list };
         }
-
-        public static PhysicsJoint CreateBallAndSocket(float3 anchorA, float3 anchorB) =>
-            Make(JointType.BallAndSocket, new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = anchorA },
-                new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = anchorB }, Constraint.BallAndSocket());
-
-        public static PhysicsJoint CreateFixed(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint) =>
-            Make(JointType.Fixed, bodyAFromJoint, bodyBFromJoint, Constraint.BallAndSocket(), Constraint.FixedAngle());
-
-        public static PhysicsJoint CreateHinge(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint) =>
-            Make(JointType.Hinge, bodyAFromJoint, bodyBFromJoint, Constraint.Hinge(0), Constraint.BallAndSocket());
 
         public static PhysicsJoint CreateLimitedHinge(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint, Math.FloatRange angularRange) =>
             Make(JointType.LimitedHinge, bodyAFromJoint, bodyBFromJoint, Constraint.Twist(0, angularRange.Sorted()), Constraint.Hinge(0), Constraint.BallAndSocket());
@@ -164,14 +146,10 @@ namespace Unity.Physics.Authoring
 {
     public abstract class BaseBodyPairConnector : MonoBehaviour
     {
-        public PhysicsBodyAuthoring LocalBody => GetComponent<PhysicsBodyAuthoring>();
         public PhysicsBodyAuthoring ConnectedBody;
 
         public RigidTransform worldFromA => Rigid(transform);
         public RigidTransform worldFromB => ConnectedBody == null ? RigidTransform.identity : Rigid(ConnectedBody.transform);
-
-        public Entity EntityA { get; set; }
-        public Entity EntityB { get; set; }
 
         static RigidTransform Rigid(Transform t) => new RigidTransform((quaternion)t.rotation, (float3)t.position);
     }
@@ -180,12 +158,10 @@ namespace Unity.Physics.Authoring
     {
         public bool EnableCollision;
         public float3 MaxImpulse = float.PositiveInfinity;
-        public bool RaiseImpulseEvents;
     }
 
     public class BallAndSocketJoint : BaseJoint
     {
-        public bool EditPivots;
         public bool AutoSetConnected = true;
         public float3 PositionLocal;
         public float3 PositionInConnectedEntity;
@@ -201,7 +177,6 @@ namespace Unity.Physics.Authoring
 
     public class FreeHingeJoint : BallAndSocketJoint
     {
-        public bool EditAxes;
         public float3 HingeAxisLocal;
         public float3 HingeAxisInConnectedEntity;
 

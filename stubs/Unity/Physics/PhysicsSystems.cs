@@ -26,9 +26,8 @@ namespace Unity.Physics.Systems
         {
             Data = PhysicsWorldData.Create();
             var e = EntityManager.CreateEntity();
-            EntityManager.AddComponentData(e, new PhysicsWorldSingleton { PhysicsWorld = new PhysicsWorld { Id = Data.Id }, PhysicsWorldIndex = 0 });
-            EntityManager.AddComponentData(e, new SimulationSingleton { WorldId = Data.Id, Type = SimulationType.UnityPhysics });
-            Data.SingletonEntity = e;
+            EntityManager.AddComponentData(e, new PhysicsWorldSingleton { PhysicsWorld = new PhysicsWorld { Id = Data.Id } });
+            EntityManager.AddComponentData(e, new SimulationSingleton { WorldId = Data.Id });
         }
 
         protected override void OnDestroy()
@@ -122,7 +121,7 @@ namespace Unity.Physics.Systems
 
                 var m = WorldMatrix(em, e);
                 var b = new PhysicsWorldData.BodyData { HasVelocity = hasVel, IsDynamic = dynamic, Lineage = LineageOf(em, e) };
-                b.Body = new RigidBody { Entity = e, WorldFromBody = Math.DecomposeRigidBodyTransform(m), Scale = math.length(m.c0.xyz) };
+                b.Body = new RigidBody { Entity = e };
                 if (em.HasComponent<PhysicsCollider>(e))
                 {
                     var pc = em.GetComponentData<PhysicsCollider>(e);
@@ -139,7 +138,6 @@ namespace Unity.Physics.Systems
             data.Bodies.Clear();
             data.Bodies.AddRange(moving);
             data.Bodies.AddRange(statics);
-            data.NumDynamic = moving.Count;
         }
 
         static void Integrate(EntityManager em, Entity e, bool dynamic, float dt)

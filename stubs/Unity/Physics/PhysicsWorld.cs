@@ -1,4 +1,4 @@
-// Stand-in for Unity Physics (com.unity.physics): physics world, collision queries, simulation events and the event/pair jobs.
+// Stand-in for Unity Physics (com.unity.physics): physics world, hit and event types and the event/pair jobs.
 using System.Collections.Generic;
 using Unity.Entities;
 using Unity.Jobs;
@@ -6,45 +6,18 @@ using Unity.Mathematics;
 
 namespace Unity.Physics
 {
-    public struct RaycastInput
-    {
-        public float3 Start;
-        public float3 End;
-        public CollisionFilter Filter;
-    }
-
     public struct RaycastHit
     {
-        public float Fraction;
-        public float3 Position;
-        public float3 SurfaceNormal;
-        public int RigidBodyIndex;
-        public ColliderKey ColliderKey;
-        public Material Material;
-        public Entity Entity;
     }
 
     public struct RigidBody
     {
         public Entity Entity;
-        public RigidTransform WorldFromBody;
-        public float Scale;
-        public byte CustomTags;
     }
 
     public struct CollisionEvent
     {
         public Entity EntityA, EntityB;
-        public int BodyIndexA, BodyIndexB;
-        public ColliderKey ColliderKeyA, ColliderKeyB;
-        public float3 Normal;
-    }
-
-    public struct TriggerEvent
-    {
-        public Entity EntityA, EntityB;
-        public int BodyIndexA, BodyIndexB;
-        public ColliderKey ColliderKeyA, ColliderKeyB;
     }
 
     public struct ModifiableBodyPair
@@ -52,88 +25,26 @@ namespace Unity.Physics
         public Entity EntityA, EntityB;
         public int BodyIndexA, BodyIndexB;
         internal bool Disabled;
-        public void Disable() { Disabled = true; }
     }
 
     public interface ICollisionEventsJob { void Execute(CollisionEvent collisionEvent); }
-    public interface ITriggerEventsJob { void Execute(TriggerEvent triggerEvent); }
     public interface IBodyPairsJob { void Execute(ref ModifiableBodyPair pair); }
-
-    public enum SimulationType { NoPhysics, UnityPhysics, HavokPhysics }
 
     // The last simulated step of a physics world (its pairs and events), by handle.
     public struct SimulationSingleton : IComponentData
     {
         internal int WorldId;
-        public SimulationType Type;
     }
 
     public struct PhysicsWorldSingleton : IComponentData
     {
         public PhysicsWorld PhysicsWorld;
-        public uint PhysicsWorldIndex;
-        public CollisionWorld CollisionWorld => PhysicsWorld.CollisionWorld;
-        public int NumBodies => PhysicsWorld.NumBodies;
-        public int NumDynamicBodies => PhysicsWorld.NumDynamicBodies;
-        public int GetRigidBodyIndex(Entity entity) => PhysicsWorld.GetRigidBodyIndex(entity);
-        public bool CastRay(RaycastInput input) => PhysicsWorld.CastRay(input);
-        public bool CastRay(RaycastInput input, out RaycastHit closestHit) => PhysicsWorld.CastRay(input, out closestHit);
     }
 
     public struct PhysicsWorld
     {
         internal int Id;
         internal PhysicsWorldData Data => PhysicsWorldData.Get(Id);
-        public CollisionWorld CollisionWorld => new CollisionWorld { Id = Id };
-        public int NumBodies => Data?.Bodies.Count ?? 0;
-        public int NumDynamicBodies => Data?.NumDynamic ?? 0;
-        public int NumStaticBodies => NumBodies - NumDynamicBodies;
-        public RigidBody GetRigidBody(int index) => Data.Bodies[index].Body;
-        public int GetRigidBodyIndex(Entity entity) => CollisionWorld.GetRigidBodyIndex(entity);
-        public bool CastRay(RaycastInput input) => CollisionWorld.CastRay(input);
-        public bool CastRay(RaycastInput input, out RaycastHit closestHit) => CollisionWorld.CastRay(input, out closestHit);
-    }
-
-    public struct CollisionWorld
-    {
-        internal int Id;
-        internal PhysicsWorldData Data => PhysicsWorldData.Get(Id);
-        public int NumBodies => Data?.Bodies.Count ?? 0;
-
-        public int GetRigidBodyIndex(Entity entity)
-        {
-            var d = Data;
-            if (d == null) return -1;
-            for (int i = 0; i < d.Bodies.Count; i++) if (d.Bodies[i].Body.Entity == entity) return i;
-            return -1;
-        }
-
-        public bool CastRay(RaycastInput input) => CastRay(input, out _);
-
-        public bool CastRay(RaycastInput input, out RaycastHit closestHit)
-        {
-            closestHit = default;
-            closestHit.RigidBodyIndex = -1;
-            var d = Data;
-            if (d == null) return false;
-            bool found = false;
-            float best = float.MaxValue;
-            for (int i = 0; i < d.Bodies.Count; i++)
-            {
-                var b = d.Bodies[i];
-                if (!b.HasShape || !CollisionFilter.IsCollisionEnabled(input.Filter, b.Collider.Filter)) continue;
-                if (b.Shape.Raycast(input.Start, input.End, out float f, out float3 n) && f < best)
-                {
-                    best = f; found = true;
-                    closestHit = new RaycastHit
-                    {
-                        Fraction = f, Position = math.lerp(input.Start, input.End, f), SurfaceNormal = n,
-                        RigidBodyIndex = i, ColliderKey = ColliderKey.Empty, Material = b.Collider.Material, Entity = b.Body.Entity
-                    };
-                }
-            }
-            return found;
-        }
     }
 
     public static class ICollisionEventJobExtensions
@@ -150,17 +61,6 @@ namespace Unity.Physics
             if (d == null) return;
             foreach (var ev in d.CollisionEvents()) jobData.Execute(ev);
         }
-    }
-
-    public static class ITriggerEventJobExtensions
-    {
-        public static JobHandle Schedule<T>(this T jobData, SimulationSingleton simulationSingleton, JobHandle inputDeps) where T : struct, ITriggerEventsJob
-        {
-            var d = PhysicsWorldData.Get(simulationSingleton.WorldId);
-            if (d != null) foreach (var ev in d.TriggerEvents()) jobData.Execute(ev);
-            return inputDeps;
-        }
-
     }
 
     public static class IBodyPairsJobExtensions
@@ -200,9 +100,7 @@ namespace Unity.Physics
 
         public readonly int Id;
         public readonly List<BodyData> Bodies = new List<BodyData>();
-        public int NumDynamic;
         public ModifiableBodyPair[] Pairs = new ModifiableBodyPair[0];
-        public Entity SingletonEntity;
 
         PhysicsWorldData() { Id = s_Next++; }
 
@@ -221,28 +119,7 @@ namespace Unity.Physics
                 if (p.Disabled || p.BodyIndexA >= Bodies.Count || p.BodyIndexB >= Bodies.Count) continue;
                 var a = Bodies[p.BodyIndexA]; var b = Bodies[p.BodyIndexB];
                 if (IsTrigger(a.Collider) || IsTrigger(b.Collider)) continue;
-                WorldShape.Penetration(a.Shape, b.Shape, out float3 n, out _);
-                yield return new CollisionEvent
-                {
-                    EntityA = p.EntityA, EntityB = p.EntityB, BodyIndexA = p.BodyIndexA, BodyIndexB = p.BodyIndexB,
-                    ColliderKeyA = ColliderKey.Empty, ColliderKeyB = ColliderKey.Empty, Normal = n
-                };
-            }
-        }
-
-        public IEnumerable<TriggerEvent> TriggerEvents()
-        {
-            var pairs = Pairs;
-            for (int i = 0; i < pairs.Length; i++)
-            {
-                var p = pairs[i];
-                if (p.Disabled || p.BodyIndexA >= Bodies.Count || p.BodyIndexB >= Bodies.Count) continue;
-                if (!IsTrigger(Bodies[p.BodyIndexA].Collider) && !IsTrigger(Bodies[p.BodyIndexB].Collider)) continue;
-                yield return new TriggerEvent
-                {
-                    EntityA = p.EntityA, EntityB = p.EntityB, BodyIndexA = p.BodyIndexA, BodyIndexB = p.BodyIndexB,
-                    ColliderKeyA = ColliderKey.Empty, ColliderKeyB = ColliderKey.Empty
-                };
+                yield return new CollisionEvent { EntityA = p.EntityA, EntityB = p.EntityB };
             }
         }
 
@@ -321,7 +198,6 @@ namespace Unity.Physics
         }
 
         float3 ToLocal(float3 p) { float3 d = p - P0; return new float3(math.dot(d, Ax), math.dot(d, Ay), math.dot(d, Az)); }
-        float3 ToWorld(float3 l) => P0 + Ax * l.x + Ay * l.y + Az * l.z;
 
         static float3 ClosestOnSegment(float3 a, float3 b, float3 p)
         {
@@ -425,53 +301,5 @@ namespace Unity.Physics
             public float3 this[int i] => i == 0 ? a : i == 1 ? b : c;
         }
 
-        // Ray from start to end: fraction of the first entry and the surface normal; a ray starting inside does not hit.
-        public bool Raycast(float3 start, float3 end, out float fraction, out float3 normal)
-        {
-            fraction = 0; normal = default;
-            float3 dir = end - start;
-            float len = math.length(dir);
-            if (len <= 0f || Distance(start, out _) <= 0f) return false;
-            if (K == Kind.Box)
-            {
-                float3 o = ToLocal(start), e = ToLocal(end), d = e - o;
-                float tmin = 0f, tmax = 1f; int axis = -1; float sgn = 1f;
-                for (int i = 0; i < 3; i++)
-                {
-                    float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z, hi = i == 0 ? Half.x : i == 1 ? Half.y : Half.z;
-                    if (math.abs(di) < 1e-12f) { if (oi < -hi || oi > hi) return false; continue; }
-                    float t1 = (-hi - oi) / di, t2 = (hi - oi) / di;
-                    float s = -1f;
-                    if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; s = 1f; }
-                    if (t1 > tmin) { tmin = t1; axis = i; sgn = s; }
-                    tmax = math.min(tmax, t2);
-                    if (tmin > tmax) return false;
-                }
-                if (axis < 0) return false;
-                fraction = tmin;
-                normal = (axis == 0 ? Ax : axis == 1 ? Ay : Az) * sgn;
-                return true;
-            }
-            if (K == Kind.Sphere)
-            {
-                float3 m = start - P0;
-                float a = math.dot(dir, dir), b = math.dot(m, dir), c = math.dot(m, m) - R * R;
-                float disc = b * b - a * c;
-                if (disc < 0f) return false;
-                float t = (-b - math.sqrt(disc)) / a;
-                if (t < 0f || t > 1f) return false;
-                fraction = t; normal = math.normalize(start + dir * t - P0);
-                return true;
-            }
-            // capsule: sphere tracing on the exact distance
-            float tt = 0f;
-            for (int i = 0; i < 128 && tt <= len; i++)
-            {
-                float dd = Distance(start + dir / len * tt, out normal);
-                if (dd < 1e-5f) { fraction = tt / len; return true; }
-                tt += dd;
-            }
-            return false;
-        }
     }
 }

@@ -71,9 +71,8 @@ namespace UnityEngine
         public ComputeBuffer(int count, int stride)
         {
             if (count <= 0 || stride <= 0) throw new ArgumentException("ComputeBuffer count and stride must be positive");
-            this.count = count; _data = new byte[count * stride];
+            _data = new byte[count * stride];
         }
-        public int count { get; }
         public void Dispose() => _data = null;
         public void SetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), true);
         public void GetData(Array data) => Copy(data ?? throw new ArgumentNullException(nameof(data)), false);

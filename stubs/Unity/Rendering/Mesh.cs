@@ -109,26 +109,12 @@ namespace UnityEngine
         {
             if (index < 0 || index >= _sm.Length) throw new IndexOutOfRangeException("Specified sub mesh is out of range. Must be greater or equal to 0 and less than subMeshCount.");
             if (desc.indexStart < 0 || desc.indexCount < 0 || desc.indexStart + desc.indexCount > _ib.Length) throw new ArgumentException("Specified sub mesh index range is out of the index buffer bounds");
-            SubBounds(ref desc);
             var s = (SubMeshDescriptor[])_sm.Clone(); s[index] = desc; _sm = s;
         }
         public void SetSubMeshes(SubMeshDescriptor[] desc)
         {
             _sm = new SubMeshDescriptor[desc.Length];
             for (int i = 0; i < desc.Length; i++) SetSubMesh(i, desc[i]);
-        }
-        void SubBounds(ref SubMeshDescriptor d)
-        {
-            int lo = int.MaxValue, hi = -1; bool any = false; Vector3 mn = default, mx = default;
-            for (int i = d.indexStart; i < d.indexStart + d.indexCount; i++)
-            {
-                int k = _ib[i] + d.baseVertex;
-                if (k < 0 || k >= _v.Length) continue;
-                lo = Math.Min(lo, k); hi = Math.Max(hi, k);
-                if (!any) { mn = mx = _v[k]; any = true; } else { mn = Vector3.Min(mn, _v[k]); mx = Vector3.Max(mx, _v[k]); }
-            }
-            d.firstVertex = any ? lo : 0; d.vertexCount = any ? hi - lo + 1 : 0;
-            var b = new Bounds(); if (any) b.SetMinMax(mn, mx); d.bounds = b;
         }
 
         public MeshTopology GetTopology(int submesh) { if (!CheckSub(submesh, "getting topology")) return MeshTopology.Triangles; return _sm[submesh].topology; }
@@ -203,7 +189,7 @@ namespace UnityEngine
                 sm[s].indexStart = start; sm[s].indexCount = ib.Count - start;
             }
             _ib = ib.ToArray(); _sm = sm;
-            if (calculateBounds) RecalculateBounds(); else SubBounds(ref _sm[submesh]);
+            if (calculateBounds) RecalculateBounds();
         }
 
         // ---- recalculation ----
@@ -217,9 +203,6 @@ namespace UnityEngine
                 b.SetMinMax(mn, mx);
             }
             _bounds = b;
-            var sm = (SubMeshDescriptor[])_sm.Clone();
-            for (int i = 0; i < sm.Length; i++) SubBounds(ref sm[i]);
-            _sm = sm;
         }
 
         IEnumerable<(int a, int b, int c)> AllTriangles()
@@ -286,4 +269,3 @@ namespace UnityEngine
         public void UploadMeshData(bool markNoLongerReadable) { }
     }
 }
-

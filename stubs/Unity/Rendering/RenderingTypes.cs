@@ -4,15 +4,15 @@ namespace UnityEngine
     public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12,
-        RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
+        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10,
+        BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
         RG16 = 62, R8 = 63
     }
     public enum RenderTextureFormat
     {
-        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7,
-        ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15,
-        R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25, R16 = 28
+        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, Default = 7,
+        DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15,
+        R8 = 16, BGRA32 = 20, RGB111110Float = 22, RG16 = 25, R16 = 28
     }
 
     public struct BoneWeight
@@ -28,13 +28,12 @@ namespace UnityEngine.Rendering
 
     public struct SubMeshDescriptor
     {
-        public int indexStart, indexCount, baseVertex, firstVertex, vertexCount;
+        public int indexStart, indexCount, baseVertex;
         public MeshTopology topology;
-        public Bounds bounds;
         public SubMeshDescriptor(int indexStart, int indexCount, MeshTopology topology = MeshTopology.Triangles)
         {
             this.indexStart = indexStart; this.indexCount = indexCount; this.topology = topology;
-            baseVertex = 0; firstVertex = 0; vertexCount = 0; bounds = default;
+            baseVertex = 0;
         }
     }
 }
@@ -43,13 +42,13 @@ namespace UnityEngine.Experimental.Rendering
 {
     public enum GraphicsFormat
     {
-        None = 0, R8_SRGB, R8G8_SRGB, R8G8B8_SRGB, R8G8B8A8_SRGB, R8_UNorm, R8G8_UNorm, R8G8B8_UNorm, R8G8B8A8_UNorm,
+        R8_SRGB, R8G8_SRGB, R8G8B8_SRGB, R8G8B8A8_SRGB, R8_UNorm, R8G8_UNorm, R8G8B8_UNorm, R8G8B8A8_UNorm,
         R16_UNorm, R16G16B16A16_UNorm, R16_SFloat, R16G16_SFloat, R16G16B16A16_SFloat, R32_SFloat, R32G32_SFloat,
-        R32G32B32A32_SFloat, B8G8R8A8_SRGB, B8G8R8A8_UNorm, B10G11R11_UFloatPack32, A2B10G10R10_UNormPack32,
+        R32G32B32A32_SFloat, B8G8R8A8_SRGB, B8G8R8A8_UNorm, B10G11R11_UFloatPack32,
         D16_UNorm, D24_UNorm_S8_UInt, D32_SFloat, D32_SFloat_S8_UInt
     }
-    [System.Flags] public enum TextureCreationFlags { None = 0, MipChain = 1, Crunch = 64 }
-    public enum DefaultFormat { LDR = 0, HDR = 1, DepthStencil = 2, Shadow = 3, Video = 4 }
+    [System.Flags] public enum TextureCreationFlags { None = 0 }
+    public enum DefaultFormat { HDR = 1, DepthStencil = 2, Shadow = 3 }
 
     // Pixel layout of a format: channel order as stored ("RGBA", "ARGB", "BGRA", "RGB", "RG", "R", "A") and element size (1, 2, 4 bytes).
     internal readonly struct PixelFormat

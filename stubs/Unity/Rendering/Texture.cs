@@ -73,10 +73,8 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) { format = textureFormat; Alloc(width, height, PixelFormat.Of(textureFormat)); }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) { Alloc(width, height, PixelFormat.Of(textureFormat)); }
         public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags) : this(width, height, PixelFormat.Of(format).ToTexture(), false, false) { }
-
-        public TextureFormat format { get; }
 
         // Out-of-range coordinates repeat (the default wrap mode).
         public Color GetPixel(int x, int y) => _w * _h == 0 ? default : Px(((x % _w) + _w) % _w, ((y % _h) + _h) % _h);
