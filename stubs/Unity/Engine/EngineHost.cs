@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public static float FrameDeltaTime { get; set; } = 1f / 60f;
         public static bool QuitRequested => Application.s_quit;
-        public static bool Booted => s_booted;
 
         // Build list: index = registration order. The builder creates the scene's objects; their Awake/OnEnable run after it returns.
         public static void RegisterScene(string name, Action<Scene> build) => SceneManager.s_buildList.Add((name, build));
@@ -42,11 +41,10 @@ namespace UnityEngine
             InvokeEntry.s_list.Clear();
             GameObject.s_deferDepth = 0; GameObject.s_deferred.Clear();
             SceneManager.Reset();
-            Time.Reset(); Input.Reset(); Application.Reset(); Screen.Reset();
+            Time.Reset(); Input.Reset(); Application.Reset();
             Gamepad.s_current = null;
             EventSystem.current = null;
             Camera.s_all.Clear();
-            Cysharp.Threading.Tasks.PlayerLoopRunner.Reset();
             s_context.Clear();
             FrameDeltaTime = 1f / 60f;
             s_booted = false;
@@ -66,7 +64,6 @@ namespace UnityEngine
             MonoBehaviour.RunMessage("Update");
             Coroutine.RunAll(false);
             InvokeEntry.Run();
-            Cysharp.Threading.Tasks.PlayerLoopRunner.Run();
             s_context.Drain();
             Unity.Entities.PlayerLoopBridge.Simulation();
             MonoBehaviour.RunMessage("LateUpdate");
@@ -81,24 +78,21 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) { if (down) Input.s_held.Add(key); else Input.s_held.Remove(key); }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
         public static void SetAxis(string name, float value) => Input.s_axes[name] = value;
-        public static void SetMousePosition(Vector3 position) => Input.s_mousePosition = position;
-        public static void SetScreenSize(int width, int height) { Screen.s_width = width; Screen.s_height = height; }
 
         // Gamepad: Gamepad.current stays null until one is plugged in.
         public static Gamepad PlugGamepad() => Gamepad.s_current ??= new Gamepad();
-        public static void UnplugGamepad() => Gamepad.s_current = null;
         public static void SetGamepadStick(bool left, Vector2 value) { var g = PlugGamepad(); (left ? g.leftStick : g.rightStick).m_value = value; }
-        // button: "buttonSouth", "buttonNorth", "buttonEast", "buttonWest", "startButton", "selectButton", "leftShoulder", "rightShoulder"
+        // button: "buttonSouth", "startButton"
         public static void SetGamepadButton(string button, bool down) => PlugGamepad().Button(button).m_held = down;
 
         // Pointer click on a GameObject: the first object up the hierarchy with IPointerClickHandler components gets them all called
-        // (Button's handler invokes onClick when active and interactable).
+        // (Button's handler invokes onClick when active).
         public static void Click(GameObject target)
         {
             InstallContext();
             if (target == null) { Debug.LogWarning("Click: target is null"); return; }
             if (!target.activeInHierarchy) { Debug.LogWarning($"Click: '{target.name}' is not active"); return; }
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1, position = new Vector2(Input.s_mousePosition.x, Input.s_mousePosition.y), pointerPress = target, rawPointerPress = target, pointerEnter = target, eligibleForClick = true, clickTime = Time.unscaledTime };
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
             for (var t = target.transform; t != null; t = t.parent)
             {
                 var handlers = new List<IPointerClickHandler>();

@@ -49,7 +49,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get => m_tag; set => m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         public bool CompareTag(string tag) => m_tag == tag;
-        public Scene scene => new Scene(RootData);
 
         internal SceneData RootData { get { var t = m_transform; while (t.m_parent != null) t = t.m_parent; return t.gameObject.m_scene; } }
         internal bool IsInScene => RootData != null && RootData.isLoaded;
@@ -137,9 +136,6 @@ namespace UnityEngine
                         return null;
                     }
             }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
             var c = CreateComponent(componentType);
             if (s_deferDepth > 0) Defer(this);
             else if (activeInHierarchy) c.OnHierarchyActiveChanged(true);
@@ -148,25 +144,18 @@ namespace UnityEngine
 
         internal void RemoveComponent(Component c) => m_components.Remove(c);
 
-        public Component GetComponent(Type type)
+        public T GetComponent<T>()
         {
-            foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
+            foreach (var c in m_components) if (!c.m_destroyed && c is T t) return t;
+            return default;
         }
-        public T GetComponent<T>() => GetComponent(typeof(T)) is T t ? t : default;
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
-        public Component[] GetComponents(Type type)
+        public T[] GetComponents<T>()
         {
-            var l = new List<Component>();
-            foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) l.Add(c);
+            var l = new List<T>();
+            foreach (var c in m_components) if (!c.m_destroyed && c is T t) l.Add(t);
             return l.ToArray();
-        }
-        public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (var c in m_components) if (!c.m_destroyed && c is T t) results.Add(t);
         }
 
         internal void CollectInChildren<T>(List<T> res, bool includeInactive, bool firstOnly)
@@ -180,27 +169,16 @@ namespace UnityEngine
                 if (firstOnly && res.Count > 0) return;
             }
         }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) { var l = new List<T>(); CollectInChildren(l, includeInactive, true); return l.Count > 0 ? l[0] : default; }
+        public T GetComponentInChildren<T>() { var l = new List<T>(); CollectInChildren(l, false, true); return l.Count > 0 ? l[0] : default; }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); CollectInChildren(l, includeInactive, false); return l.ToArray(); }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
+        public T GetComponentInParent<T>()
         {
             for (var t = m_transform; t != null; t = t.m_parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
+                if (t.gameObject.activeInHierarchy)
                     foreach (var c in t.gameObject.m_components) if (!c.m_destroyed && c is T r) return r;
             return default;
-        }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var l = new List<T>();
-            for (var t = m_transform; t != null; t = t.m_parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                    foreach (var c in t.gameObject.m_components) if (!c.m_destroyed && c is T r) l.Add(r);
-            return l.ToArray();
         }
 
         // ---------------------------------------------------------------- find
@@ -233,13 +211,6 @@ namespace UnityEngine
             if (go.name == name) return go;
             foreach (var ch in go.m_transform.m_children) { var f = FindActiveByName(ch.gameObject, name); if (f != null) return f; }
             return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var o in LiveSnapshot()) if (o is GameObject g && g.m_tag == tag && g.IsInScene && g.activeInHierarchy) l.Add(g);
-            return l.ToArray();
         }
 
         // ---------------------------------------------------------------- primitives
@@ -295,11 +266,7 @@ namespace UnityEngine
             var pairs = new List<(Component, Component)>();
             var root = CloneNode(src, null, map, pairs);
             foreach (var (s, d) in pairs) if (s is ISerializationCallbackReceiver r) r.OnBeforeSerialize();
-            foreach (var (s, d) in pairs)
-            {
-                ObjectCopier.CopyFields(s, d, map, false);
-                if (s is Behaviour sb) ((Behaviour)d).m_enabled = sb.m_enabled;
-            }
+            foreach (var (s, d) in pairs) ObjectCopier.CopyFields(s, d, map, false);
             foreach (var (s, d) in pairs) if (d is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
             Defer(root);
             SceneManager.AddRoot(root, null);
@@ -307,7 +274,7 @@ namespace UnityEngine
         }
         static GameObject CloneNode(GameObject src, Transform parent, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src.name, true) { m_activeSelf = src.m_activeSelf, m_tag = src.m_tag, layer = src.layer, hideFlags = src.hideFlags };
+            var go = new GameObject(src.name, true) { m_activeSelf = src.m_activeSelf, m_tag = src.m_tag, layer = src.layer };
             map[src] = go;
             var t = go.m_transform; var st = src.m_transform;
             map[st] = t;
@@ -334,22 +301,13 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.transform;
         public override string name { get => m_gameObject != null ? m_gameObject.name : base.name; set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
         public bool CompareTag(string tag) => m_gameObject.CompareTag(tag);
 
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => m_gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>() => m_gameObject.GetComponentsInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive) => m_gameObject.GetComponentsInParent<T>(includeInactive);
         // Hooks for the player loop (overridden by Behaviour/MonoBehaviour).
         internal virtual void OnHierarchyActiveChanged(bool active) { }
         internal virtual void OnDestroyMessage() { }
@@ -368,26 +326,16 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool m_enabled = true;
         internal bool m_awoken;
         internal bool m_running; // OnEnable called, OnDisable not yet
 
-        public bool enabled
-        {
-            get => m_enabled;
-            set
-            {
-                if (m_enabled == value) return;
-                m_enabled = value;
-                if (m_destroyed) return;
-                if (GameObject.s_deferDepth > 0) GameObject.Defer(m_gameObject); else Refresh();
-            }
-        }
-        public bool isActiveAndEnabled => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
+        // Nothing in the project disables a behaviour.
+        public bool enabled => true;
+        public bool isActiveAndEnabled => !m_destroyed && m_gameObject != null && m_gameObject.activeInHierarchy;
 
         internal override void OnHierarchyActiveChanged(bool active) => Refresh();
 
-        // Brings Awake/OnEnable/OnDisable up to date with enabled + activeInHierarchy.
+        // Brings Awake/OnEnable/OnDisable up to date with activeInHierarchy.
         internal void Refresh()
         {
             if (m_destroyed || m_gameObject == null) return;
@@ -398,7 +346,7 @@ namespace UnityEngine
                 OnAwake();
                 if (m_destroyed) return;
             }
-            bool run = m_enabled && m_gameObject.activeInHierarchy && !m_dying && !m_destroyed && m_awoken;
+            bool run = m_gameObject.activeInHierarchy && !m_dying && !m_destroyed && m_awoken;
             if (run == m_running) return;
             m_running = run;
             if (run) OnEnabled(); else OnDisabled();

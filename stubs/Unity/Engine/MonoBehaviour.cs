@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -48,8 +47,6 @@ namespace UnityEngine
 
         protected MonoBehaviour() { s_all.Add(this); }
 
-        public static void print(object message) => Debug.Log(message);
-
         internal override void OnAwake() => Messages.Send(this, "Awake");
         internal override void OnEnabled() => Messages.Send(this, "OnEnable");
         internal override void OnDisabled() => Messages.Send(this, "OnDisable");
@@ -59,7 +56,7 @@ namespace UnityEngine
             base.OnHierarchyActiveChanged(active);
             if (!active && !m_destroyed) Coroutine.StopAll(this);
         }
-        internal override void ReleaseState() { Coroutine.StopAll(this); InvokeEntry.CancelAll(this, null); }
+        internal override void ReleaseState() { Coroutine.StopAll(this); InvokeEntry.CancelAll(this); }
 
         // ---------------------------------------------------------------- player loop helpers
         internal static List<MonoBehaviour> Snapshot()
@@ -87,42 +84,24 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
                 return null;
             }
-            return Coroutine.Start(this, routine, null);
+            return Coroutine.Start(this, routine);
         }
-        public void StopCoroutine(IEnumerator routine) { if (routine != null) Coroutine.Stop(this, c => c.m_root == routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutine.Stop(this, c => c == routine); }
-        public void StopCoroutine(string methodName) => Coroutine.Stop(this, c => c.m_methodName == methodName);
-        public void StopAllCoroutines() => Coroutine.StopAll(this);
 
         // ---------------------------------------------------------------- invoke
-        public void Invoke(string methodName, float time) => InvokeEntry.Add(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 0.00001f && repeatRate != 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
-            InvokeEntry.Add(this, methodName, time, repeatRate);
-        }
-        public void CancelInvoke() => InvokeEntry.CancelAll(this, null);
-        public void CancelInvoke(string methodName) => InvokeEntry.CancelAll(this, methodName);
-        public bool IsInvoking() => InvokeEntry.Any(this, null);
-        public bool IsInvoking(string methodName) => InvokeEntry.Any(this, methodName);
+        public void Invoke(string methodName, float time) => InvokeEntry.Add(this, methodName, time);
     }
 
     internal sealed class InvokeEntry
     {
         internal static readonly List<InvokeEntry> s_list = new List<InvokeEntry>();
-        MonoBehaviour owner; string name; double due; float repeat; int frame; bool cancelled;
+        MonoBehaviour owner; string name; double due; int frame; bool cancelled;
 
-        internal static void Add(MonoBehaviour mb, string name, float time, float repeat)
-            => s_list.Add(new InvokeEntry { owner = mb, name = name, due = Time.s_time + Math.Max(0f, time), repeat = repeat, frame = Time.frameCount });
-        internal static void CancelAll(MonoBehaviour mb, string name)
+        internal static void Add(MonoBehaviour mb, string name, float time)
+            => s_list.Add(new InvokeEntry { owner = mb, name = name, due = Time.s_time + Math.Max(0f, time), frame = Time.frameCount });
+        internal static void CancelAll(MonoBehaviour mb)
         {
-            foreach (var e in s_list) if (ReferenceEquals(e.owner, mb) && (name == null || e.name == name)) e.cancelled = true;
+            foreach (var e in s_list) if (ReferenceEquals(e.owner, mb)) e.cancelled = true;
             s_list.RemoveAll(e => e.cancelled);
-        }
-        internal static bool Any(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_list) if (!e.cancelled && ReferenceEquals(e.owner, mb) && (name == null || e.name == name)) return true;
-            return false;
         }
         internal static void Run()
         {
@@ -133,7 +112,7 @@ namespace UnityEngine
             {
                 if (e.cancelled) continue;
                 if (e.owner.m_destroyed) { e.cancelled = true; continue; }
-                if (e.repeat > 0f) { e.due += e.repeat; e.frame = Time.frameCount; } else e.cancelled = true;
+                e.cancelled = true;
                 var m = Messages.FindMethod(e.owner.GetType(), e.name, 0);
                 if (m == null) Debug.LogError($"Trying to Invoke method: {e.owner.GetType().Name}.{e.name} couldn't be called.");
                 else Messages.Call(e.owner, m);
@@ -154,8 +133,6 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> s_list = new List<Coroutine>();
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
-        internal string m_methodName;
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         object m_wait;
         double m_resumeTime;
@@ -163,17 +140,13 @@ namespace UnityEngine
         internal bool m_done;
 
         Coroutine() { }
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_owner = owner, m_root = routine, m_methodName = method };
+            var c = new Coroutine { m_owner = owner };
             c.m_stack.Push(routine);
             s_list.Add(c);
             c.Step();
             return c;
-        }
-        internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> match)
-        {
-            foreach (var c in s_list) if (ReferenceEquals(c.m_owner, owner) && match(c)) c.m_done = true;
         }
         internal static void StopAll(MonoBehaviour owner) { foreach (var c in s_list) if (ReferenceEquals(c.m_owner, owner)) c.m_done = true; }
 
@@ -231,11 +204,10 @@ namespace UnityEngine
     // ---------------------------------------------------------------- assets
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            ScriptableObject so;
-            try { so = (ScriptableObject)Activator.CreateInstance(type, true); }
+            T so;
+            try { so = (T)Activator.CreateInstance(typeof(T), true); }
             catch (TargetInvocationException e) { throw e.InnerException ?? e; }
             so.RunCreateMessages();
             return so;
@@ -252,13 +224,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string m_text;
-        readonly byte[] m_bytes;
         public TextAsset() : this("") { }
         public TextAsset(string text) { m_text = text ?? ""; }
-        internal TextAsset(byte[] bytes) { m_bytes = bytes; m_text = Encoding.UTF8.GetString(bytes); }
         public string text => m_text;
-        public byte[] bytes => m_bytes ?? Encoding.UTF8.GetBytes(m_text);
-        public long dataSize => bytes.LongLength;
         public override string ToString() => m_text;
     }
 }

@@ -9,24 +9,19 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
-    public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
-    public enum FindObjectsInactive { Exclude = 0, Include = 1 }
+    public enum HideFlags { }
 
     public class Object
     {
         static int s_nextId;
         // Every live object in creation order (ids ascending); destroyed ones are dropped lazily.
         internal static readonly SortedDictionary<int, Object> s_live = new SortedDictionary<int, Object>();
-        internal static readonly List<(Object obj, double due)> s_destroyQueue = new List<(Object, double)>();
+        internal static readonly List<Object> s_destroyQueue = new List<Object>();
 
         internal int m_id;
         internal bool m_destroyed;
         internal bool m_destroyPending;
         string m_name = "";
-        internal CancellationTokenSource m_destroyCts;
 
         public HideFlags hideFlags { get; set; }
 
@@ -53,22 +48,21 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         // ---------------------------------------------------------------- destruction
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
+        // Destroyed at the end of the frame.
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
             if (obj is Transform tr) { Debug.LogError($"Destroying the Transform component of '{tr.name}' is not allowed. Destroy the GameObject instead."); return; }
-            if (t <= 0f) { if (obj.m_destroyPending) return; obj.m_destroyPending = true; }
-            s_destroyQueue.Add((obj, Time.s_time + Math.Max(0f, t)));
+            if (obj.m_destroyPending) return;
+            obj.m_destroyPending = true;
+            s_destroyQueue.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        public static void DestroyImmediate(Object obj)
         {
             if (IsNull(obj)) return;
             if (obj is Transform tr) { Debug.LogError($"Destroying the Transform component of '{tr.name}' is not allowed. Destroy the GameObject instead."); return; }
             obj.DestroyNow(true);
         }
-        public static void DestroyObject(Object obj) => Destroy(obj);
 
         // Runs OnDisable/OnDestroy (messages = true) and marks the object destroyed.
         internal virtual void DestroyNow(bool messages) => MarkDestroyed();
@@ -78,18 +72,13 @@ namespace UnityEngine
             if (m_destroyed) return;
             m_destroyed = true;
             lock (s_live) s_live.Remove(m_id);
-            if (m_destroyCts != null) { try { m_destroyCts.Cancel(); } catch (Exception e) { Debug.LogException(e); } }
         }
-
-        internal bool IsDestroyed => m_destroyed;
 
         // Called by EngineHost at the end of a frame.
         internal static void ProcessDestroyQueue()
         {
-            if (s_destroyQueue.Count == 0) return;
-            var due = new List<Object>();
-            for (int i = 0; i < s_destroyQueue.Count; i++)
-                if (s_destroyQueue[i].due <= Time.s_time + 1e-9) { due.Add(s_destroyQueue[i].obj); s_destroyQueue.RemoveAt(i); i--; }
+            var due = s_destroyQueue.ToArray();
+            s_destroyQueue.Clear();
             foreach (var o in due) if (!IsNull(o)) o.DestroyNow(true);
         }
 
@@ -112,14 +101,7 @@ namespace UnityEngine
             if (!go.IsInScene) return false;
             if (includeInactive) return true;
             if (!go.activeInHierarchy) return false;
-            return !(o is Behaviour b) || b.enabled;
-        }
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            var res = new List<Object>();
-            foreach (var o in LiveSnapshot()) if (type.IsInstanceOfType(o) && FindVisible(o, includeInactive)) res.Add(o);
-            return res.ToArray();
+            return true;
         }
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
@@ -128,31 +110,8 @@ namespace UnityEngine
             foreach (var o in LiveSnapshot()) if (o is T t && FindVisible(o, includeInactive)) res.Add(t);
             return res.ToArray();
         }
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>(false);
-        public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>(inactive == FindObjectsInactive.Include);
-        public static Object FindObjectOfType(Type type) { var a = FindObjectsOfType(type, false); return a.Length > 0 ? a[0] : null; }
-        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            foreach (var o in LiveSnapshot()) if (o is T t && FindVisible(o, includeInactive)) return t;
-            return null;
-        }
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
-        public static T FindAnyObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindObjectOfType<T>(inactive == FindObjectsInactive.Include);
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
-        public static T FindFirstObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindObjectOfType<T>(inactive == FindObjectsInactive.Include);
 
-        // ---------------------------------------------------------------- instantiate
-        public static Object Instantiate(Object original) => InstantiateCore(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => InstantiateCore(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => InstantiateCore(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => InstantiateCore(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => InstantiateCore(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)InstantiateCore(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)InstantiateCore(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)InstantiateCore(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)InstantiateCore(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)InstantiateCore(original, parent, true, position, rotation);
 
         static Object InstantiateCore(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
@@ -169,7 +128,7 @@ namespace UnityEngine
                     // the stand-in's own assets (Mesh, Material ...): every field, deep
                     copy = (Object)ObjectCopier.CloneUninitialized(original);
                     copy.m_id = Interlocked.Increment(ref s_nextId);
-                    copy.m_destroyed = false; copy.m_destroyPending = false; copy.m_destroyCts = null;
+                    copy.m_destroyed = false; copy.m_destroyPending = false;
                     lock (s_live) s_live[copy.m_id] = copy;
                 }
                 else
@@ -181,7 +140,6 @@ namespace UnityEngine
                 map0[original] = copy;
                 ObjectCopier.CopyFields(original, copy, map0, engineType);
                 copy.m_name = original.name + "(Clone)";
-                copy.hideFlags = original.hideFlags;
                 if (copy is ISerializationCallbackReceiver r1) r1.OnAfterDeserialize();
                 if (copy is ScriptableObject so) so.RunCreateMessages();
                 return copy;

@@ -8,14 +8,9 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_done;
-        internal bool m_allow = true;
-        internal float m_progress;
         Action<AsyncOperation> m_completed;
 
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : m_progress;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get => m_allow; set => m_allow = value; }
         // A handler added after completion is called at once, as the engine does.
         public event Action<AsyncOperation> completed
         {
@@ -25,7 +20,7 @@ namespace UnityEngine
         internal void Complete()
         {
             if (m_done) return;
-            m_done = true; m_progress = 1f;
+            m_done = true;
             var c = m_completed; m_completed = null;
             if (c == null) return;
             foreach (Action<AsyncOperation> h in c.GetInvocationList())
@@ -43,7 +38,6 @@ namespace UnityEngine.SceneManagement
         static int s_nextHandle;
         internal readonly int handle = ++s_nextHandle;
         internal string name = "";
-        internal string path = "";
         internal int buildIndex = -1;
         internal bool isLoaded;
         internal readonly List<GameObject> roots = new List<GameObject>();
@@ -55,19 +49,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_data = data; }
 
         public int handle => m_data?.handle ?? 0;
-        public string name { get => m_data?.name; set { if (m_data != null) m_data.name = value; } }
-        public string path => m_data?.path ?? "";
+        public string name => m_data?.name;
         public int buildIndex => m_data?.buildIndex ?? -1;
-        public bool isLoaded => m_data != null && m_data.isLoaded;
-        public int rootCount => m_data == null ? 0 : CountRoots();
-        int CountRoots() { int n = 0; foreach (var g in m_data.roots) if (!g.m_destroyed) n++; return n; }
-        public bool IsValid() => m_data != null;
-        public GameObject[] GetRootGameObjects()
-        {
-            if (m_data == null) throw new ArgumentException("The scene is invalid.");
-            return m_data.roots.FindAll(g => !g.m_destroyed).ToArray();
-        }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public bool Equals(Scene other) => ReferenceEquals(m_data, other.m_data);
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
@@ -84,7 +67,7 @@ namespace UnityEngine.SceneManagement
         internal static SceneData s_active;
         internal static SceneData s_dontDestroy;
         internal static SceneData s_building; // the scene whose builder is running: new objects go there
-        sealed class Pending { public SceneData target; public int index; public LoadSceneMode mode; public AsyncOperation op; public int dueFrame; public bool unload; }
+        sealed class Pending { public int index; public LoadSceneMode mode; public AsyncOperation op; public int dueFrame; }
         static readonly List<Pending> s_pending = new List<Pending>();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -92,7 +75,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount => s_loaded.Count;
-        public static int sceneCountInBuildSettings => s_buildList.Count;
 
         internal static void Reset()
         {
@@ -128,35 +110,10 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() => new Scene(s_active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_data == null || !scene.m_data.isLoaded || scene.m_data == s_dontDestroy)
-                throw new ArgumentException("SceneManager.SetActiveScene failed; scene '" + scene.name + "' is not loaded and therefore cannot be set active");
-            var old = s_active; s_active = scene.m_data;
-            if (old != s_active) activeSceneChanged?.Invoke(new Scene(old), scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index)
         {
             if (index < 0 || index >= s_loaded.Count) throw new ArgumentException("The scene index is out of range.");
             return new Scene(s_loaded[index]);
-        }
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (var s in s_loaded) if (s.name == name || s.path == name) return new Scene(s);
-            return default;
-        }
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (var s in s_loaded) if (s.buildIndex == buildIndex) return new Scene(s);
-            return default;
-        }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || go.transform.parent != null || scene.m_data == null || !scene.m_data.isLoaded) throw new ArgumentException("Gameobject is not a root in a scene, or the scene is not loaded.");
-            go.m_scene?.roots.Remove(go);
-            go.m_scene = scene.m_data;
-            scene.m_data.roots.Add(go);
         }
         static int FindIndex(string sceneName)
         {
@@ -189,23 +146,10 @@ namespace UnityEngine.SceneManagement
         // Loading happens at the start of the next frame, as in the engine.
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) { if (Resolve(sceneName, out int i)) Enqueue(i, mode); }
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { if (Resolve(sceneBuildIndex)) Enqueue(sceneBuildIndex, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Resolve(sceneName, out int i) ? Enqueue(i, mode) : null;
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Resolve(sceneBuildIndex) ? Enqueue(sceneBuildIndex, mode) : null;
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (scene.m_data == null || !scene.m_data.isLoaded || s_loaded.Count <= 1) { Debug.LogError("Unloading the last loaded scene or an invalid scene is not supported."); return null; }
-            var p = new Pending { target = scene.m_data, unload = true, op = new AsyncOperation(), dueFrame = Time.frameCount + 1 };
-            s_pending.Add(p);
-            return p.op;
-        }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Resolve(sceneBuildIndex) ? Enqueue(sceneBuildIndex, LoadSceneMode.Single) : null;
 
         // Called by EngineHost each frame: applies, in request order, the operations that are due.
         internal static void ProcessPending()
@@ -214,28 +158,16 @@ namespace UnityEngine.SceneManagement
             {
                 var p = s_pending[0];
                 if (p.dueFrame > Time.frameCount) break;
-                if (!p.op.m_allow) { p.op.m_progress = 0.9f; break; }
                 s_pending.RemoveAt(0);
-                if (p.unload) Unload(p.target); else Load(p.index, p.mode);
+                Load(p.index, p.mode);
                 p.op.Complete();
             }
-            foreach (var p in s_pending) if (!p.op.m_done && p.op.m_progress < 0.9f) p.op.m_progress = 0.9f;
-        }
-
-        static void Unload(SceneData sd)
-        {
-            if (!sd.isLoaded) return;
-            foreach (var go in sd.roots.ToArray()) if (!go.m_destroyed) go.DestroyNow(true);
-            sd.isLoaded = false;
-            s_loaded.Remove(sd);
-            if (s_active == sd && s_loaded.Count > 0) { s_active = s_loaded[0]; activeSceneChanged?.Invoke(new Scene(sd), new Scene(s_active)); }
-            sceneUnloaded?.Invoke(new Scene(sd));
         }
 
         static void Load(int index, LoadSceneMode mode)
         {
             var (name, build) = s_buildList[index];
-            var sd = new SceneData { name = name, path = "Assets/Scenes/" + name + ".unity", buildIndex = index, isLoaded = true };
+            var sd = new SceneData { name = name, buildIndex = index, isLoaded = true };
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var old in s_loaded.ToArray())
@@ -245,12 +177,12 @@ namespace UnityEngine.SceneManagement
                     s_loaded.Remove(old);
                     sceneUnloaded?.Invoke(new Scene(old));
                 }
-                // queued (delayed) destroys of objects now gone are dropped
-                Object.s_destroyQueue.RemoveAll(e => e.obj.m_destroyed);
+                // queued destroys of objects now gone are dropped
+                Object.s_destroyQueue.RemoveAll(o => o.m_destroyed);
             }
             s_loaded.Add(sd);
             var prevActive = s_active;
-            if (mode == LoadSceneMode.Single) { s_active = sd; Time.s_timeAtLevelLoad = Time.s_time; }
+            if (mode == LoadSceneMode.Single) s_active = sd;
             var prevBuilding = s_building;
             s_building = sd;
             GameObject.s_deferDepth++;

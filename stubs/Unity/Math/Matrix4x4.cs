@@ -46,7 +46,6 @@ namespace UnityEngine
         public float determinant => math.determinant((float4x4)this);
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => float4x4.TRS(pos, math.normalizesafe((quaternion)q), s);
         public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-        public static Matrix4x4 Scale(Vector3 v) => TRS(Vector3.zero, Quaternion.identity, v);
         public static Matrix4x4 Inverse(Matrix4x4 m)
         {
             var f = (float4x4)m;
@@ -64,19 +63,6 @@ namespace UnityEngine
             m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(zFar + zNear) / (zFar - zNear);
             return m;
         }
-        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            var m = zero;
-            m.m00 = 2f * zNear / (right - left); m.m02 = (right + left) / (right - left);
-            m.m11 = 2f * zNear / (top - bottom); m.m12 = (top + bottom) / (top - bottom);
-            m.m22 = -(zFar + zNear) / (zFar - zNear); m.m23 = -2f * zFar * zNear / (zFar - zNear); m.m32 = -1f;
-            return m;
-        }
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float t = zNear * MathF.Tan(fov * Mathf.Deg2Rad * 0.5f), r = t * aspect;
-            return Frustum(-r, r, -t, t, zNear, zFar);
-        }
 
         public Vector3 MultiplyPoint(Vector3 p)
         {
@@ -85,7 +71,6 @@ namespace UnityEngine
             return new Vector3(v.x * w, v.y * w, v.z * w);
         }
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => math.mul((float4x4)a, (float4x4)b);
         public static Vector4 operator *(Matrix4x4 m, Vector4 v) => math.mul((float4x4)m, (float4)v);

@@ -64,7 +64,6 @@ namespace UnityEngine
             var c = Vector3.Cross(a, b);
             return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
         }
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             float lf = forward.magnitude;
