@@ -117,11 +117,6 @@ namespace UnityEngine.Evnotec.UnitySDK
             return bounds;
         }
 
-        public static AABB ToEvnotec(this Bounds bounds)
-        {
-            return new AABB(ToPoint3(bounds.min), ToPoint3(bounds.max));
-        }
-
         /// <summary>
         /// The axis-aligned box around the eight transformed corners.
         /// </summary>

@@ -20,15 +20,9 @@ namespace UnityEngine.Evnotec.UnitySDK.Components
 
             public Properties(string[] names, string[] values)
             {
-                names ??= Array.Empty<string>();
-                values ??= Array.Empty<string>();
-                if (names.Length != values.Length)
-                    throw new ArgumentException("Metadata names and values must have the same length.");
-                this.names = names;
-                this.values = values;
+                this.names = names ?? Array.Empty<string>();
+                this.values = values ?? Array.Empty<string>();
             }
-
-            public int Count => names.Length;
         }
 
         [SerializeField]
