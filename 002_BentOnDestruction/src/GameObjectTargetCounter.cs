@@ -95,7 +95,7 @@ public class GameObjectTargetCounter : MonoBehaviour
             multiplierLives = livesLeftover + Mathf.Pow(livesLeftover, 3);
         }
 
-        if(current_scene.name == "Level_Fire"){
+        if(current_scene.name == "Level_Fire1"){
             // Each loop adds one point per whole unit of the multiplier, so a fractional
             // multiplier is rounded down.
             for(i=1; i<=multiplierLives; i++){
@@ -110,13 +110,13 @@ public class GameObjectTargetCounter : MonoBehaviour
             }            
         }
 
-        if(current_scene.name == "Level_Earth"){
+        if(current_scene.name == "Level_Earth1"){
             for(i=1; i<=multiplierLives; i++){
                 GlobalPointSystem.Instance.pointEarth += 1;
             }            
         }
 
-        if(current_scene.name == "Level_Water"){
+        if(current_scene.name == "Level_Water1"){
             for(i=1; i<=multiplierLives; i++){
                 GlobalPointSystem.Instance.pointWater += 1;
             }            

@@ -35,7 +35,6 @@ namespace UnityEngine.Evnotec.UnitySDK
 
         private bool _isReady;
         private bool _activeState;
-        private string _name;
         private Bounds _aabb;
 
         /// <summary>
@@ -118,7 +117,6 @@ namespace UnityEngine.Evnotec.UnitySDK
             }
 
             _activeState = gameObject.activeSelf;
-            _name = gameObject.name;
             _isReady = true;
         }
 
@@ -147,12 +145,6 @@ namespace UnityEngine.Evnotec.UnitySDK
                 {
                     _parentOccurrence = _parentUnity.GetComponentInParent<OccurrenceSync>();
                 }
-            }
-
-            if (_name != gameObject.name)
-            {
-                _name = gameObject.name;
-                _api.Core.SetProperty(_wrapper.OccurrenceID, "Name", _name);
             }
 
             if (_activeState != gameObject.activeSelf)

@@ -22,6 +22,7 @@ using UnityEngine.UI;
 ///   points                     the GlobalPointSystem values
 ///   scene                      the active scene and the loaded ones
 ///   entities [COMPONENT]       the entities (with that component) and their components
+///   set NAME COMPONENT FIELD VALUE   set a field of an object's component, as the inspector does
 ///   quit
 /// </summary>
 public partial class Commands
@@ -98,6 +99,9 @@ public partial class Commands
                 case "entities":
                     ShowEntities(words.Length > 1 ? words[1] : null);
                     break;
+                case "set":
+                    Set(words);
+                    break;
                 case "quit":
                     Application.Quit();
                     break;
@@ -108,7 +112,7 @@ public partial class Commands
                     break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is InvalidCastException)
         {
             _out.WriteLine("bad arguments: " + line.Trim());
         }
@@ -174,6 +178,16 @@ public partial class Commands
         _out.WriteLine(s.ToString());
     }
 
+    void Set(string[] w)
+    {
+        var go = Find(w[1]);
+        var component = go == null ? null : go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == w[2]);
+        if (component == null) { _out.WriteLine(go == null ? "no object " + w[1] : "no component " + w[2] + " on " + w[1]); return; }
+        var field = component.GetType().GetField(w[3], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        if (field == null) { _out.WriteLine(w[2] + " has no field " + w[3]); return; }
+        field.SetValue(component, Convert.ChangeType(w[4], field.FieldType, CultureInfo.InvariantCulture));
+    }
+
     void ShowPoints()
     {
         var g = GlobalPointSystem.Instance;
@@ -205,6 +219,11 @@ public partial class Commands
             }
             if (em.HasComponent<HealthComponent>(entity))
                 line.Append(" health " + em.GetComponentData<HealthComponent>(entity).Health.ToString(CultureInfo.InvariantCulture));
+            if (em.HasComponent<EntityTargetHealth>(entity))
+            {
+                var target = em.GetComponentData<EntityTargetHealth>(entity);
+                line.Append(" health " + target.Health.ToString(CultureInfo.InvariantCulture) + (target.isDead ? " isDead" : ""));
+            }
             _out.WriteLine(line.ToString());
         }
         _out.WriteLine(shown + " entities");

@@ -81,6 +81,10 @@ public static class GameScenes
         Btn("EarthButton", canvas, points.AddEarth);
         Btn("WaterButton", canvas, points.AddWater);
         Btn("TotalButton", canvas, points.GetTotal);
+        Btn("MajorFireButton", canvas, points.AddMajorFire);
+        Btn("MajorAirButton", canvas, points.AddMajorAir);
+        Btn("MajorEarthButton", canvas, points.AddMajorEarth);
+        Btn("MajorWaterButton", canvas, points.AddMajorWater);
         WireSceneLoader(loader, canvas);
     }
 

@@ -79,7 +79,9 @@ public static class LevelScenes
         character.AddComponent<CharacterControllerAuthoring>();
         character.AddComponent<FirstPersonCharacterAuthoring>();
         character.AddComponent<EntitySender>().EntityReceivers = new[] { canvas };
-        Node("View", character, ViewPosition).AddComponent<FirstPersonCharacterViewAuthoring>().Character = character;
+        var view = Node("View", character, ViewPosition);
+        view.AddComponent<FirstPersonCharacterViewAuthoring>().Character = character;
+        view.AddComponent<MainEntityCameraAuthoring>();
         var gun = Node("Gun", character, Vector3.zero);
         var gunAuthoring = gun.AddComponent<GunAuthoring>();
         gunAuthoring.BulletPrefab = bullet;

@@ -88,11 +88,10 @@ Console.WriteLine($"  generated: {string.Join(", ", model.OccurrencesById.Values
 var liveCube = model.OccurrencesById[sent[cube]].Occurrence;
 var liveSphere = model.OccurrencesById[sent[sphere]].Occurrence;
 liveCube.transform.localPosition += new Vector3(0f, 100f, 0f);
-liveCube.name = "Cube (renamed)";
 liveSphere.gameObject.SetActive(false);
 EngineHost.Frame();
-Console.WriteLine($"  after moving, renaming Cube and hiding Sphere, one frame: Cube translation {Translation(api.Scene.GetLocalMatrix(sent[cube]).ToUnity())}, " +
-    $"engine name '{api.Core.GetProperty(sent[cube], "Name")}'; Sphere Visible={api.Core.GetProperty(sent[sphere], "Visible")}");
+Console.WriteLine($"  after moving Cube and hiding Sphere, one frame: Cube translation {Translation(api.Scene.GetLocalMatrix(sent[cube]).ToUnity())}, " +
+    $"Sphere Visible={api.Core.GetProperty(sent[sphere], "Visible")}");
 Object.Destroy(liveSphere.gameObject);
 EngineHost.Frame();
 EngineHost.Frame();

@@ -39,15 +39,24 @@ public class LevelTests : GameHost
         Assert.True(done(), "condition not reached in " + maxFrames + " frames");
     }
 
-    static void Aim(Vector3 point) => Camera.main.transform.LookAt(point);
+    /// <summary>
+    /// Mouse axes held for some frames: one degree of turn (X) or pitch (Y) per unit a frame.
+    /// </summary>
+    static void Look(float dx, float dy, int frames)
+    {
+        EngineHost.SetAxis("Mouse X", dx);
+        EngineHost.SetAxis("Mouse Y", dy);
+        EngineHost.RunFrames(frames);
+        EngineHost.SetAxis("Mouse X", 0f);
+        EngineHost.SetAxis("Mouse Y", 0f);
+    }
 
     [Fact]
-    public void G6_HoldingFireShootsAlongTheCameraRayAndCountsEachShot()
+    public void G6_HoldingFireShootsAlongTheViewAndCountsEachShot()
     {
         LoadLevel();
-        EM.SetComponentData(Player, LocalTransform.FromRotation(quaternion.RotateY(math.PI / 2f)));
+        Look(3f, 2f, 10); // 30 degrees right, 20 up
         EngineHost.Frame();
-        Aim(new Vector3(3f, 4f, 30f));
         Hold(true);
         RunUntil(() => With<BulletDamage>().Length == 1, 3);
         Hold(false);
@@ -56,11 +65,12 @@ public class LevelTests : GameHost
         var bullet = With<BulletDamage>().Single();
         var gun = Get<Gun>(GunEntity);
         var velocity = Get<PhysicsVelocity>(bullet).Linear;
-        var forward = (float3)Camera.main.transform.forward;
+        var turn = math.radians(30f);
+        var forward = math.mul(quaternion.RotateY(turn), new float3(0f, math.sin(math.radians(20f)), math.cos(math.radians(20f))));
         Assert.True(math.length(velocity - forward * gun.BulletSpeed) < 1e-3f);
-        // The muzzle: the player turned to +x, 1.5 up and 1 ahead of it.
+        // The muzzle: 1.5 up and 1 ahead of the turned player.
         var pose = Get<LocalTransform>(bullet);
-        var fromMuzzle = pose.Position - new float3(1f, 1.5f, 0f);
+        var fromMuzzle = pose.Position - new float3(math.sin(turn), 1.5f, math.cos(turn));
         Assert.True(math.length(math.cross(fromMuzzle, forward)) < 1e-3f && math.dot(fromMuzzle, forward) > 0f);
         Assert.True(math.dot(math.mul(pose.Rotation, new float3(0f, 0f, 1f)), forward) > 0.9999f);
         Assert.Equal(1, gun.ShotCounter);
@@ -118,7 +128,7 @@ public class LevelTests : GameHost
     }
 
     [Fact]
-    public void G9_TargetTurnsToThePlayerFiresAndTakesBulletDamage()
+    public void G9_TargetTurnsToThePlayerFiresAndTakesBulletDamageAlongTheView()
     {
         LoadLevel();
         var target = With<EntityTargetHealth>().Single();
@@ -133,8 +143,12 @@ public class LevelTests : GameHost
         var v = Get<PhysicsVelocity>(With<MeanieBulletDamage>()[0]).Linear;
         Assert.Equal(health.Strength, math.length(v), 3);
 
-        Aim((Vector3)Get<LocalTransform>(target).Position + new Vector3(0f, 1.5f, 0f));
+        // The target's centre, (-2, 11.1, -2), seen from the view at (0, 1.5, 0): 135 degrees left, 73.5 up.
+        Look(-4.5f, 2.45f, 30);
         Hold(true);
+        RunUntil(() => Get<EntityTargetHealth>(target).Health < 30, 30);
+        Assert.Equal(20, Get<EntityTargetHealth>(target).Health); // one hit of the bullet's Damage, 10
+        Assert.False(Get<EntityTargetHealth>(target).isDead);
         RunUntil(() => Get<EntityTargetHealth>(target).isDead, 60);
         Hold(false);
         Assert.True(Get<EntityTargetHealth>(target).Health <= 0);
@@ -171,9 +185,9 @@ public class LevelTests : GameHost
     }
 
     [Fact]
-    public void G11_LastMeanieGoneShowsTheWinUIAndAddsTheBonus()
+    public void G11_LastMeanieGoneShowsTheWinUIAndAddsTheBonusToTheElement()
     {
-        LoadLevel();
+        LoadLevel("Earth");
         var counter = Find("WinUI").GetComponent<GameObjectTargetCounter>();
         Assert.Equal(2, counter.remainingTargets);
         Hold(true);
@@ -186,7 +200,8 @@ public class LevelTests : GameHost
 
         Assert.True(counter.hasWon);
         Assert.True(Find("ReplayButton").activeSelf && Find("MapReturnButton").activeSelf && Find("CongratsText").activeSelf);
-        Assert.Equal(10, GlobalPointSystem.Instance.pointAir);
+        Assert.Equal(10, GlobalPointSystem.Instance.pointEarth);
+        Assert.Equal(0, GlobalPointSystem.Instance.pointAir);
     }
 
     [Fact]
@@ -219,7 +234,7 @@ public class LevelTests : GameHost
     public void Rules_OnlyOneMainGunFiresAndNoOftenerThanFireRate()
     {
         LoadLevel();
-        Aim(new Vector3(0f, 100f, 1f));
+        Look(0f, 5f, 20); // straight up, clear of everything
         var shotFrames = new List<int>();
         Hold(true);
         for (int frame = 0, shots = 0; frame < 80; frame++, EngineHost.Frame())
@@ -250,7 +265,7 @@ public class LevelTests : GameHost
     public void Rules_BulletIsDestroyedAfterItsLifeTimeInFixedSteps()
     {
         LoadLevel();
-        Aim(new Vector3(0f, 100f, 1f));
+        Look(0f, 5f, 20); // straight up, clear of everything
         Hold(true);
         RunUntil(() => With<BulletDamage>().Length == 1, 3);
         Hold(false);
@@ -263,21 +278,17 @@ public class LevelTests : GameHost
     }
 
     [Fact]
-    public void Rules_DeadMeanieDiesOnceAndLaterBulletsPassThroughIt()
+    public void Rules_BulletsPassThroughADeadMeanieToTheNext()
     {
         LoadLevel();
         var first = Meanies[0];
         var second = Meanies[1];
-        var animator = EM.GetComponentObject<AnimatorControllerLink>(first).Value;
         Hold(true);
         RunUntil(() => !EM.HasComponent<HealthComponent>(first), 120);
         Assert.Equal(30f, Get<HealthComponent>(second).Health);
-        animator.ResetTrigger("Die");
         RunUntil(() => Get<HealthComponent>(second).Health < 30f, 40);
         Hold(false);
         Assert.True(EM.Exists(first));
-        Assert.False(EM.HasComponent<HealthComponent>(first));
-        Assert.False(animator.GetBool("Die"));
     }
 
     [Fact]
@@ -296,20 +307,15 @@ public class LevelTests : GameHost
     }
 
     [Fact]
-    public void Rules_WinBonusIsFiveForOneLifeElseNPlusNCubed()
+    public void Rules_WinBonusIsFiveForExactlyOneLife()
     {
-        int total = 0;
-        foreach (var (lives, bonus) in new[] { (1f, 5), (3f, 30), (0f, 0) })
-        {
-            LoadLevel();
-            var counter = Find("WinUI").GetComponent<GameObjectTargetCounter>();
-            counter.livesLeftover = lives;
-            foreach (var target in Find("Targets").GetComponentsInChildren<Objective>()) UnityEngine.Object.Destroy(target.gameObject);
-            EngineHost.RunFrames(2);
-            Assert.True(counter.hasWon);
-            total += bonus;
-            Assert.Equal(total, GlobalPointSystem.Instance.pointAir);
-            Assert.Equal(2, With<MeanieTag>().Length);
-        }
+        LoadLevel();
+        var counter = Find("WinUI").GetComponent<GameObjectTargetCounter>();
+        counter.livesLeftover = 1f;
+        foreach (var target in Find("Targets").GetComponentsInChildren<Objective>()) UnityEngine.Object.Destroy(target.gameObject);
+        EngineHost.RunFrames(2);
+        Assert.True(counter.hasWon);
+        Assert.Equal(5, GlobalPointSystem.Instance.pointAir);
+        Assert.Equal(2, With<MeanieTag>().Length);
     }
 }

@@ -56,7 +56,7 @@ public class QuizTests : GameHost
         Assert.Equal("Water", Active);
         Assert.Equal("", points.majorElement);
 
-        points.AddMajorEarth();
+        Click("MajorEarthButton");
         Assert.Equal("Earth", points.majorElement);
     }
 }

@@ -28,7 +28,7 @@ public class SdkTreeTests : SdkHost
     OccurrenceSync Live(GameObject sent) => handle.GetTreeModel().OccurrencesById[ids[sent]].Occurrence;
 
     [Fact]
-    public void K3_GeneratedObjectsPushMovesNamesParentsVisibilityAndDeletionsOnUpdate()
+    public void K3_GeneratedObjectsPushMovesParentsVisibilityAndDeletionsOnUpdate()
     {
         handle.GenerateHierarchy();
 
@@ -39,13 +39,11 @@ public class SdkTreeTests : SdkHost
         Near(new Vector3(0.5f, 0f, 0f), Live(pin).transform.localPosition);
 
         Live(cube).transform.localPosition = new Vector3(0f, 3f, 0f);
-        Live(cube).name = "Block";
         Live(pin).transform.SetParent(Live(sphere).transform, false);
         Live(sphere).gameObject.SetActive(false);
         EngineHost.Frame();
         var matrix = api.Scene.GetLocalMatrix(ids[cube]).ToUnity();
         Near(new Vector3(0f, 3f, 0f), matrix.GetColumn(3));
-        Assert.Equal("Block", api.Core.GetProperty(ids[cube], "Name"));
         Assert.Equal("Pin", api.Core.GetProperty(ids[pin], "Name"));
         Assert.Equal(ids[sphere], api.Scene.GetParent(ids[pin]));
         Assert.Equal("False", api.Core.GetProperty(ids[sphere], "Visible"));
