@@ -72,7 +72,6 @@ namespace UnityEngine
         T Get<T>(int hash) => m_params.TryGetValue(hash, out var v) && v is T t ? t : default;
 
         public void SetTrigger(string name) => Set(name, true);
-        public void ResetTrigger(string name) => Set(name, false);
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Transform: hierarchy, local/world position, rotation and scale, matrices, Translate/LookAt.
+// Stand-in for UnityEngine.Transform: hierarchy, local/world position, rotation and scale, matrices, Translate.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -62,12 +62,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         public void Translate(Vector3 translation, Space relativeTo) => position = position + translation;
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, Vector3.up);
-        }
 
         // ---------------------------------------------------------------- hierarchy
         public Transform parent { get => m_parent; set => SetParent(value, true); }

@@ -13,7 +13,6 @@ namespace Unity.Transforms
 
         public static LocalTransform FromPosition(float3 position) => new LocalTransform { Position = position, Scale = 1f, Rotation = quaternion.identity };
         public static LocalTransform FromPosition(float x, float y, float z) => FromPosition(new float3(x, y, z));
-        public static LocalTransform FromRotation(quaternion rotation) => new LocalTransform { Scale = 1f, Rotation = rotation };
 
         public float4x4 ToMatrix() => float4x4.TRS(Position, Rotation, new float3(Scale, Scale, Scale));
         public override string ToString() => $"LocalTransform(Position={Position}, Rotation={Rotation}, Scale={Scale})";
