@@ -49,22 +49,13 @@ namespace UnityEngine.Evnotec.UnitySDK
         /// </summary>
         public static Texture2D RenderTextureToTexture2D(RenderTexture renderTexture, string name, bool linear)
         {
-            if (renderTexture == null)
-                return null;
-
             var format = TextureFormat.RGBA32;
             switch (renderTexture.format)
             {
                 case RenderTextureFormat.ARGBHalf:
                 case RenderTextureFormat.DefaultHDR:
-                case RenderTextureFormat.RGHalf:
-                case RenderTextureFormat.RHalf:
-                case RenderTextureFormat.RGB111110Float:
                     format = TextureFormat.RGBAHalf;
                     break;
-                case RenderTextureFormat.ARGBFloat:
-                case RenderTextureFormat.RGFloat:
-                case RenderTextureFormat.RFloat:
                 case RenderTextureFormat.Depth:
                     format = TextureFormat.RGBAFloat;
                     break;
