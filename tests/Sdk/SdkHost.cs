@@ -15,7 +15,6 @@ public abstract class SdkHost : IDisposable
 
     public void Dispose()
     {
-        ImpostorGenerator.progressReporter.progressEvent.RemoveAllListeners();
         EngineHost.Reset();
     }
 

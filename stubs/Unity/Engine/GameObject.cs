@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Sphere = 0, Cube = 3, Quad = 5 }
 
     public sealed class GameObject : Object
     {
@@ -225,7 +225,6 @@ namespace UnityEngine
             {
                 case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;
                 case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule: case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
                 default: go.AddComponent<MeshCollider>().sharedMesh = mesh; break;
             }
             return go;

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         // Listeners in the order added; stored by delegate so Instantiate can point them at the copy.
         internal List<Delegate> m_calls = new List<Delegate>();
         internal void Add(Delegate d) { if (d != null) m_calls.Add(d); }
-        public void RemoveAllListeners() => m_calls.Clear();
         protected Delegate[] Calls() => m_calls.ToArray();
     }
     [Serializable]

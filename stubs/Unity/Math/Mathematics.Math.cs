@@ -96,7 +96,6 @@ namespace Unity.Mathematics
         public static float length(float3 v) => MathF.Sqrt(dot(v, v));
         public static float3 normalize(float3 v) => v * (1f / MathF.Sqrt(dot(v, v)));
         public static float3 normalizesafe(float3 v, float3 defaultvalue = default) { float l = dot(v, v); return l > FLT_MIN_NORMAL ? v * (1f / MathF.Sqrt(l)) : defaultvalue; }
-        public static bool any(bool3 b) => b.x || b.y || b.z;
         public static bool all(bool3 b) => b.x && b.y && b.z;
         public static float cmin(float3 v) => MathF.Min(MathF.Min(v.x, v.y), v.z);
         public static float cmax(float3 v) => MathF.Max(MathF.Max(v.x, v.y), v.z);

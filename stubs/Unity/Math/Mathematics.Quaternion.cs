@@ -3,7 +3,7 @@ using System;
 
 namespace Unity.Mathematics
 {
-    public enum RotationOrder : byte { XYZ, XZY, YXZ, YZX, ZXY, ZYX }
+    public enum RotationOrder : byte { ZXY = 4 }
 
     [Serializable]
     public struct quaternion : IEquatable<quaternion>
@@ -34,17 +34,8 @@ namespace Unity.Mathematics
         public static quaternion RotateY(float a) => new quaternion(0, MathF.Sin(a * 0.5f), 0, MathF.Cos(a * 0.5f));
         public static quaternion RotateZ(float a) => new quaternion(0, 0, MathF.Sin(a * 0.5f), MathF.Cos(a * 0.5f));
         // EulerABC: rotation about A first, then B, then C (q = qC * qB * qA).
-        public static quaternion EulerXYZ(float3 r) => math.mul(RotateZ(r.z), math.mul(RotateY(r.y), RotateX(r.x)));
-        public static quaternion EulerXZY(float3 r) => math.mul(RotateY(r.y), math.mul(RotateZ(r.z), RotateX(r.x)));
-        public static quaternion EulerYXZ(float3 r) => math.mul(RotateZ(r.z), math.mul(RotateX(r.x), RotateY(r.y)));
-        public static quaternion EulerYZX(float3 r) => math.mul(RotateX(r.x), math.mul(RotateZ(r.z), RotateY(r.y)));
         public static quaternion EulerZXY(float3 r) => math.mul(RotateY(r.y), math.mul(RotateX(r.x), RotateZ(r.z)));
-        public static quaternion EulerZYX(float3 r) => math.mul(RotateX(r.x), math.mul(RotateY(r.y), RotateZ(r.z)));
-        public static quaternion Euler(float3 xyz, RotationOrder order = RotationOrder.ZXY) => order switch
-        {
-            RotationOrder.XYZ => EulerXYZ(xyz), RotationOrder.XZY => EulerXZY(xyz), RotationOrder.YXZ => EulerYXZ(xyz),
-            RotationOrder.YZX => EulerYZX(xyz), RotationOrder.ZYX => EulerZYX(xyz), _ => EulerZXY(xyz),
-        };
+        public static quaternion Euler(float3 xyz, RotationOrder order = RotationOrder.ZXY) => EulerZXY(xyz);
         // forward and up: unit length and not collinear (as the package documents).
         public static quaternion LookRotation(float3 forward, float3 up)
         {

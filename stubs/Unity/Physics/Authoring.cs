@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Unity.Physics.Authoring
 {
     public enum BodyMotionType { Dynamic, Kinematic, Static }
-    public enum ShapeType { Box = 0, Sphere = 2, ConvexHull = 5, Mesh = 6 }
+    public enum ShapeType { Box = 0, Sphere = 2 }
 
     public struct PhysicsMaterialCoefficient
     {
@@ -43,7 +43,6 @@ namespace Unity.Physics.Authoring
         public PhysicsMaterialCoefficient Restitution = new PhysicsMaterialCoefficient { Value = 0f, CombineMode = Material.CombinePolicy.Maximum };
         public PhysicsCategoryTags BelongsTo = PhysicsCategoryTags.Everything;
         public PhysicsCategoryTags CollidesWith = PhysicsCategoryTags.Everything;
-        public UnityEngine.Mesh CustomMesh;
 
         float3 m_Center;
         float3 m_Size = new float3(1f);
@@ -73,28 +72,20 @@ namespace Unity.Physics.Authoring
             {
                 case ShapeType.Sphere:
                     return new Collider { Type = ColliderType.Sphere, Center = m_Center, Radius = m_Radius, Size = new float3(m_Radius * 2f), Orientation = quaternion.identity, Filter = filter, Material = mat };
-                case ShapeType.Mesh:
-                case ShapeType.ConvexHull:
-                {
-                    var mesh = CustomMesh;
-                    if (mesh == null) { var mf = GetComponent<MeshFilter>(); if (mf != null) mesh = mf.sharedMesh; }
-                    var b = mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-                    return new Collider { Type = ColliderType.Mesh, Center = b.center, Size = b.size, Orientation = quaternion.identity, Filter = filter, Material = mat };
-                }
                 default:
                     return new Collider { Type = ColliderType.Box, Center = m_Center, Size = m_Size, Orientation = m_Orientation, Filter = filter, Material = mat };
             }
         }
     }
 
-    // Shared baking rules: a shape belongs to the nearest body (Rigidbody / PhysicsBodyAuthoring) at or above it; with none
+    // Shared baking rules: a shape belongs to the nearest body (PhysicsBodyAuthoring) at or above it; with none
     // it is a static body of its own. A body takes one shape: its own first enabled one, else the first of its descendants.
     internal static class ShapeBaking
     {
         public static GameObject FindBody(GameObject go)
         {
             for (var t = go.transform; t != null; t = t.parent)
-                if (t.GetComponent<PhysicsBodyAuthoring>() != null || t.GetComponent<Rigidbody>() != null) return t.gameObject;
+                if (t.GetComponent<PhysicsBodyAuthoring>() != null) return t.gameObject;
             return null;
         }
 
@@ -114,7 +105,7 @@ namespace Unity.Physics.Authoring
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
-                if (t.GetComponent<PhysicsBodyAuthoring>() != null || t.GetComponent<Rigidbody>() != null) continue;
+                if (t.GetComponent<PhysicsBodyAuthoring>() != null) continue;
                 var s = FirstOwnShape(t.gameObject);
                 if (s != null) return s;
                 for (int i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
@@ -127,7 +118,6 @@ namespace Unity.Physics.Authoring
             if (c is PhysicsShapeAuthoring psa) return psa.Describe();
             var col = (UnityEngine.Collider)c;
             var mat = Material.Default;
-            if (col.sharedMaterial != null) { mat.Friction = col.sharedMaterial.dynamicFriction; mat.Restitution = col.sharedMaterial.bounciness; }
             mat.CollisionResponse = col.isTrigger ? CollisionResponsePolicy.RaiseTriggerEvents : CollisionResponsePolicy.Collide;
             var r = new Collider { Orientation = quaternion.identity, Filter = CollisionFilter.Default, Material = mat };
             switch (c)
@@ -135,14 +125,6 @@ namespace Unity.Physics.Authoring
                 case UnityEngine.SphereCollider s:
                     r.Type = ColliderType.Sphere; r.Center = s.center; r.Radius = math.abs(s.radius); r.Size = new float3(r.Radius * 2f);
                     break;
-                case UnityEngine.CapsuleCollider cap:
-                {
-                    float3 dir = cap.direction == 0 ? new float3(1, 0, 0) : cap.direction == 2 ? new float3(0, 0, 1) : new float3(0, 1, 0);
-                    float half = math.max(0f, cap.height * 0.5f - cap.radius);
-                    r.Type = ColliderType.Capsule; r.Center = cap.center; r.Radius = math.abs(cap.radius);
-                    r.Vertex0 = r.Center - dir * half; r.Vertex1 = r.Center + dir * half;
-                    break;
-                }
                 case UnityEngine.BoxCollider b:
                     r.Type = ColliderType.Box; r.Center = b.center; r.Size = math.abs((float3)b.size);
                     break;
@@ -152,7 +134,7 @@ namespace Unity.Physics.Authoring
                     var mesh = mc != null ? mc.sharedMesh : null;
                     if (mesh == null) { var mf = c.GetComponent<MeshFilter>(); if (mf != null) mesh = mf.sharedMesh; }
                     var bounds = mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
-                    r.Type = mc != null && mc.convex ? ColliderType.Box : ColliderType.Mesh; r.Center = bounds.center; r.Size = bounds.size;
+                    r.Type = ColliderType.Mesh; r.Center = bounds.center; r.Size = bounds.size;
                     break;
                 }
             }
@@ -198,7 +180,6 @@ namespace Unity.Physics.Authoring
     public class PhysicsShapeBaker : ShapeBakerBase<PhysicsShapeAuthoring> { }
     public class BoxColliderBaker : ShapeBakerBase<UnityEngine.BoxCollider> { }
     public class SphereColliderBaker : ShapeBakerBase<UnityEngine.SphereCollider> { }
-    public class CapsuleColliderBaker : ShapeBakerBase<UnityEngine.CapsuleCollider> { }
     public class MeshColliderBaker : ShapeBakerBase<UnityEngine.MeshCollider> { }
 
     public abstract class BodyBakerBase<T> : Baker<T> where T : Component
@@ -231,15 +212,6 @@ namespace Unity.Physics.Authoring
             bool moving = a.MotionType != BodyMotionType.Static;
             bool dynamic = a.MotionType == BodyMotionType.Dynamic;
             BakeBody(a.gameObject, moving, dynamic, dynamic ? a.Mass : 1f, a.InitialLinearVelocity, a.InitialAngularVelocity, a.LinearDamping, a.AngularDamping, a.GravityFactor, a.WorldIndex);
-        }
-    }
-
-    public class RigidbodyBaker : BodyBakerBase<Rigidbody>
-    {
-        public override void Bake(Rigidbody rb)
-        {
-            if (rb.GetComponent<PhysicsBodyAuthoring>() != null) return;
-            BakeBody(rb.gameObject, true, !rb.isKinematic, math.max(rb.mass, 0.001f), rb.velocity, rb.angularVelocity, rb.drag, rb.angularDrag, rb.useGravity ? 1f : 0f, 0u);
         }
     }
 }

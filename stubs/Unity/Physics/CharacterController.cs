@@ -192,7 +192,7 @@ namespace Unity.CharacterController
             baker.AddComponent(entity, KinematicCharacterBody.GetDefault());
             baker.AddBuffer<KinematicVelocityProjectionHit>(entity);
             var go = authoring.gameObject;
-            bool isBody = go.GetComponent<UnityEngine.Rigidbody>() != null || go.GetComponent<Unity.Physics.Authoring.PhysicsBodyAuthoring>() != null;
+            bool isBody = go.GetComponent<Unity.Physics.Authoring.PhysicsBodyAuthoring>() != null;
             if (!isBody && Unity.Physics.Authoring.ShapeBaking.FirstOwnShape(go) == null)
             {
                 // No shape of its own: the first shape below it, else the package's usual capsule (radius 0.5, height 2, feet at the origin).

@@ -8,10 +8,10 @@ namespace Unity.Physics
 {
     public enum JointType : byte
     {
-        LimitedDOF, LimitedHinge
+        LimitedHinge
     }
 
-    public enum ConstraintType : byte { Linear, Angular, RotationMotor }
+    public enum ConstraintType : byte { Linear, Angular }
 
     public struct Constraint
     {
@@ -19,24 +19,16 @@ namespace Unity.Physics
         public ConstraintType Type;
         public float Min;
         public float Max;
-        public float SpringFrequency;
-        public float DampingRatio;
         public float3 MaxImpulse;
 
-        public const float DefaultSpringFrequency = 74341.31f;
-        public const float DefaultDampingRatio = 2530.126f;
         public static readonly float3 DefaultMaxImpulse = new float3(float.PositiveInfinity);
-
-        public bool IsMotor => Type >= ConstraintType.RotationMotor;
 
         static Constraint Make(ConstraintType type, bool3 axes, float min, float max) => new Constraint
         {
-            Type = type, ConstrainedAxes = axes, Min = min, Max = max,
-            SpringFrequency = DefaultSpringFrequency, DampingRatio = DefaultDampingRatio, MaxImpulse = DefaultMaxImpulse
+            Type = type, ConstrainedAxes = axes, Min = min, Max = max, MaxImpulse = DefaultMaxImpulse
         };
 
         public static Constraint BallAndSocket() => Make(ConstraintType.Linear, new bool3(true, true, true), 0f, 0f);
-        public static Constraint FixedAngle() => Make(ConstraintType.Angular, new bool3(true, true, true), 0f, 0f);
         public static Constraint Hinge(int freeAxis) =>
             Make(ConstraintType.Angular, new bool3(freeAxis != 0, freeAxis != 1, freeAxis != 2), 0f, 0f);
         public static Constraint Twist(int limitedAxis, Math.FloatRange angularRange) =>
@@ -71,15 +63,6 @@ namespace Unity.Physics
         public float3 Axis;
         public float3 PerpendicularAxis;
         public float3 Position;
-
-        public static readonly BodyFrame Identity = new BodyFrame { Axis = new float3(1, 0, 0), PerpendicularAxis = new float3(0, 1, 0), Position = float3.zero };
-
-        public BodyFrame(RigidTransform transform)
-        {
-            Axis = math.rotate(transform.rot, new float3(1, 0, 0));
-            PerpendicularAxis = math.rotate(transform.rot, new float3(0, 1, 0));
-            Position = transform.pos;
-        }
     }
 
     public struct PhysicsJoint : IComponentData
@@ -97,7 +80,6 @@ namespace Unity.Physics
             for (int i = 0; i < m_Constraints.Length; i++)
             {
                 var c = m_Constraints[i];
-                if (c.IsMotor) continue;
                 c.MaxImpulse = impulseEventThreshold;
                 m_Constraints[i] = c;
             }
@@ -112,20 +94,6 @@ namespace Unity.Physics
 
         public static PhysicsJoint CreateLimitedHinge(BodyFrame bodyAFromJoint, BodyFrame bodyBFromJoint, Math.FloatRange angularRange) =>
             Make(JointType.LimitedHinge, bodyAFromJoint, bodyBFromJoint, Constraint.Twist(0, angularRange.Sorted()), Constraint.Hinge(0), Constraint.BallAndSocket());
-
-        public static PhysicsJoint CreateLimitedDOF(RigidTransform offset, bool3 linearLocks, bool3 angularLocks)
-        {
-            var list = new System.Collections.Generic.List<Constraint>();
-            if (linearLocks.x || linearLocks.y || linearLocks.z)
-            {
-                var c = Constraint.BallAndSocket(); c.ConstrainedAxes = linearLocks; list.Add(c);
-            }
-            if (angularLocks.x || angularLocks.y || angularLocks.z)
-            {
-                var c = Constraint.FixedAngle(); c.ConstrainedAxes = angularLocks; list.Add(c);
-            }
-            return Make(JointType.LimitedDOF, BodyFrame.Identity, new BodyFrame(offset), list.ToArray());
-        }
     }
 
     public struct PhysicsConstrainedBodyPair : IComponentData
@@ -205,13 +173,7 @@ namespace Unity.Physics.Authoring
         }
     }
 
-    public class LimitDOFJoint : BaseJoint
-    {
-        public bool3 LockLinearAxes;
-        public bool3 LockAngularAxes;
-
-        public PhysicsJoint CreateLimitDOFJoint(RigidTransform offset) => PhysicsJoint.CreateLimitedDOF(offset, LockLinearAxes, LockAngularAxes);
-    }
+    public class LimitDOFJoint : BaseJoint { }
 
     public abstract class JointBaker<T> : Baker<T> where T : BaseJoint
     {
@@ -255,18 +217,6 @@ namespace Unity.Physics.Authoring
                 new BodyFrame { Axis = math.normalizesafe(authoring.HingeAxisLocal), PerpendicularAxis = math.normalizesafe(authoring.PerpendicularAxisLocal), Position = authoring.PositionLocal },
                 new BodyFrame { Axis = math.normalizesafe(authoring.HingeAxisInConnectedEntity), PerpendicularAxis = math.normalizesafe(authoring.PerpendicularAxisInConnectedEntity), Position = authoring.PositionInConnectedEntity },
                 math.radians(new float2(authoring.MinAngle, authoring.MaxAngle)));
-            joint.SetImpulseEventThresholdAllConstraints(authoring.MaxImpulse);
-            CreateJointEntity(GetWorldIndexFromBaseJoint(authoring), GetConstrainedBodyPair(authoring), joint);
-        }
-    }
-
-    public class LimitDOFJointBaker : JointBaker<LimitDOFJoint>
-    {
-        public override void Bake(LimitDOFJoint authoring)
-        {
-            if (!math.any(authoring.LockLinearAxes) && !math.any(authoring.LockAngularAxes)) return;
-            RigidTransform bFromA = math.mul(math.inverse(authoring.worldFromB), authoring.worldFromA);
-            var joint = authoring.CreateLimitDOFJoint(bFromA);
             joint.SetImpulseEventThresholdAllConstraints(authoring.MaxImpulse);
             CreateJointEntity(GetWorldIndexFromBaseJoint(authoring), GetConstrainedBodyPair(authoring), joint);
         }

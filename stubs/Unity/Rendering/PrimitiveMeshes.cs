@@ -1,4 +1,4 @@
-// Stand-in for the engine's built-in primitive meshes (documented sizes: unit cube, sphere of diameter 1, capsule and cylinder 2 high and 1 wide, 10x10 plane, unit quad).
+// Stand-in for the engine's built-in primitive meshes (documented sizes: unit cube, sphere of diameter 1, unit quad).
 using System;
 using System.Collections.Generic;
 
@@ -28,35 +28,6 @@ namespace UnityEngine
                     break;
                 case PrimitiveType.Sphere:
                     b.Lathe(Profile(16, i => { float a = Mathf.PI * i / 16f; return (0.5f * Mathf.Sin(a), -0.5f * Mathf.Cos(a), Mathf.Sin(a), -Mathf.Cos(a)); }), 24);
-                    break;
-                case PrimitiveType.Capsule:
-                    var caps = new List<(float r, float y, float nr, float ny)>();
-                    for (int i = 0; i <= 8; i++) { float a = Mathf.PI * 0.5f * i / 8f; caps.Add((0.5f * Mathf.Sin(a), -0.5f - 0.5f * Mathf.Cos(a), Mathf.Sin(a), -Mathf.Cos(a))); }
-                    for (int i = 0; i <= 8; i++) { float a = Mathf.PI * 0.5f * i / 8f; caps.Add((0.5f * Mathf.Cos(a), 0.5f + 0.5f * Mathf.Sin(a), Mathf.Cos(a), Mathf.Sin(a))); }
-                    b.Lathe(caps, 24);
-                    break;
-                case PrimitiveType.Cylinder:
-                    b.Lathe(new List<(float, float, float, float)> { (0.5f, -1f, 1f, 0f), (0.5f, 1f, 1f, 0f) }, 24);
-                    foreach (var y in new[] { -1f, 1f })
-                    {
-                        int c = b.V.Count;
-                        var n = new Vector3(0f, y, 0f);
-                        b.Add(n, n, new Vector2(0.5f, 0.5f));
-                        for (int i = 0; i <= 24; i++)
-                        {
-                            float a = 2f * Mathf.PI * i / 24f;
-                            b.Add(new Vector3(0.5f * Mathf.Cos(a), y, 0.5f * Mathf.Sin(a)), n, new Vector2(0.5f + 0.5f * Mathf.Cos(a), 0.5f + 0.5f * Mathf.Sin(a)));
-                            if (i > 0) b.Tri(c, c + i, c + i + 1);
-                        }
-                    }
-                    break;
-                case PrimitiveType.Plane:
-                    for (int z = 0; z <= 10; z++)
-                        for (int x = 0; x <= 10; x++)
-                        {
-                            b.Add(new Vector3(5f - x, 0f, 5f - z), Vector3.up, new Vector2(x / 10f, z / 10f));
-                            if (x > 0 && z > 0) { int i = z * 11 + x; b.Quad(i - 12, i - 11, i, i - 1); }
-                        }
                     break;
                 case PrimitiveType.Quad:
                     for (int i = 0; i < 4; i++)

@@ -4,15 +4,12 @@ namespace UnityEngine
     public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10,
-        BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
-        RG16 = 62, R8 = 63
+        RGBA32 = 4, RGBAHalf = 17, RFloat = 18, RGBAFloat = 20
     }
     public enum RenderTextureFormat
     {
-        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, Default = 7,
-        DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15,
-        R8 = 16, BGRA32 = 20, RGB111110Float = 22, RG16 = 25, R16 = 28
+        ARGB32 = 0, Depth = 1, ARGBHalf = 2,
+        DefaultHDR = 9
     }
 
     public struct BoneWeight
@@ -59,21 +56,14 @@ namespace UnityEngine.Experimental.Rendering
 
         public static PixelFormat Of(TextureFormat f) => f switch
         {
-            TextureFormat.Alpha8 => new("A", 1), TextureFormat.RGB24 or TextureFormat.RGB565 or TextureFormat.DXT1 => new("RGB", 1),
-            TextureFormat.ARGB32 or TextureFormat.ARGB4444 => new("ARGB", 1), TextureFormat.BGRA32 => new("BGRA", 1),
-            TextureFormat.R8 => new("R", 1), TextureFormat.RG16 => new("RG", 1), TextureFormat.R16 => new("R", 2),
-            TextureFormat.RHalf => new("R", 2), TextureFormat.RGHalf => new("RG", 2), TextureFormat.RGBAHalf => new("RGBA", 2),
-            TextureFormat.RFloat => new("R", 4), TextureFormat.RGFloat => new("RG", 4), TextureFormat.RGBAFloat => new("RGBA", 4),
+            TextureFormat.RGBAHalf => new("RGBA", 2),
+            TextureFormat.RFloat => new("R", 4), TextureFormat.RGBAFloat => new("RGBA", 4),
             _ => new("RGBA", 1)
         };
         public static PixelFormat Of(RenderTextureFormat f) => f switch
         {
-            RenderTextureFormat.Depth or RenderTextureFormat.Shadowmap => new("R", 4, true),
-            RenderTextureFormat.ARGBHalf or RenderTextureFormat.DefaultHDR or RenderTextureFormat.ARGB64 => new("RGBA", 2),
-            RenderTextureFormat.RGB111110Float => new("RGB", 2),
-            RenderTextureFormat.ARGBFloat => new("RGBA", 4), RenderTextureFormat.RGFloat => new("RG", 4), RenderTextureFormat.RFloat => new("R", 4),
-            RenderTextureFormat.RGHalf => new("RG", 2), RenderTextureFormat.RHalf or RenderTextureFormat.R16 => new("R", 2),
-            RenderTextureFormat.R8 => new("R", 1), RenderTextureFormat.RG16 => new("RG", 1), RenderTextureFormat.BGRA32 => new("BGRA", 1),
+            RenderTextureFormat.Depth => new("R", 4, true),
+            RenderTextureFormat.ARGBHalf or RenderTextureFormat.DefaultHDR => new("RGBA", 2),
             _ => new("RGBA", 1)
         };
         public static PixelFormat Of(GraphicsFormat f) => f switch
@@ -91,16 +81,15 @@ namespace UnityEngine.Experimental.Rendering
 
         public TextureFormat ToTexture()
         {
-            if (Size == 1) return Layout switch { "R" => TextureFormat.R8, "RG" => TextureFormat.RG16, "RGB" => TextureFormat.RGB24, "BGRA" => TextureFormat.BGRA32, "ARGB" => TextureFormat.ARGB32, "A" => TextureFormat.Alpha8, _ => TextureFormat.RGBA32 };
-            if (Size == 2) return Layout switch { "R" => TextureFormat.RHalf, "RG" => TextureFormat.RGHalf, _ => TextureFormat.RGBAHalf };
-            return Layout switch { "R" => TextureFormat.RFloat, "RG" => TextureFormat.RGFloat, _ => TextureFormat.RGBAFloat };
+            if (Size == 1) return TextureFormat.RGBA32;
+            if (Size == 2) return TextureFormat.RGBAHalf;
+            return Layout switch { "R" => TextureFormat.RFloat, _ => TextureFormat.RGBAFloat };
         }
         public RenderTextureFormat ToRender()
         {
             if (Depth) return RenderTextureFormat.Depth;
-            if (Size == 1) return Layout switch { "R" => RenderTextureFormat.R8, "RG" => RenderTextureFormat.RG16, "BGRA" => RenderTextureFormat.BGRA32, _ => RenderTextureFormat.ARGB32 };
-            if (Size == 2) return Layout switch { "R" => RenderTextureFormat.RHalf, "RG" => RenderTextureFormat.RGHalf, "RGB" => RenderTextureFormat.RGB111110Float, _ => RenderTextureFormat.ARGBHalf };
-            return Layout switch { "R" => RenderTextureFormat.RFloat, "RG" => RenderTextureFormat.RGFloat, _ => RenderTextureFormat.ARGBFloat };
+            if (Size == 1) return RenderTextureFormat.ARGB32;
+            return RenderTextureFormat.ARGBHalf;
         }
 
         // What a stored value reads back as: 8-bit formats clamp and quantize, half formats round, absent channels read 0 (alpha 1).

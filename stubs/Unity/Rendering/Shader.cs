@@ -32,10 +32,10 @@ namespace UnityEngine
         }
         public ShaderProp Find(string name) => Props.Find(p => p.Name == name);
 
-        const string StdCommon = "_Color:C=1,1,1,1 _MainTex:T=white _Cutoff:R=0.5 _Glossiness:R=0.5 _GlossMapScale:R=1 _SmoothnessTextureChannel:F=0 ";
-        const string StdRest = "_SpecularHighlights:F=1 _GlossyReflections:F=1 _BumpScale:F=1 _BumpMap:T=bump _Parallax:R=0.02 _ParallaxMap:T=black " +
-            "_OcclusionStrength:R=1 _OcclusionMap:T=white _EmissionColor:C=0,0,0,1 _EmissionMap:T=white _DetailMask:T=white _DetailAlbedoMap:T=grey " +
-            "_DetailNormalMapScale:F=1 _DetailNormalMap:T=bump _UVSec:F=0 _Mode:F=0 _SrcBlend:F=1 _DstBlend:F=0 _ZWrite:F=1";
+        const string StdCommon = "_Color:C=1,1,1,1 _MainTex:T=white _Cutoff:R=0.5 _Glossiness:R=0.5 ";
+        const string StdRest = "_BumpMap:T=bump _ParallaxMap:T=black " +
+            "_OcclusionMap:T=white _EmissionColor:C=0,0,0,1 _EmissionMap:T=white _DetailMask:T=white _DetailAlbedoMap:T=grey " +
+            "_DetailNormalMap:T=bump _Mode:F=0";
         const string StdPasses = "FORWARD FORWARD_DELTA SHADOWCASTER DEFERRED META";
         const string Packer = "_MainTex:T=white _SecondTex:T=white";
 

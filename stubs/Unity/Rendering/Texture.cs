@@ -120,8 +120,8 @@ namespace UnityEngine
         public RenderTextureFormat format => _pf.ToRender();
         public static RenderTexture active { get; set; }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-            => Temporary(width, height, depthBuffer, PixelFormat.Of(format == RenderTextureFormat.Default ? RenderTextureFormat.ARGB32 : format == RenderTextureFormat.DefaultHDR ? RenderTextureFormat.ARGBHalf : format));
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
+            => Temporary(width, height, depthBuffer, PixelFormat.Of(format == RenderTextureFormat.DefaultHDR ? RenderTextureFormat.ARGBHalf : format));
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, GraphicsFormat format) => Temporary(width, height, depthBuffer, PixelFormat.Of(format));
         static RenderTexture Temporary(int w, int h, int depth, PixelFormat pf)
         {
