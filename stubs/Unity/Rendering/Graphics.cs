@@ -119,8 +119,6 @@ namespace UnityEngine
         public static GraphicsFormat GetGraphicsFormat(DefaultFormat format) => format switch
         {
             DefaultFormat.HDR => GraphicsFormat.R16G16B16A16_SFloat,
-            DefaultFormat.DepthStencil => GraphicsFormat.D32_SFloat_S8_UInt,
-            DefaultFormat.Shadow => GraphicsFormat.D16_UNorm,
             _ => GraphicsFormat.R8G8B8A8_SRGB
         };
     }
