@@ -19,9 +19,6 @@ namespace UnityEngine.Evnotec.UnitySDK
         /// </summary>
         public static void PackTexture(RenderTexture source, RenderTexture target, int pass, Material material, RenderTexture extra = null)
         {
-            if (source == null || target == null || material == null)
-                throw new System.ArgumentNullException(source == null ? "source" : target == null ? "target" : "material");
-
             material.SetTexture(ExtraTextureProperty, extra);
 
             if (source != target)
