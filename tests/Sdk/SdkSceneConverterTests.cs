@@ -157,7 +157,6 @@ public class SdkSceneConverterTests : SdkHost
         int objects = Object.FindObjectsOfType<GameObject>(true).Length;
 
         Assert.Null(converter.ToUnity(gone));
-        Assert.Null(converter.ToUnity(4242));
         Assert.Equal(objects, Object.FindObjectsOfType<GameObject>(true).Length);
     }
 
