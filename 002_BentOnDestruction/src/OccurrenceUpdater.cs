@@ -86,6 +86,12 @@ public class OccurrenceUpdater : MonoBehaviour
         root.name = stringBuilder.ToString();
     }
 
+    [ContextMenu("Update Max Impulses")]
+    public void UpdateMaxImpulses()
+    {
+        UpdateMaxImpulses(transform);
+    }
+
     /// <summary>
     /// Sets the same MaxImpulse on every BaseJoint found on root and all its descendants, including
     /// several joints on one object.

@@ -79,7 +79,10 @@ box LAngle_100006 -8 1.55 -2 0.2 2.9 0.2 COLUMN";
         var beamHinge = Find("CChannel_100002").GetComponents<CustomLimitedHingeJoint>().Single(j => j.ConnectedBody.name == "CChannel_100003");
         Near(new Vector3(-2, 0, 0), beamHinge.PositionLocal);
         Near(new Vector3(2, 0, 0), beamHinge.PositionInConnectedEntity);
-        Assert.Contains(Find("LAngle_100006").GetComponents<CustomLimitedHingeJoint>(), j => j.ConnectedBody.name == "CChannel_100003");
+        // Column 6 (not colinear) meets beam 3 where beam 3 starts: both anchors sit at node 3.
+        var columnHinge = Find("LAngle_100006").GetComponents<CustomLimitedHingeJoint>().Single(j => j.ConnectedBody.name == "CChannel_100003");
+        Near(new Vector3(0, 1.45f, 0), columnHinge.PositionLocal);
+        Near(new Vector3(2, 0, 0), columnHinge.PositionInConnectedEntity);
 
         // Baked: one limited hinge per joint, every constraint's MaxImpulse at the break threshold lerp(0.1, 8, rigidity) x MaxImpulse.
         var world = World.DefaultGameObjectInjectionWorld;
@@ -160,6 +163,15 @@ box LAngle_100006 -8 1.55 -2 0.2 2.9 0.2 COLUMN";
         Near(before, centred.transform.TransformPoint(centred.GetComponent<MeshFilter>().sharedMesh.vertices[0]));
         Assert.Equal(offset, original.vertices);
 
+        // Under a scaled parent the size stays too.
+        parent.transform.localScale = new Vector3(2, 2, 2);
+        var scaled = Member("Scaled", Quaternion.identity);
+        before = scaled.transform.TransformPoint(offset[0]);
+        Run("mesh Scaled center");
+        Assert.Equal(Vector3.one, scaled.transform.localScale);
+        Near(before, scaled.transform.TransformPoint(scaled.GetComponent<MeshFilter>().sharedMesh.vertices[0]));
+        parent.transform.localScale = Vector3.one;
+
         // FixMeshTransforms moves the transform to the world centroid and leaves the mesh as it is.
         var fixedMember = Member("Fixed", Quaternion.identity);
         Run("mesh Fixed fix");
@@ -167,15 +179,24 @@ box LAngle_100006 -8 1.55 -2 0.2 2.9 0.2 COLUMN";
         Assert.Same(parent.transform, fixedMember.transform.parent);
         Assert.Equal(offset, fixedMember.GetComponent<MeshFilter>().sharedMesh.vertices);
 
-        // A beam along x: its end vertices, length, the cross-section measured from the start vertex (doubled), world up as hinge axis.
+        // A beam along x: its end vertices, length, the cross-section (0.4 across, 0.2 high), world up as hinge axis.
         var beam = new Mesh { vertices = new[] { new Vector3(-2, -0.1f, -0.2f), new Vector3(2, -0.1f, -0.2f), new Vector3(-2, 0.1f, 0.2f), new Vector3(2, 0.1f, 0.2f) } };
         var data = MeshAnalyzer.AnalyzeBeamMesh(beam);
         Assert.Equal((new Vector3(-2, -0.1f, -0.2f), new Vector3(2, -0.1f, -0.2f)), (data.StartPoint, data.EndPoint));
         Assert.Equal(4f, data.Length, 4);
-        Assert.Equal(0.8f, data.Width, 4);
-        Assert.Equal(0.4f, data.Height, 4);
+        Assert.Equal(0.4f, data.Width, 4);
+        Assert.Equal(0.2f, data.Height, 4);
         Assert.Equal(Vector3.up, data.HingeAxis);
         Near(Vector3.right, math.rotate(data.Orientation, new float3(0, 0, 1)));
+
+        // A column along y, 0.2 by 0.4 across: its long axis, its section (not its length) and a defined orientation.
+        var corners = new[] { -1, 1 }.SelectMany(x => new[] { -1, 1 }.SelectMany(z => new[] { -1, 1 }.Select(y => new Vector3(0.1f * x, 2 * y, 0.2f * z))));
+        data = MeshAnalyzer.AnalyzeBeamMesh(new Mesh { vertices = corners.ToArray() });
+        Assert.Equal((new Vector3(-0.1f, -2, -0.2f), new Vector3(-0.1f, 2, -0.2f)), (data.StartPoint, data.EndPoint));
+        Assert.Equal(4f, data.Length, 4);
+        Assert.Equal(0.2f, data.Width, 4);
+        Assert.Equal(0.4f, data.Height, 4);
+        Near(Vector3.up, math.rotate(data.Orientation, new float3(0, 0, 1)));
         Assert.Throws<ArgumentException>(() => MeshAnalyzer.AnalyzeBeamMesh(new Mesh()));
     }
 
@@ -193,7 +214,7 @@ box LAngle_100006 -8 1.55 -2 0.2 2.9 0.2 COLUMN";
         Assert.Equal((GroupType.Slab, BeamType.LBeam, JointLinkageType.Angle), Classify("SLAB", "LAngle"));
         Assert.Equal((GroupType.Slab, BeamType.LBeam, JointLinkageType.Channel), Classify("Column", "LChannelAngle"));
         Assert.Equal((GroupType.Slab, BeamType.CBeam, JointLinkageType.Channel), Classify("SLAB", "Plate"));
-        Assert.Equal(2.7f, JointLinkageClassifier.CalculateMassByVolume(0.9f, new Bounds(Vector3.zero, new Vector3(2, 4, 4))), 4);
+        Assert.Equal(28.8f, JointLinkageClassifier.CalculateMassByVolume(0.9f, new Bounds(Vector3.zero, new Vector3(2, 4, 4))), 4);
     }
 
     [Fact]

@@ -49,9 +49,8 @@ namespace BentOnDestruction.Scripts {
 
         public static float CalculateMassByVolume(float unitMassPerMeterCube, Bounds meshBounds)
         {
-            // Scales by the length of the bounds' half-diagonal. Extents (1, 2, 2) give magnitude
-            // 3, so the result is 3 × unit mass.
-            return unitMassPerMeterCube * meshBounds.extents.magnitude;
+            // Scales by the bounds' volume. Size (2, 4, 4) gives 32 m³, so the result is 32 × unit mass.
+            return unitMassPerMeterCube * meshBounds.size.x * meshBounds.size.y * meshBounds.size.z;
         }
     }
 }

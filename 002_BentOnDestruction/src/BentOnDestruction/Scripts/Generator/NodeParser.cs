@@ -380,8 +380,8 @@ namespace BentOnDestruction.Scripts.Generator
 
                             // Convert the node to local coordinates (relative to memberObjA)
                             Vector3 sharedWorldPos = nodePositions[int.Parse(nodeID) - 1];
-                            // Only member A's anchor is converted. B's anchor is Vector3.zero,
-                            // which puts it at the neighbour's local origin.
+                            // Each member gets its own local anchor for the same world point, so
+                            // the two anchors meet at the shared node.
                             Vector3 localPosInA = memberObj.transform.InverseTransformPoint(sharedWorldPos);
 
                             if (nodeModeDict.TryGetValue(nodeID, out NodeMode nodeMode))
@@ -395,7 +395,7 @@ namespace BentOnDestruction.Scripts.Generator
                                     memberObj,
                                     neighborObj,
                                     localPosInA,
-                                    Vector3.zero,
+                                    neighborObj.transform.InverseTransformPoint(sharedWorldPos),
                                     false //isStartNodeOfMember
                                 );
 
@@ -614,7 +614,7 @@ namespace BentOnDestruction.Scripts.Generator
                     },
                     quaternion.identity
                 );
-                shapeAuthoring.CollisionResponse = (CollisionResponsePolicy)254;
+                shapeAuthoring.CollisionResponse = CollisionResponsePolicy.None;
 
                 // Decide if node is kinematic or dynamic
                 var motionType = BodyMotionType.Dynamic;

@@ -18,7 +18,7 @@ namespace BentOnDestruction.Scripts.Utilities
             // Store original transform values
             var originalPosition = meshObject.transform.position;
             var originalRotation = meshObject.transform.rotation;
-            var originalScale = meshObject.transform.localScale;
+            var originalScale = meshObject.transform.lossyScale;
             var originalParent = meshObject.transform.parent;
 
             // Temporarily remove parent
