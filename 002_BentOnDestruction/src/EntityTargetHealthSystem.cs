@@ -7,8 +7,9 @@ using Unity.Mathematics;
 using Unity.Physics.Systems;
 using Unity.Physics;
 
-[UpdateInGroup(typeof(FixedStepSimulationSystemGroup))]
-[UpdateAfter(typeof(PhysicsSystemGroup))]
+[UpdateInGroup(typeof(PhysicsSimulationGroup))]
+[UpdateAfter(typeof(PhysicsCreateBodyPairsGroup))]
+[UpdateBefore(typeof(PhysicsCreateContactsGroup))]
 public partial class EntityTargetHealthSystem : SystemBase
 {
     /// <summary>
@@ -24,7 +25,7 @@ public partial class EntityTargetHealthSystem : SystemBase
     }
 
     /// <summary>
-    /// Runs after the physics group so the body pairs job sees this step's contact pairs.
+    /// Runs between the body pairs and contacts stages, where the body pairs job sees this step's pairs.
     /// </summary>
     protected override void OnUpdate()
     {

@@ -4,7 +4,9 @@ using Unity.Physics;
 using Unity.Physics.Systems;
 using UnityEngine;
 
-[UpdateAfter(typeof(PhysicsSystemGroup))]
+[UpdateInGroup(typeof(PhysicsSimulationGroup))]
+[UpdateAfter(typeof(PhysicsCreateBodyPairsGroup))]
+[UpdateBefore(typeof(PhysicsCreateContactsGroup))]
 public partial class PlayerHealthSystem : SystemBase
 {
     EntityQuery m_ImpulseGroup;

@@ -17,6 +17,14 @@ namespace Unity.Physics.Systems
     [UpdateAfter(typeof(PhysicsInitializeGroup))]
     public partial class PhysicsSimulationGroup : ComponentSystemGroup { }
 
+    // The simulation's stages: the body pairs are found first, and body pairs jobs see them until the contacts are made.
+    [UpdateInGroup(typeof(PhysicsSimulationGroup), OrderFirst = true)]
+    public partial class PhysicsCreateBodyPairsGroup : ComponentSystemGroup { }
+
+    [UpdateInGroup(typeof(PhysicsSimulationGroup))]
+    [UpdateAfter(typeof(PhysicsCreateBodyPairsGroup))]
+    public partial class PhysicsCreateContactsGroup : ComponentSystemGroup { }
+
     [UpdateInGroup(typeof(PhysicsInitializeGroup), OrderFirst = true)]
     public partial class BuildPhysicsWorld : SystemBase
     {
@@ -42,7 +50,7 @@ namespace Unity.Physics.Systems
     }
 
     // Steps the world built this fixed step: integrates moving bodies, then records the overlapping pairs.
-    [UpdateInGroup(typeof(PhysicsSimulationGroup), OrderFirst = true)]
+    [UpdateInGroup(typeof(PhysicsCreateBodyPairsGroup), OrderFirst = true)]
     public partial class PhysicsStepSystem : SystemBase
     {
         protected override void OnUpdate()
@@ -52,6 +60,13 @@ namespace Unity.Physics.Systems
             PhysicsStepper.Build(EntityManager, build.Data, SystemAPI.Time.DeltaTime, true);
             build.Data.FindPairs(PhysicsStepper.JointPairsWithoutCollision(EntityManager));
         }
+    }
+
+    // Makes this step's collision events from the pairs left enabled; the body pairs are used up.
+    [UpdateInGroup(typeof(PhysicsCreateContactsGroup), OrderFirst = true)]
+    internal partial class PhysicsCreateContactsSystem : SystemBase
+    {
+        protected override void OnUpdate() => World.GetExistingSystemManaged<BuildPhysicsWorld>()?.Data?.CreateContacts();
     }
 
     // Transforms and velocities are written by the step itself; this system marks the export point other systems order against.

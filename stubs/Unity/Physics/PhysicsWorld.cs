@@ -59,7 +59,7 @@ namespace Unity.Physics
         {
             var d = PhysicsWorldData.Get(simulationSingleton.WorldId);
             if (d == null) return;
-            foreach (var ev in d.CollisionEvents()) jobData.Execute(ev);
+            foreach (var ev in d.Events) jobData.Execute(ev);
         }
     }
 
@@ -101,6 +101,7 @@ namespace Unity.Physics
         public readonly int Id;
         public readonly List<BodyData> Bodies = new List<BodyData>();
         public ModifiableBodyPair[] Pairs = new ModifiableBodyPair[0];
+        public CollisionEvent[] Events = new CollisionEvent[0];
 
         PhysicsWorldData() { Id = s_Next++; }
 
@@ -110,7 +111,14 @@ namespace Unity.Physics
 
         static bool IsTrigger(in Collider c) => c.Material.CollisionResponse == CollisionResponsePolicy.RaiseTriggerEvents;
 
-        public IEnumerable<CollisionEvent> CollisionEvents()
+        // The contacts stage: the events of this step stay until the next one's; the pairs are gone for body pairs jobs.
+        public void CreateContacts()
+        {
+            Events = new List<CollisionEvent>(CollisionEvents()).ToArray();
+            Pairs = new ModifiableBodyPair[0];
+        }
+
+        IEnumerable<CollisionEvent> CollisionEvents()
         {
             var pairs = Pairs;
             for (int i = 0; i < pairs.Length; i++)
