@@ -78,6 +78,10 @@ public partial class EntityTargetHealthSystem : SystemBase
                 // ComponentLookup indexing returns a copy, so the changed struct must be written
                 // back.
                 TargetHealthGroup[CollisionEntityB] = targetHealth;
+                // The pair recurs each step the bullet stays in the target: its damage is spent on the
+                // first.
+                bulletDamage.Damage = 0;
+                BulletDamageGroup[CollisionEntityA] = bulletDamage;
                 
                 Debug.Log($"Entity A is Bullet, {targetHealth.Health}");
 
@@ -91,6 +95,8 @@ public partial class EntityTargetHealthSystem : SystemBase
                 targetHealth.isDead = targetHealth.Health <= 0;
 
                 TargetHealthGroup[CollisionEntityA] = targetHealth;
+                bulletDamage.Damage = 0;
+                BulletDamageGroup[CollisionEntityB] = bulletDamage;
                 Debug.Log($"Entity B is Bullet, {targetHealth.Health}");
 
             }

@@ -148,6 +148,8 @@ public class LevelTests : GameHost
         Hold(true);
         RunUntil(() => Get<EntityTargetHealth>(target).Health < 30, 30);
         Assert.Equal(20, Get<EntityTargetHealth>(target).Health); // one hit of the bullet's Damage, 10
+        EngineHost.RunFrames(5);
+        Assert.Equal(20, Get<EntityTargetHealth>(target).Health); // the bullet, still in the target, hit once
         Assert.False(Get<EntityTargetHealth>(target).isDead);
         RunUntil(() => Get<EntityTargetHealth>(target).isDead, 60);
         Hold(false);
