@@ -85,8 +85,8 @@ public partial struct FacePlayerSystem : ISystem
                     var pos = transform.Position + offset;
 
                     // For a unit at the origin and the player at (0,0,10), the spawn is
-                    // (-1,2.8,-1) and dir is (2,-5.6,12).
-                    var dir = PlayerPosition - pos + new float3(1f, -2.8f, 1f);
+                    // (-1,2.8,-1) and dir is (1,-2.8,11).
+                    var dir = PlayerPosition - pos;
                     var aimRot = quaternion.LookRotationSafe(math.normalize(dir), math.up());
 
                     var travelDir = math.mul(aimRot, math.forward());

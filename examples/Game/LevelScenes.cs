@@ -15,8 +15,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The level scenes "Level_&lt;Element&gt;1" and the additive element scenes, built in code as the editor
 /// would have saved them. Layout: the player stands at the origin looking +z, the two meanies stand on
-/// the camera's centre ray (12 and 20 m ahead), the shooting target hovers up behind-left, where its
-/// offset aim (FacePlayerSystem) passes through the player.
+/// the camera's centre ray (12 and 20 m ahead), the shooting target hovers up behind-left, from where
+/// it aims (FacePlayerSystem) at the player.
 /// </summary>
 public static class LevelScenes
 {

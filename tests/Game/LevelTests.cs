@@ -142,6 +142,8 @@ public class LevelTests : GameHost
         Assert.True(health.Rate > health.RateMin + 0.621f); // the baked generator is seeded
         var v = Get<PhysicsVelocity>(With<MeanieBulletDamage>()[0]).Linear;
         Assert.Equal(health.Strength, math.length(v), 3);
+        var toPlayer = Get<LocalTransform>(Player).Position - Get<LocalTransform>(With<MeanieBulletDamage>()[0]).Position;
+        Assert.True(math.dot(math.normalize(v), math.normalize(toPlayer)) > 0.9999f);
 
         // The target's centre, (-2, 11.1, -2), seen from the view at (0, 1.5, 0): 135 degrees left, 73.5 up.
         Look(-4.5f, 2.45f, 30);
