@@ -86,21 +86,24 @@ public class GlobalPointSystem : MonoBehaviour
         Debug.Log("Earth total is" + pointEarth.ToString());
         Debug.Log("Water total is" + pointWater.ToString());
 
-        // Only the fire branch records a major element.
+        // Each branch records its element as the major one, so the last asked matches the scene loaded.
         if(pointFire == Mathf.Max(pointFire,pointAir,pointEarth,pointWater)){
             AddMajorFire();
             SceneManager.LoadScene("Fire", LoadSceneMode.Single);
         }
 
         if(pointAir == Mathf.Max(pointFire,pointAir,pointEarth,pointWater)){
+            AddMajorAir();
             SceneManager.LoadScene("Air", LoadSceneMode.Single);
         }
 
         if(pointEarth == Mathf.Max(pointFire,pointAir,pointEarth,pointWater)){
+            AddMajorEarth();
             SceneManager.LoadScene("Earth", LoadSceneMode.Single);
         }
 
         if(pointWater == Mathf.Max(pointFire,pointAir,pointEarth,pointWater)){
+            AddMajorWater();
             SceneManager.LoadScene("Water", LoadSceneMode.Single);
         }
     }

@@ -45,7 +45,7 @@ public class QuizTests : GameHost
     }
 
     [Fact]
-    public void G2_OnATieTheLastAskedWinsAndOnlyFireSetsTheMajor()
+    public void G2_OnATieTheLastAskedWinsAndSetsTheMajor()
     {
         var points = GlobalPointSystem.Instance;
         points.AddAir();
@@ -54,7 +54,7 @@ public class QuizTests : GameHost
         EngineHost.Frame();
 
         Assert.Equal("Water", Active);
-        Assert.Equal("", points.majorElement);
+        Assert.Equal("Water", points.majorElement);
 
         Click("MajorEarthButton");
         Assert.Equal("Earth", points.majorElement);
