@@ -26,7 +26,11 @@ public class ProceduralGrass : MonoBehaviour
 
     void Update()
     {
-        // Instanced draws last one frame, so they are issued again every Update.
-        Graphics.DrawMeshInstanced(grassMesh, 0, grassMaterial, matrices);
+        // Instanced draws last one frame, so they are issued again every Update; one draw takes at most
+        // 1023 instances, so they go in batches of that size.
+        for (int i = 0; i < matrices.Length; i += 1023)
+        {
+            Graphics.DrawMeshInstanced(grassMesh, 0, grassMaterial, matrices[i..System.Math.Min(i + 1023, matrices.Length)]);
+        }
     }
 }

@@ -224,6 +224,13 @@ public class LevelTests : GameHost
         var matrices = (Matrix4x4[])typeof(ProceduralGrass).GetField("matrices", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(grass);
         Assert.Equal(grass.grassCount, matrices.Length);
         Assert.All(matrices, m => Assert.True(Mathf.Abs(m.m03) <= 20f && Mathf.Abs(m.m23) <= 20f && m.m13 == 0f));
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        var dense = new GameObject("DenseGrass").AddComponent<ProceduralGrass>(); // the default 5000 instances
+        dense.grassMesh = grass.grassMesh;
+        dense.grassMaterial = grass.grassMaterial;
+        EngineHost.Frame();
+        Assert.Empty(errors);
 
         Entity Named(string name) => With<LocalTransform>().First(e => EM.GetName(e) == name);
         var before = (Get<LocalTransform>(Named("MovingBlock")).Position, Get<LocalTransform>(Named("SpinningBlock")).Rotation, Get<PostTransformMatrix>(Named("PulsingBlock")).Value);

@@ -50,6 +50,7 @@ namespace UnityEngine
             if (mesh == null) throw new ArgumentNullException(nameof(mesh));
             if (material == null) throw new ArgumentNullException(nameof(material));
             if (matrices == null) throw new ArgumentNullException(nameof(matrices));
+            if (matrices.Length > 1023) throw new ArgumentOutOfRangeException("count", "at most 1023 instances can be drawn at once");
         }
     }
 
