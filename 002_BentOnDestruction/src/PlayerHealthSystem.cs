@@ -58,13 +58,14 @@ public partial class PlayerHealthSystem : SystemBase
             bool isPlayerB = PlayerHealthGroup.HasComponent(entityB);
 
             // Pair order is not fixed, so both arrangements are checked. The early return keeps a
-            // pair from counting twice.
-            if (isBulletA && isPlayerB)
+            // pair from counting twice; a flagged bullet has counted already, though its pair recurs
+            // each step until MeanieBulletSystem removes it.
+            if (isBulletA && isPlayerB && !BulletDamageGroup[entityA].didHitPlayer)
             {
                 Debug.Log("We Hit The Player");
                 CharacterControllerComponentData player = PlayerHealthGroup[entityB];
                 MeanieBulletDamage bullet = BulletDamageGroup[entityA];
-                // Added each time this pair is reported, not once per bullet.
+                // Added once per bullet.
                 player.HitCounter++;
                 // Flags the bullet so other code can react to the hit.
                 bullet.didHitPlayer = true;
@@ -73,7 +74,7 @@ public partial class PlayerHealthSystem : SystemBase
                 return;
             }
 
-            if (isBulletB && isPlayerA)
+            if (isBulletB && isPlayerA && !BulletDamageGroup[entityB].didHitPlayer)
             {
                 Debug.Log("We Hit The Player");
                 CharacterControllerComponentData player = PlayerHealthGroup[entityA];

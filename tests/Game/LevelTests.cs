@@ -189,6 +189,16 @@ public class LevelTests : GameHost
     }
 
     [Fact]
+    public void G10_ABulletCountsOneHitWithSeveralFixedStepsAFrame()
+    {
+        LoadLevel();
+        EngineHost.FrameDeltaTime = 1f / 20f; // three fixed steps a frame
+        RunUntil(() => Get<CharacterControllerComponentData>(Player).HitCounter > 0, 100);
+        EngineHost.RunFrames(3);
+        Assert.Equal(1, Get<CharacterControllerComponentData>(Player).HitCounter);
+    }
+
+    [Fact]
     public void G11_LastMeanieGoneShowsTheWinUIAndAddsTheBonusToTheElement()
     {
         LoadLevel("Earth");
