@@ -7,8 +7,9 @@ using Unity.Mathematics;
 using Unity.Physics.Systems;
 using Unity.Physics;
 
-[UpdateInGroup(typeof(FixedStepSimulationSystemGroup))]
-[UpdateAfter(typeof(PhysicsSystemGroup))]
+[UpdateInGroup(typeof(PhysicsSimulationGroup))]
+[UpdateAfter(typeof(PhysicsCreateBodyPairsGroup))]
+[UpdateBefore(typeof(PhysicsCreateContactsGroup))]
 public partial class EntityTargetHealthSystem : SystemBase
 {
     /// <summary>
@@ -24,7 +25,7 @@ public partial class EntityTargetHealthSystem : SystemBase
     }
 
     /// <summary>
-    /// Runs after the physics group so the body pairs job sees this step's contact pairs.
+    /// Runs between the body pairs and contacts stages, where the body pairs job sees this step's pairs.
     /// </summary>
     protected override void OnUpdate()
     {
@@ -77,6 +78,10 @@ public partial class EntityTargetHealthSystem : SystemBase
                 // ComponentLookup indexing returns a copy, so the changed struct must be written
                 // back.
                 TargetHealthGroup[CollisionEntityB] = targetHealth;
+                // The pair recurs each step the bullet stays in the target: its damage is spent on the
+                // first.
+                bulletDamage.Damage = 0;
+                BulletDamageGroup[CollisionEntityA] = bulletDamage;
                 
                 Debug.Log($"Entity A is Bullet, {targetHealth.Health}");
 
@@ -90,6 +95,8 @@ public partial class EntityTargetHealthSystem : SystemBase
                 targetHealth.isDead = targetHealth.Health <= 0;
 
                 TargetHealthGroup[CollisionEntityA] = targetHealth;
+                bulletDamage.Damage = 0;
+                BulletDamageGroup[CollisionEntityB] = bulletDamage;
                 Debug.Log($"Entity B is Bullet, {targetHealth.Health}");
 
             }

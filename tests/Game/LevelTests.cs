@@ -142,12 +142,16 @@ public class LevelTests : GameHost
         Assert.True(health.Rate > health.RateMin + 0.621f); // the baked generator is seeded
         var v = Get<PhysicsVelocity>(With<MeanieBulletDamage>()[0]).Linear;
         Assert.Equal(health.Strength, math.length(v), 3);
+        var toPlayer = Get<LocalTransform>(Player).Position - Get<LocalTransform>(With<MeanieBulletDamage>()[0]).Position;
+        Assert.True(math.dot(math.normalize(v), math.normalize(toPlayer)) > 0.9999f);
 
         // The target's centre, (-2, 11.1, -2), seen from the view at (0, 1.5, 0): 135 degrees left, 73.5 up.
         Look(-4.5f, 2.45f, 30);
         Hold(true);
         RunUntil(() => Get<EntityTargetHealth>(target).Health < 30, 30);
         Assert.Equal(20, Get<EntityTargetHealth>(target).Health); // one hit of the bullet's Damage, 10
+        EngineHost.RunFrames(5);
+        Assert.Equal(20, Get<EntityTargetHealth>(target).Health); // the bullet, still in the target, hit once
         Assert.False(Get<EntityTargetHealth>(target).isDead);
         RunUntil(() => Get<EntityTargetHealth>(target).isDead, 60);
         Hold(false);
@@ -182,6 +186,16 @@ public class LevelTests : GameHost
         EngineHost.Frame();
         Assert.Equal("0", Lives);
         Assert.True(ui.isOutOfLives && Find("GameOverPopUp").activeSelf);
+    }
+
+    [Fact]
+    public void G10_ABulletCountsOneHitWithSeveralFixedStepsAFrame()
+    {
+        LoadLevel();
+        EngineHost.FrameDeltaTime = 1f / 20f; // three fixed steps a frame
+        RunUntil(() => Get<CharacterControllerComponentData>(Player).HitCounter > 0, 100);
+        EngineHost.RunFrames(3);
+        Assert.Equal(1, Get<CharacterControllerComponentData>(Player).HitCounter);
     }
 
     [Fact]
@@ -220,6 +234,13 @@ public class LevelTests : GameHost
         var matrices = (Matrix4x4[])typeof(ProceduralGrass).GetField("matrices", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(grass);
         Assert.Equal(grass.grassCount, matrices.Length);
         Assert.All(matrices, m => Assert.True(Mathf.Abs(m.m03) <= 20f && Mathf.Abs(m.m23) <= 20f && m.m13 == 0f));
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        var dense = new GameObject("DenseGrass").AddComponent<ProceduralGrass>(); // the default 5000 instances
+        dense.grassMesh = grass.grassMesh;
+        dense.grassMaterial = grass.grassMaterial;
+        EngineHost.Frame();
+        Assert.Empty(errors);
 
         Entity Named(string name) => With<LocalTransform>().First(e => EM.GetName(e) == name);
         var before = (Get<LocalTransform>(Named("MovingBlock")).Position, Get<LocalTransform>(Named("SpinningBlock")).Rotation, Get<PostTransformMatrix>(Named("PulsingBlock")).Value);
