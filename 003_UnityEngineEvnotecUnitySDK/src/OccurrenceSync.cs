@@ -195,7 +195,11 @@ namespace UnityEngine.Evnotec.UnitySDK
             }
 
 
-            if (force | hasChanged)
+            // A non-root node placed under a non-occurrence object is put back below from the cache,
+            // so that placement must not overwrite the cached pose first.
+            bool illegalParent = !_wrapper.IsRoot && transform.parent != _parentUnity &&
+                                 (transform.parent == null || transform.parent.GetComponent<OccurrenceSync>() == null);
+            if ((force | hasChanged) && !illegalParent)
             {
                 _wrapper.SetFromTransform(transform);
                 RefreshAABB();
@@ -237,9 +241,9 @@ namespace UnityEngine.Evnotec.UnitySDK
                     {
                         if (_parentOccurrence != null)
                         {
-                            // Takes this subtree's weight off the old parent, that is the child
+                            // Takes this subtree's weight off the old parent, that is this node's
                             // references plus this node itself.
-                            _parentOccurrence.RemoveChildrenRef(_refChildrenCount + 1);
+                            _parentOccurrence.RemoveChildrenRef(_refCount + 1);
                         }
                         _parentOccurrence = newParentOcc;
                         // Adds this subtree's weight to the new parent. The engine is reparented
@@ -315,7 +319,11 @@ namespace UnityEngine.Evnotec.UnitySDK
                 }
                 if (this != null && this.gameObject != null)
                 {
-                    Destroy(this.gameObject);
+                    // Destroy may not be called in edit mode.
+                    if (Application.isPlaying)
+                        Destroy(this.gameObject);
+                    else
+                        DestroyImmediate(this.gameObject);
                 }
             }
         }
@@ -337,8 +345,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                 _parentOccurrence.RemoveChildrenRef(refed + 1);
                 if (this != null && this.gameObject != null)
                 {
-                    // DestroyImmediate is used here while RemoveRef uses Destroy. Both paths only
-                    // run on temporary, unreferenced nodes.
+                    // DestroyImmediate is used here while RemoveRef uses Destroy in play mode. Both
+                    // paths only run on temporary, unreferenced nodes.
                     DestroyImmediate(this.gameObject);
                 }
             }
@@ -410,7 +418,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 // When the wrapper is missing it is imported first. InstantiateOccurrence can
                 // return null if the occurrence cannot be found.
                 _occurrence = model.InstantiateOccurrence(this, temporary);
-                return _occurrence.TakeReference();
+                return _occurrence != null ? _occurrence.TakeReference() : null;
             }
 
             /// <summary>

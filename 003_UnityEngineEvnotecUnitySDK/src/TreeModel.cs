@@ -233,11 +233,16 @@ namespace UnityEngine.Evnotec.UnitySDK
                 DestroyTree();
                 if (Root.Occurrence != null)
                 {
-                    // Walks backwards because Destroy is deferred and the indices stay stable.
+                    // Walks backwards, so the indices stay valid whether Destroy defers or (in edit
+                    // mode, where Destroy may not be called) DestroyImmediate removes the child.
                     // Index i - 1 covers childCount-1 down to 0.
                     for (int i = Root.Occurrence.transform.childCount; i > 0; i--)
                     {
-                        GameObject.Destroy(Root.Occurrence.transform.GetChild(i - 1).gameObject);
+                        var child = Root.Occurrence.transform.GetChild(i - 1).gameObject;
+                        if (Application.isPlaying)
+                            GameObject.Destroy(child);
+                        else
+                            GameObject.DestroyImmediate(child);
                     }
                 }
 
@@ -627,7 +632,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 
         void ImportOccurrenceWrapper(uint occurrence, bool instantiate, bool temporary)
         {
-            Stack<uint> hierarchy = GetFullOccurrenceHierarchy(occurrence, _api.Scene.GetRoot());
+            Stack<uint> hierarchy = GetFullOccurrenceHierarchy(occurrence, Root.OccurrenceID);
             GenerateHierarchy(hierarchy, instantiate, temporary);
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Evnotec.API;
+using UnityEngine.Evnotec.Scene;
 using UnityEngine.Evnotec.UnitySDK;
 using Xunit;
 
@@ -51,6 +52,15 @@ public class SdkTreeTests : SdkHost
         EngineHost.Frame();
         Assert.Equal("True", api.Core.GetProperty(ids[sphere], "Visible"));
 
+        // Dragged under an object that is no occurrence, a non-root node goes back where it was.
+        var stray = new GameObject("Stray");
+        stray.transform.position = new Vector3(5f, 0f, 0f);
+        Live(pin).transform.SetParent(stray.transform, true);
+        EngineHost.Frame();
+        Assert.Same(Live(sphere).transform, Live(pin).transform.parent);
+        Near(new Vector3(0.5f, 0f, 0f), Live(pin).transform.localPosition);
+        Near(new Vector3(0.5f, 0f, 0f), api.Scene.GetLocalMatrix(ids[pin]).ToUnity().GetColumn(3));
+
         // A destroyed object goes at the end of its frame; the next Update deletes its occurrence.
         var model = handle.GetTreeModel();
         Object.Destroy(Live(cube).gameObject);
@@ -98,5 +108,41 @@ public class SdkTreeTests : SdkHost
         Assert.True(livePin != null);
         livePin.SetTemporary(true);
         Assert.True(livePin == null);
+    }
+
+    [Fact]
+    public void ATemporarySubtreeMovedToAnotherParentKeepsBothAliveUntilTheirLastReference()
+    {
+        // Depth 1: Assembly, Cube and Sphere come temporary with the instantiated Pin and Sphere.
+        handle.GenerateHierarchy(api.Scene.GetRoot(), 1);
+        var model = handle.GetTreeModel();
+        var pinRef = model.GetOccurrenceHandle(ids[pin]).Instantiate(model);
+        var sphereRef = model.GetOccurrenceHandle(ids[sphere]).Instantiate(model);
+        var (livePin, liveSphere, liveCube, liveAssembly) = (pinRef.Occurrence, sphereRef.Occurrence, Live(cube), Live(assembly));
+
+        liveCube.transform.SetParent(liveSphere.transform, false);
+        EngineHost.Frame();
+        Assert.True(liveAssembly != null && liveSphere != null && livePin != null);
+        Assert.Equal(ids[sphere], api.Scene.GetParent(ids[cube]));
+
+        Object.DestroyImmediate(pinRef);
+        Assert.True(livePin == null && liveCube == null && liveSphere != null);
+        Object.DestroyImmediate(sphereRef);
+        Assert.True(liveSphere == null && liveAssembly == null);
+    }
+
+    [Fact]
+    public void HandlesInstantiateBelowAModelRootUnderTheSceneRoot_AndAMissingOccurrenceGivesNull()
+    {
+        handle.GenerateHierarchy(ids[assembly], 1);
+        var model = handle.GetTreeModel();
+
+        var pinRef = model.GetOccurrenceHandle(ids[pin]).Instantiate(model);
+        Assert.Same(Live(cube).transform, pinRef.Occurrence.transform.parent);
+        Assert.Same(handle.transform, Live(cube).transform.parent);
+
+        var sphereHandle = model.GetOccurrenceHandle(ids[sphere]);
+        api.Scene.DeleteOccurrences(new OccurrenceList(new[] { ids[sphere] }));
+        Assert.Null(sphereHandle.Instantiate(model));
     }
 }

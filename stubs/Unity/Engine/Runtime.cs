@@ -54,6 +54,8 @@ namespace UnityEngine
 
         internal static bool s_quit;
         public static int targetFrameRate { get; set; } = -1;
+        // The host runs the player loop, so it is always in play mode, never the editor's edit mode.
+        public static bool isPlaying => true;
 
         public static void Quit() { if (!s_quit) { s_quit = true; quitting?.Invoke(); } }
 
