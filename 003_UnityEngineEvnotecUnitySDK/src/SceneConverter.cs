@@ -297,9 +297,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                 }
             }
 
-            // Baking always runs with the non-specular setting, because the flag is reset here
-            // before any material is baked.
-            _specular = false;
+            // The specular setting is read here, before any material is baked.
+            _specular = specularWorkflow == SpecularWorkflow.True;
             
             foreach (Renderer meshRenderer in renderers)
             {
@@ -585,9 +584,10 @@ namespace UnityEngine.Evnotec.UnitySDK
             for (int i = 0; i < meshList.length; i++)
             {
                 // This relies on the processed meshes coming back in the same order as the
-                // definitions were sent. Add throws if a mesh is mapped twice.
+                // definitions were sent. A mesh sent again for another skinned setup keeps its
+                // first processed mesh here; the skinned renderer finds its own in _rendererMap.
                 _meshMap1.Add(meshList[i], sharedMeshList[i]);
-                _meshMap2.Add(sharedMeshList[i], meshList[i]);
+                _meshMap2.TryAdd(sharedMeshList[i], meshList[i]);
                 // hash stays at 0 for non-skinned renderers, so only skinned renderers enter
                 // _rendererMap. SyncJoints looks them up there.
                 if (hashes[i] != 0)
@@ -662,7 +662,9 @@ namespace UnityEngine.Evnotec.UnitySDK
                     return;
                 }
 
-                if (_meshToPrototype.TryGetValue(mesh, out var prototype))
+                // A skinned renderer carries the processed mesh of its own skinned setup, so it does
+                // not instance a prototype made for another setup of the same mesh.
+                if (!(renderer is SkinnedMeshRenderer) && _meshToPrototype.TryGetValue(mesh, out var prototype))
                 {
                     Scene.SetPrototype(occurrence, prototype);
                 }
@@ -670,14 +672,14 @@ namespace UnityEngine.Evnotec.UnitySDK
                 {
                     // The indexer throws if the mesh was not sent by SendMeshes. Send only calls
                     // SendMeshes when Mesh sync is on, and that same flag guards this block.
-                    var id = _meshMap2[mesh];
+                    var id = renderer is SkinnedMeshRenderer skinned ? _rendererMap[GenerateRendererHash(skinned)] : _meshMap2[mesh];
                     var occurrences = Scene.AddComponent(occurrence, ComponentType.Mesh);
                     Scene.SetPartMesh(occurrences, id);
 
                     // The first occurrence that carries a given mesh becomes its prototype. Later
                     // occurrences with the same Mesh instance the prototype instead of adding
                     // another mesh component.
-                    _meshToPrototype[mesh] = occurrence;
+                    _meshToPrototype.TryAdd(mesh, occurrence);
                 }
 
                 // Subpart indices count only triangle and quad submeshes, because line and point
@@ -990,6 +992,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 
             entityToObject ??= new Dictionary<uint, Object>();
             occurrenceToGameObject ??= new Dictionary<uint, GameObject>();
+            _specular = specularWorkflow == SpecularWorkflow.True;
             
             var newRoot = UpdateHierarchy(root, null, entityToObject, occurrenceToGameObject, meshSyncType, newAssets);
 
@@ -1178,7 +1181,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                             Mesh mesh = null;
                             // A processed mesh already converted in this call is shared by every
                             // occurrence that uses it.
-                            if (entityToObject.TryGetValue(meshDefinitionExternalId, out var val))
+                            bool converted = entityToObject.TryGetValue(meshDefinitionExternalId, out var val);
+                            if (converted)
                             {
                                 mesh = val as Mesh;
                             }
@@ -1235,8 +1239,9 @@ namespace UnityEngine.Evnotec.UnitySDK
                             }
 
                             // Submeshes and materials are reordered together, so they must have
-                            // matching counts at this point.
-                            ReorderSubmeshes(mesh, meshDefinition, materials);
+                            // matching counts at this point. A mesh already converted in this call
+                            // has its submeshes in order, so only the materials are reordered.
+                            ReorderSubmeshes(mesh, meshDefinition, materials, !converted);
 
                             if (syncComponents.Contains(ComponentType.Joint) && meshDefinition.joints.length > 0)
                             {
@@ -1364,7 +1369,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             }
         }
         
-        private void ReorderSubmeshes(Mesh mesh, MeshDefinition pxzMesh, Material[] materials)
+        private void ReorderSubmeshes(Mesh mesh, MeshDefinition pxzMesh, Material[] materials, bool reorderMesh)
         {
             var subMeshIds = new List<KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>>();
             
@@ -1401,7 +1406,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                 materials[i] = subMeshIds[i].Value.Value;
             }
 
-            mesh.SetSubMeshes(tmpSubMeshes);
+            if (reorderMesh)
+                mesh.SetSubMeshes(tmpSubMeshes);
         }
         
         private Material[] RetrieveMaterialsFromUnity(uint occurrence, MeshDefinition meshDefinition, Dictionary<uint, Object> entityToObject, bool specularWorkflow, List<Object> newAssets)
@@ -1484,8 +1490,8 @@ namespace UnityEngine.Evnotec.UnitySDK
         {
             var materials = ExtractMaterials(occurrence, definition.dressedPolys.length, entityToObject);
             // ExtractMaterials only covers surface subparts, so line and point submeshes get the
-            // default materials. For example, submeshes Triangles, Lines, Triangles get material
-            // 0, the line default, then material 1.
+            // default materials. They are listed in definition order (polys, lines, then points),
+            // the order ReorderSubmeshes starts from, even when a shared mesh is already reordered.
             if (definition.lines.length > 0 ||
                 definition.points.length > 0) // Wireframe materials must match the sub-mesh count
             {
@@ -1493,7 +1499,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 uint id = 0;
                 for (var i = 0; i < mesh.subMeshCount; i++)
                 {
-                    var mt = mesh.GetTopology(i);
+                    var mt = i < definition.dressedPolys.length ? MeshTopology.Triangles : i < definition.dressedPolys.length + definition.lines.length ? MeshTopology.Lines : MeshTopology.Points;
                     switch (mt)
                     {
                         case MeshTopology.Lines:

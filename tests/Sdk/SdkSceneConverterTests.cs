@@ -120,21 +120,63 @@ public class SdkSceneConverterTests : SdkHost
         mesh.SetIndices(new[] { 0, 1, 1, 2 }, MeshTopology.Lines, 0);
         mesh.SetIndices(new[] { 0, 1, 2, 0, 2, 3 }, MeshTopology.Triangles, 1);
         mesh.SetIndices(new[] { 4, 5, 6, 7 }, MeshTopology.Quads, 2);
-        var go = new GameObject("Panel", typeof(MeshFilter), typeof(MeshRenderer));
-        go.GetComponent<MeshFilter>().sharedMesh = mesh;
+        // Two panels share the mesh, so the second reuses the mesh rebuilt for the first.
+        var panels = new GameObject("Panels");
         var materials = new[] { Paint("Wire", Color.black), Paint("Face", Color.red), Paint("Back", Color.blue) };
-        go.GetComponent<MeshRenderer>().sharedMaterials = materials;
-
-        var back = converter.ToUnity(converter.ToEvnotec(go, true, MaterialSyncType.SyncMeshMaterial));
-
-        var got = back.GetComponent<MeshFilter>().sharedMesh;
-        Assert.Equal(3, got.subMeshCount);
-        for (int s = 0; s < 3; s++)
+        for (int i = 0; i < 2; i++)
         {
-            Assert.Equal(mesh.GetTopology(s), got.GetTopology(s));
-            Assert.Equal(mesh.GetIndices(s), got.GetIndices(s));
+            var go = new GameObject("Panel", typeof(MeshFilter), typeof(MeshRenderer));
+            go.transform.SetParent(panels.transform);
+            go.GetComponent<MeshFilter>().sharedMesh = mesh;
+            go.GetComponent<MeshRenderer>().sharedMaterials = materials;
         }
-        Assert.Equal(materials, back.GetComponent<MeshRenderer>().sharedMaterials);
+
+        var back = converter.ToUnity(converter.ToEvnotec(panels, true, MaterialSyncType.SyncMeshMaterial));
+
+        foreach (Transform panel in back.transform)
+        {
+            var got = panel.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(3, got.subMeshCount);
+            for (int s = 0; s < 3; s++)
+            {
+                Assert.Equal(mesh.GetTopology(s), got.GetTopology(s));
+                Assert.Equal(mesh.GetIndices(s), got.GetIndices(s));
+            }
+            Assert.Equal(materials, panel.GetComponent<MeshRenderer>().sharedMaterials);
+        }
+        Assert.Equal(2, back.transform.childCount);
+
+        // Unsynced materials come from the engine: the line submesh gets the default line material.
+        converter.Reset();
+        foreach (Transform panel in converter.ToUnity(converter.ToEvnotec(panels)).transform)
+        {
+            var got = panel.GetComponent<MeshFilter>().sharedMesh;
+            var gotMaterials = panel.GetComponent<MeshRenderer>().sharedMaterials;
+            for (int s = 0; s < 3; s++)
+                Assert.Equal(got.GetTopology(s) == MeshTopology.Lines, gotMaterials[s] == converter.LineMaterialDefault);
+        }
+    }
+
+    [Fact]
+    public void SkinnedRenderersSharingAMeshWithOtherBonesKeepTheirOwnBones()
+    {
+        var rig = new GameObject("Rig");
+        var mesh = cube.GetComponent<MeshFilter>().sharedMesh;
+        for (int i = 0; i < 2; i++)
+        {
+            var bone = new GameObject("Bone" + i).transform;
+            bone.SetParent(rig.transform);
+            var skin = new GameObject("Skin" + i).AddComponent<SkinnedMeshRenderer>();
+            skin.transform.SetParent(rig.transform);
+            skin.sharedMesh = mesh;
+            skin.sharedMaterial = cube.GetComponent<MeshRenderer>().sharedMaterial;
+            skin.bones = new[] { bone };
+        }
+
+        var back = converter.ToUnity(converter.ToEvnotec(rig)).transform;
+
+        for (int i = 0; i < 2; i++)
+            Assert.Equal("Bone" + i, back.Find("Skin" + i).GetComponent<SkinnedMeshRenderer>().bones.Single().name);
     }
 
     [Fact]
