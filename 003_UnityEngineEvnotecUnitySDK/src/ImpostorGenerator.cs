@@ -177,14 +177,14 @@ namespace UnityEngine.Evnotec.UnitySDK
                 {
                     localToWorldMatrices[j] = renderers[j].localToWorldMatrix;
 
-                    // A SkinnedMeshRenderer has no MeshFilter, so it contributes an empty vertex
-                    // array here.
+                    // A SkinnedMeshRenderer has no MeshFilter, so its shared mesh gives the vertices.
                     MeshFilter meshFilter = renderers[j].GetComponent<MeshFilter>();
-                    bool hasVertices = !(renderers[j] == null || meshFilter == null || meshFilter.sharedMesh == null);
+                    Mesh sharedMesh = renderers[j] is SkinnedMeshRenderer skinned ? skinned.sharedMesh : meshFilter != null ? meshFilter.sharedMesh : null;
+                    bool hasVertices = !(renderers[j] == null || sharedMesh == null);
 
                     if (hasVertices)
                     {
-                        vertices[j] = meshFilter.sharedMesh.vertices;
+                        vertices[j] = sharedMesh.vertices;
                     }
                     else
                     {
@@ -254,10 +254,11 @@ namespace UnityEngine.Evnotec.UnitySDK
                 normals[i] = inverseTransposeTransform * new Vector4(normals[i].x, normals[i].y, normals[i].z, 0.0f);
             }
 
+            // Tangents lie in the surface, so they follow the model matrix itself; w keeps its sign.
             for (int i = 0; i < tangents.Length; i++)
             {
-                Vector3 tangent = new Vector3(tangents[i].x, tangents[i].y, tangents[i].z).normalized;
-                tangents[i] = inverseTransposeTransform * new Vector4(tangent.x, tangent.y, tangent.z, tangents[i].w);
+                Vector3 tangent = ((Vector3)(transform * new Vector4(tangents[i].x, tangents[i].y, tangents[i].z, 0.0f))).normalized;
+                tangents[i] = new Vector4(tangent.x, tangent.y, tangent.z, tangents[i].w);
             }
 
             mesh.vertices = vertices;
@@ -443,6 +444,9 @@ namespace UnityEngine.Evnotec.UnitySDK
                     TextureUtilities.PackTexture(rts[2], rts[2], 8, packerMaterial, rts[2]);
                 }
 
+                // The textures made by the caller are replaced below, so they are destroyed first.
+                foreach (var texture in outputTextures)
+                    Object.DestroyImmediate(texture);
                 outputTextures[0] = TextureUtilities.RenderTextureToTexture2D(rts[0], "Albedo&Occlusion", false);
                 outputTextures[1] = TextureUtilities.RenderTextureToTexture2D(rts[4], "Metallic&Smoothness", false);
                 outputTextures[2] = TextureUtilities.RenderTextureToTexture2D(rts[5], "Normals", false);
@@ -525,14 +529,16 @@ namespace UnityEngine.Evnotec.UnitySDK
                 if (renderers[nbMeshes] != null && renderers[nbMeshes].enabled)
                 {
                     MeshFilter meshFilter = renderers[nbMeshes].GetComponent<MeshFilter>();
+                    // A SkinnedMeshRenderer has no MeshFilter; its shared mesh is drawn.
+                    Mesh sharedMesh = renderers[nbMeshes] is SkinnedMeshRenderer skinned ? skinned.sharedMesh : meshFilter != null ? meshFilter.sharedMesh : null;
 
-                    bool isValid = meshFilter != null && meshFilter.sharedMesh != null;
+                    bool isValid = sharedMesh != null;
 
                     if (isValid)
                     {
                         if (renderers[nbMeshes].localToWorldMatrix.determinant < 0.0f)
                         {
-                            Mesh copyMesh = Object.Instantiate(meshFilter.sharedMesh);
+                            Mesh copyMesh = Object.Instantiate(sharedMesh);
                             ApplyTransform(copyMesh, renderers[nbMeshes].localToWorldMatrix);
                             toDeleteList.Add(copyMesh);
                             meshes[nbMeshes] = copyMesh;
@@ -540,7 +546,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                         }
                         else
                         {
-                            meshes[nbMeshes] = meshFilter.sharedMesh;
+                            meshes[nbMeshes] = sharedMesh;
                             transforms[nbMeshes] = renderers[nbMeshes].localToWorldMatrix;
                         }
                         

@@ -104,12 +104,16 @@ public class SdkBakingTests : SdkHost
         hidden.transform.localScale = Vector3.one * 100f;
         hidden.SetActive(false);
         new GameObject("No mesh", typeof(MeshFilter), typeof(MeshRenderer)).transform.SetParent(root.transform);
+        var skin = new GameObject("Skinned").AddComponent<SkinnedMeshRenderer>();
+        skin.sharedMesh = valid.GetComponent<MeshFilter>().sharedMesh;
+        skin.transform.SetParent(root.transform);
 
         var impostor = ImpostorGenerator.Run(root, ImpostorGenerator.Type.Octahedron, 16, 2);
         Assert.InRange(impostor.GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_OctahedronDiameter"), 1f, 1.75f);
         Near(Vector3.zero, impostor.transform.position);
 
         Object.DestroyImmediate(valid);
+        Object.DestroyImmediate(skin.gameObject);
         var empty = ImpostorGenerator.Run(root, ImpostorGenerator.Type.Octahedron, 16, 2);
         Assert.Equal("Impostor", empty.name);
         Assert.Null(empty.GetComponent<MeshFilter>());
