@@ -100,6 +100,9 @@ namespace UnityEngine.Evnotec.UnitySDK
 				commandBuffer.SetRenderTarget(rtIDs, result[(int)TextureIndices.Depth]);
 				commandBuffer.ClearRenderTarget(true, true, Color.clear, 1.0f);
 				commandBuffer.SetViewProjectionMatrices(rc.view, rc.proj);
+				// Only the first opacity render of a constellation clears its target, so the
+				// opacity texture holds every mesh and material drawn.
+				bool clearOpacity = true;
 				for (int i = 0; i < rc.meshes.Length; i++)
 				{
 					if (rc.meshes[i] == null)
@@ -110,7 +113,8 @@ namespace UnityEngine.Evnotec.UnitySDK
 
 						if (renderOpacity)
 						{
-							RenderOpacity(rc.proj, rc.view, rc.meshes[i], rc.materials[i][j], result[(int)TextureIndices.All]);
+							RenderOpacity(rc.proj, rc.view, rc.meshes[i], rc.transforms[i], rc.materials[i][j], result[(int)TextureIndices.All], clearOpacity);
+							clearOpacity = false;
 						}
 
 						// FindDeferredPass returns -1 when no pass name matches, and DrawMesh then
@@ -173,7 +177,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 			return deferredPass;
 		}
 
-		private void RenderOpacity(Matrix4x4 proj, Matrix4x4 view, Mesh mesh, Material material, RenderTexture target)
+		private void RenderOpacity(Matrix4x4 proj, Matrix4x4 view, Mesh mesh, Matrix4x4 matrix, Material material, RenderTexture target, bool clear)
 		{
 			var cameraGo = new GameObject("Temp opacity camera");
 			var camera = cameraGo.AddComponent<Camera>();
@@ -187,10 +191,12 @@ namespace UnityEngine.Evnotec.UnitySDK
 				RenderSettings.skybox = null;
 				camera.targetTexture = target;
 				camera.backgroundColor = Color.magenta;
-				camera.clearFlags = CameraClearFlags.SolidColor;
+				camera.clearFlags = clear ? CameraClearFlags.SolidColor : CameraClearFlags.Nothing;
 				camera.projectionMatrix = proj;
 				camera.worldToCameraMatrix = view;
 				meshFilter.sharedMesh = mesh;
+				// The mesh is placed as the G-buffer draw places it.
+				renderer.transform.SetFromLocalMatrix(matrix);
 				renderer.GetComponent<MeshRenderer>().sharedMaterial = material;
 				renderer.gameObject.layer = CAMERA_LAYER;
 				camera.cullingMask = 1 << CAMERA_LAYER;

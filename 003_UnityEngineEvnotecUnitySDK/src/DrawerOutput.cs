@@ -87,6 +87,8 @@ namespace UnityEngine.Evnotec.UnitySDK
             {
                 UnityEngine.Object.DestroyImmediate(commonMaterial);
                 UnityEngine.Object.DestroyImmediate(URPMaterial);
+                foreach (var texture in packedTextures)
+                    RenderTexture.ReleaseTemporary(texture);
                 drawer.Dispose();
                 throw ex;
             }
