@@ -22,7 +22,7 @@ public class DisplayShotCounterUI : MonoBehaviour, IReceiveEntity
 
     private Entity m_CharacterEntity;
     private Entity m_CharacterGunEntity;
-    private int currentLives;
+    private int lastShotCounter;
     private int HitCounter;
     private int DamageCounter;
     public bool isOutOfLives;
@@ -39,7 +39,7 @@ public class DisplayShotCounterUI : MonoBehaviour, IReceiveEntity
         }
 
         ShotCounterText.text = lives.ToString();
-        currentLives = 0;
+        lastShotCounter = 0;
         DamagedIcon.SetActive(false);
     }
 
@@ -88,8 +88,7 @@ public class DisplayShotCounterUI : MonoBehaviour, IReceiveEntity
 
         // After game over the position is still tracked, but the counter is frozen.
         if (isOutOfLives) return;
-        // currentLives holds the last shot count seen, not a lives value.
-        if (currentLives != gun.ShotCounter)
+        if (lastShotCounter != gun.ShotCounter)
         {
             UpdateLives(gun);
         }
@@ -108,7 +107,7 @@ public class DisplayShotCounterUI : MonoBehaviour, IReceiveEntity
     {
         int displayNo = lives - gun.ShotCounter - GetDamageDifferece();
         ShotCounterText.text = displayNo.ToString();
-        currentLives = gun.ShotCounter;
+        lastShotCounter = gun.ShotCounter;
 
         // Game over starts once, because isOutOfLives stops later updates.
         if (displayNo <= 0)

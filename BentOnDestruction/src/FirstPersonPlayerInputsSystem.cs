@@ -21,7 +21,7 @@ public partial class FirstPersonPlayerInputsSystem : SystemBase
     {
         uint tick= SystemAPI.GetSingleton<FixedTickSystem.Singleton>().Tick;
 
-        foreach (var (input, playerArray) in SystemAPI.Query<RefRW<FirstPersonPlayerInputs>, FirstPersonPlayer>().WithAll<FirstPersonPlayer>())
+        foreach (var (input, player) in SystemAPI.Query<RefRW<FirstPersonPlayerInputs>, FirstPersonPlayer>().WithAll<FirstPersonPlayer>())
         {
             // Each axis is -1, 0 or 1. Opposite keys cancel, so D with A gives x 0.
             input.ValueRW.MoveInput = new float2(

@@ -140,13 +140,13 @@ namespace BentOnDestruction.Scripts.Generator
             var memberByNo = memberData.ToDictionary(md => md.MemberNo, md => md);
 
             // Helper: get consistent pair ID
-            string GetPairID(MemberData qn, MemberData qx)
+            string GetPairID(MemberData a, MemberData b)
             {
                 // Ordinal ordering makes the ID the same whichever member comes first. For members
                 // "2" and "10" both orders give "10-2", because '1' sorts before '2'.
-                return string.CompareOrdinal(qn.MemberNo, qx.MemberNo) < 0
-                    ? $"{qn.MemberNo}-{qx.MemberNo}"
-                    : $"{qx.MemberNo}-{qn.MemberNo}";
+                return string.CompareOrdinal(a.MemberNo, b.MemberNo) < 0
+                    ? $"{a.MemberNo}-{b.MemberNo}"
+                    : $"{b.MemberNo}-{a.MemberNo}";
             }
 
             // Helper: colors the .Node_X GameObject

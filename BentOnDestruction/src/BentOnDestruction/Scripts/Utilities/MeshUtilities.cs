@@ -25,8 +25,8 @@ namespace BentOnDestruction.Scripts.Utilities
             meshObject.transform.SetParent(null);
 
             // Create a copy of the mesh to avoid modifying the original
-            var originalMesh = Object.Instantiate(meshFilter.sharedMesh);
-            var vertices = originalMesh.vertices;
+            var meshCopy = Object.Instantiate(meshFilter.sharedMesh);
+            var vertices = meshCopy.vertices;
 
             // Calculate center in local space
             var center = new Vector3(
@@ -38,9 +38,9 @@ namespace BentOnDestruction.Scripts.Utilities
             // Offset all vertices by the center (moving pivot to center)
             for (var i = 0; i < vertices.Length; i++) vertices[i] -= center;
 
-            originalMesh.vertices = vertices;
-            originalMesh.RecalculateBounds();
-            meshFilter.sharedMesh = originalMesh;
+            meshCopy.vertices = vertices;
+            meshCopy.RecalculateBounds();
+            meshFilter.sharedMesh = meshCopy;
 
             // Calculate where the new pivot should be in world space
             var worldPivotOffset = meshObject.transform.TransformPoint(center) - meshObject.transform.position;
