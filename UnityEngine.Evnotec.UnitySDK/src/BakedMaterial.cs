@@ -114,9 +114,9 @@ namespace UnityEngine.Evnotec.UnitySDK
 		
 			int kernel = computeShader.FindKernel("CSMain");
 			ComputeBuffer resultBuffer = new ComputeBuffer(1, sizeof(uint));
-			uint[] texSizeResult = new uint[1];
+			uint[] equalCountData = new uint[1];
 			// Zeroes the counter before the dispatch.
-			resultBuffer.SetData(texSizeResult);
+			resultBuffer.SetData(equalCountData);
 		
 			computeShader.SetVector("reference", color);
 			computeShader.SetTexture(kernel, "image", texture);
@@ -125,11 +125,11 @@ namespace UnityEngine.Evnotec.UnitySDK
 			// width × height, e.g. 262144 for 512×512.
 			computeShader.Dispatch(kernel, texture.width, texture.height, 1);
 		
-			resultBuffer.GetData(texSizeResult);
-			uint equalCount = texSizeResult[0];
+			resultBuffer.GetData(equalCountData);
+			uint equalCount = equalCountData[0];
 			resultBuffer.Dispose();
 		
-			if ((ulong)equalCount != (ulong)textureSize)
+			if (equalCount != textureSize)
 				return false;
 		
 			return true;

@@ -149,17 +149,15 @@ namespace UnityEngine.Evnotec.UnitySDK
 
 		private DrawerOutput SetCurrentRenderTarget(int resolution, int depth)
 		{
-			// The array order below must match TextureIndices. For example, rt_1 is
-			// AlbedoMaterialFlags (0), rt_3 is NormalsSmoothness (2), rt_0 is Depth (4) and rt_all
-			// is All (5).
-			var rt_0 = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.Depth);
-			var rt_1 = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32);
-			var rt_2 = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32);
-			var rt_3 = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGBHalf);
-			var rt_4 = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.DefaultHDR);
-			var rt_all = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32); // all texture for opacity result -5
+			// The array order below must match TextureIndices.
+			var depthTexture = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.Depth);
+			var albedoMaterialFlags = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32);
+			var specularOcclusion = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32);
+			var normalsSmoothness = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGBHalf);
+			var emissiveGiLighting = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.DefaultHDR);
+			var opacityTexture = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGB32); // all texture for opacity result -5
 
-			var result = new DrawerOutput(this, resolution, depth, new RenderTexture[] { rt_1, rt_2, rt_3, rt_4, rt_0, rt_all });
+			var result = new DrawerOutput(this, resolution, depth, new RenderTexture[] { albedoMaterialFlags, specularOcclusion, normalsSmoothness, emissiveGiLighting, depthTexture, opacityTexture });
 			results.Add(result);
 			return result;
 		}
@@ -181,8 +179,8 @@ namespace UnityEngine.Evnotec.UnitySDK
 		{
 			var cameraGo = new GameObject("Temp opacity camera");
 			var camera = cameraGo.AddComponent<Camera>();
-			var renderer = new GameObject("Temp opacity mesh", typeof(MeshRenderer), typeof(MeshFilter));
-			var meshFilter = renderer.GetComponent<MeshFilter>();
+			var meshGo = new GameObject("Temp opacity mesh", typeof(MeshRenderer), typeof(MeshFilter));
+			var meshFilter = meshGo.GetComponent<MeshFilter>();
 
 			try
 			{
@@ -196,9 +194,9 @@ namespace UnityEngine.Evnotec.UnitySDK
 				camera.worldToCameraMatrix = view;
 				meshFilter.sharedMesh = mesh;
 				// The mesh is placed as the G-buffer draw places it.
-				renderer.transform.SetFromLocalMatrix(matrix);
-				renderer.GetComponent<MeshRenderer>().sharedMaterial = material;
-				renderer.gameObject.layer = CAMERA_LAYER;
+				meshGo.transform.SetFromLocalMatrix(matrix);
+				meshGo.GetComponent<MeshRenderer>().sharedMaterial = material;
+				meshGo.gameObject.layer = CAMERA_LAYER;
 				camera.cullingMask = 1 << CAMERA_LAYER;
 				camera.Render();
 				camera.Render();
@@ -210,12 +208,12 @@ namespace UnityEngine.Evnotec.UnitySDK
 				// rethrows.
 				RenderSettings.skybox = skybox;
 				GameObject.DestroyImmediate(cameraGo);
-				GameObject.DestroyImmediate(renderer);
+				GameObject.DestroyImmediate(meshGo);
 				throw e;
 			}
 
 			GameObject.DestroyImmediate(cameraGo);
-			GameObject.DestroyImmediate(renderer);
+			GameObject.DestroyImmediate(meshGo);
 		}
 	}
 }

@@ -49,36 +49,36 @@ namespace UnityEngine.Evnotec.UnitySDK
             try
             {
                 packedTextures[(int)IndicesPBR.AmbientOcclusion] = RenderTexture.GetTemporary(resolution, resolution, depth, GraphicsFormat.R8G8B8A8_UNorm);
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.AmbientOcclusion], packedTextures[(int)IndicesPBR.AmbientOcclusion], 0, commonMaterial);
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.SpecularOcclusion], packedTextures[(int)IndicesPBR.AmbientOcclusion], 0, commonMaterial);
 
-                // Packs the Depth layer onto itself; the Roughness and Normal steps below read its
-                // result, so it must run before them.
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.Depth], renderTextures[(int)IndicesPBR.Depth], 0, URPMaterial);
+                // Packs the NormalsSmoothness layer onto itself; the Roughness and Normal steps below
+                // read its result, so it must run before them.
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness], renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness], 0, URPMaterial);
 
                 // Roughness is built before Metallic because the Metallic pass takes it as an
                 // extra input.
-                packedTextures[(int)IndicesPBR.Roughness] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)IndicesPBR.Depth].format);
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.Depth], packedTextures[(int)IndicesPBR.Roughness], 1, commonMaterial);
+                packedTextures[(int)IndicesPBR.Roughness] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness].format);
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness], packedTextures[(int)IndicesPBR.Roughness], 1, commonMaterial);
 
                 packedTextures[(int)IndicesPBR.Metallic] = RenderTexture.GetTemporary(resolution, resolution, depth, GraphicsFormat.R8G8B8A8_UNorm);
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.AmbientOcclusion], packedTextures[(int)IndicesPBR.Metallic], 1, URPMaterial, packedTextures[(int)IndicesPBR.Roughness]);
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.SpecularOcclusion], packedTextures[(int)IndicesPBR.Metallic], 1, URPMaterial, packedTextures[(int)IndicesPBR.Roughness]);
                 
-                packedTextures[(int)IndicesPBR.Albedo] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)IndicesPBR.Albedo].format);
-                Graphics.CopyTexture(renderTextures[(int)IndicesPBR.Albedo], packedTextures[(int)IndicesPBR.Albedo]);
+                packedTextures[(int)IndicesPBR.Albedo] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)Drawer.TextureIndices.AlbedoMaterialFlags].format);
+                Graphics.CopyTexture(renderTextures[(int)Drawer.TextureIndices.AlbedoMaterialFlags], packedTextures[(int)IndicesPBR.Albedo]);
 
-                packedTextures[(int)IndicesPBR.Normal] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)IndicesPBR.Depth].format);
-                Graphics.CopyTexture(renderTextures[(int)IndicesPBR.Depth], packedTextures[(int)IndicesPBR.Normal]);
+                packedTextures[(int)IndicesPBR.Normal] = RenderTexture.GetTemporary(resolution, resolution, depth, renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness].format);
+                Graphics.CopyTexture(renderTextures[(int)Drawer.TextureIndices.NormalsSmoothness], packedTextures[(int)IndicesPBR.Normal]);
 
                 packedTextures[(int)IndicesPBR.Emissive] = RenderTexture.GetTemporary(resolution, resolution, depth, SystemInfo.GetGraphicsFormat(DefaultFormat.HDR));
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.Emissive], packedTextures[(int)IndicesPBR.Emissive], 6, commonMaterial);
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.EmissiveGiLighting], packedTextures[(int)IndicesPBR.Emissive], 6, commonMaterial);
 
                 packedTextures[(int)IndicesPBR.Opacity] = RenderTexture.GetTemporary(resolution, resolution, depth, GraphicsFormat.R8G8B8A8_UNorm);
-                TextureUtilities.PackTexture(renderTextures[(int)IndicesPBR.Normal], packedTextures[(int)IndicesPBR.Opacity], 7, commonMaterial);
+                TextureUtilities.PackTexture(renderTextures[(int)Drawer.TextureIndices.All], packedTextures[(int)IndicesPBR.Opacity], 7, commonMaterial);
 
                 packedTextures[(int)IndicesPBR.Depth] = RenderTexture.GetTemporary(resolution, resolution, depth, RenderTextureFormat.ARGBHalf);
-                // Source and target are the same fresh temporary here, with the Metallic layer as
-                // the extra input.
-                TextureUtilities.PackTexture(packedTextures[(int)IndicesPBR.Depth], packedTextures[(int)IndicesPBR.Depth], 8, commonMaterial, renderTextures[(int)IndicesPBR.Metallic]);
+                // Source and target are the same fresh temporary here, with the Depth layer as the
+                // extra input.
+                TextureUtilities.PackTexture(packedTextures[(int)IndicesPBR.Depth], packedTextures[(int)IndicesPBR.Depth], 8, commonMaterial, renderTextures[(int)Drawer.TextureIndices.Depth]);
 
                 UnityEngine.Object.DestroyImmediate(commonMaterial);
                 UnityEngine.Object.DestroyImmediate(URPMaterial);

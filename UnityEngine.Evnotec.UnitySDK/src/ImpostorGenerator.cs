@@ -419,12 +419,12 @@ namespace UnityEngine.Evnotec.UnitySDK
             var packerMaterial = new Material(Shader.Find("Evnotec/ImpostorPacker"));
             try
             {
-                TextureUtilities.PackTexture(rts[4], rts[4], 2, packerMaterial, rts[7]);
-                TextureUtilities.PackTexture(rts[4], rts[4], 6, packerMaterial, null);
-                TextureUtilities.PackTexture(rts[5], rts[5], 7, packerMaterial, rts[2]);
-                TextureUtilities.PackTexture(rts[3], rts[3], 0, packerMaterial, null);
+                TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Metallic], rts[(int)DrawerOutput.IndicesPBR.Metallic], 2, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Roughness]);
+                TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Metallic], rts[(int)DrawerOutput.IndicesPBR.Metallic], 6, packerMaterial, null);
+                TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Normal], rts[(int)DrawerOutput.IndicesPBR.Normal], 7, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Depth]);
+                TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Emissive], rts[(int)DrawerOutput.IndicesPBR.Emissive], 0, packerMaterial, null);
 
-                TextureUtilities.PackTexture(rts[0], rts[0], 5, packerMaterial, rts[1]);
+                TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Albedo], rts[(int)DrawerOutput.IndicesPBR.Albedo], 5, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.AmbientOcclusion]);
 
                 // Dilation repeats resolution/(frames*8) times. For example, 2048/(16*8) gives 16
                 // passes, which spreads color into empty texels around each tile.
@@ -435,23 +435,23 @@ namespace UnityEngine.Evnotec.UnitySDK
                     packerMaterial.SetInt("_Frames", frames);
                     
                     packerMaterial.SetFloat("_DilateAlpha", 0.0f);
-                    TextureUtilities.PackTexture(rts[5], rts[5], 8, packerMaterial, rts[2]);
+                    TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Normal], rts[(int)DrawerOutput.IndicesPBR.Normal], 8, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Depth]);
 
                     packerMaterial.SetFloat("_DilateAlpha", 1.0f);
-                    TextureUtilities.PackTexture(rts[0], rts[0], 8, packerMaterial, rts[2]);
-                    TextureUtilities.PackTexture(rts[4], rts[4], 8, packerMaterial, rts[2]);
+                    TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Albedo], rts[(int)DrawerOutput.IndicesPBR.Albedo], 8, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Depth]);
+                    TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Metallic], rts[(int)DrawerOutput.IndicesPBR.Metallic], 8, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Depth]);
                     
-                    TextureUtilities.PackTexture(rts[2], rts[2], 8, packerMaterial, rts[2]);
+                    TextureUtilities.PackTexture(rts[(int)DrawerOutput.IndicesPBR.Depth], rts[(int)DrawerOutput.IndicesPBR.Depth], 8, packerMaterial, rts[(int)DrawerOutput.IndicesPBR.Depth]);
                 }
 
                 // The textures made by the caller are replaced below, so they are destroyed first.
                 foreach (var texture in outputTextures)
                     Object.DestroyImmediate(texture);
-                outputTextures[0] = TextureUtilities.RenderTextureToTexture2D(rts[0], "Albedo&Occlusion", false);
-                outputTextures[1] = TextureUtilities.RenderTextureToTexture2D(rts[4], "Metallic&Smoothness", false);
-                outputTextures[2] = TextureUtilities.RenderTextureToTexture2D(rts[5], "Normals", false);
-                outputTextures[3] = TextureUtilities.RenderTextureToTexture2D(rts[3], "Emission", false);
-                outputTextures[4] = TextureUtilities.RenderTextureToTexture2D(rts[2], "Depth", false);
+                outputTextures[(int)TextureIndices.AlbedoOcclusion] = TextureUtilities.RenderTextureToTexture2D(rts[(int)DrawerOutput.IndicesPBR.Albedo], "Albedo&Occlusion", false);
+                outputTextures[(int)TextureIndices.MetallicSmoothness] = TextureUtilities.RenderTextureToTexture2D(rts[(int)DrawerOutput.IndicesPBR.Metallic], "Metallic&Smoothness", false);
+                outputTextures[(int)TextureIndices.Normals] = TextureUtilities.RenderTextureToTexture2D(rts[(int)DrawerOutput.IndicesPBR.Normal], "Normals", false);
+                outputTextures[(int)TextureIndices.Emissive] = TextureUtilities.RenderTextureToTexture2D(rts[(int)DrawerOutput.IndicesPBR.Emissive], "Emission", false);
+                outputTextures[(int)TextureIndices.Depth] = TextureUtilities.RenderTextureToTexture2D(rts[(int)DrawerOutput.IndicesPBR.Depth], "Depth", false);
             } 
             catch (System.Exception e)
             {
@@ -523,31 +523,31 @@ namespace UnityEngine.Evnotec.UnitySDK
             materials = new Material[renderers.Length][];
             meshes = new Mesh[renderers.Length];
             transforms = new Matrix4x4[renderers.Length];
-            for (int nbMeshes = 0; nbMeshes < renderers.Length; nbMeshes++)
+            for (int i = 0; i < renderers.Length; i++)
             {
-                materials[nbMeshes] = renderers[nbMeshes].sharedMaterials;
-                if (renderers[nbMeshes] != null && renderers[nbMeshes].enabled)
+                materials[i] = renderers[i].sharedMaterials;
+                if (renderers[i] != null && renderers[i].enabled)
                 {
-                    MeshFilter meshFilter = renderers[nbMeshes].GetComponent<MeshFilter>();
+                    MeshFilter meshFilter = renderers[i].GetComponent<MeshFilter>();
                     // A SkinnedMeshRenderer has no MeshFilter; its shared mesh is drawn.
-                    Mesh sharedMesh = renderers[nbMeshes] is SkinnedMeshRenderer skinned ? skinned.sharedMesh : meshFilter != null ? meshFilter.sharedMesh : null;
+                    Mesh sharedMesh = renderers[i] is SkinnedMeshRenderer skinned ? skinned.sharedMesh : meshFilter != null ? meshFilter.sharedMesh : null;
 
                     bool isValid = sharedMesh != null;
 
                     if (isValid)
                     {
-                        if (renderers[nbMeshes].localToWorldMatrix.determinant < 0.0f)
+                        if (renderers[i].localToWorldMatrix.determinant < 0.0f)
                         {
                             Mesh copyMesh = Object.Instantiate(sharedMesh);
-                            ApplyTransform(copyMesh, renderers[nbMeshes].localToWorldMatrix);
+                            ApplyTransform(copyMesh, renderers[i].localToWorldMatrix);
                             toDeleteList.Add(copyMesh);
-                            meshes[nbMeshes] = copyMesh;
-                            transforms[nbMeshes] = Matrix4x4.identity;
+                            meshes[i] = copyMesh;
+                            transforms[i] = Matrix4x4.identity;
                         }
                         else
                         {
-                            meshes[nbMeshes] = sharedMesh;
-                            transforms[nbMeshes] = renderers[nbMeshes].localToWorldMatrix;
+                            meshes[i] = sharedMesh;
+                            transforms[i] = renderers[i].localToWorldMatrix;
                         }
                         
                     }
@@ -616,7 +616,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             return Vector3.Normalize(new Vector3(x, 1.0f - Mathf.Abs(x) - Mathf.Abs(y), y));
         }
 
-        static GameObject CreateImpostor(GameObject original, Texture2D[] textures, Type type, int atlasSize, float diameter, Mesh customMesh = null)
+        static GameObject CreateImpostor(GameObject original, Texture2D[] textures, Type type, int framesXY, float diameter, Mesh customMesh = null)
         {
             GameObject impostor = new GameObject(original.name + "_Impostor",
                                                  typeof(MeshFilter),
@@ -632,7 +632,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             
             impostor.GetComponent<MeshFilter>().sharedMesh = mesh;
 
-            Material material = CreateMaterial(textures, type, atlasSize, diameter, customMesh != null);
+            Material material = CreateMaterial(textures, type, framesXY, diameter, customMesh != null);
 
             impostor.GetComponent<MeshRenderer>().sharedMaterial = material;
             return impostor;
@@ -655,16 +655,16 @@ namespace UnityEngine.Evnotec.UnitySDK
             return new Mesh { vertices = vertices, triangles = indices, uv = uvs, bounds = bounds };
         }
         
-        static Material CreateMaterial(Texture2D[] textures, Type type, int atlasSize, float diameter, bool customMesh)
+        static Material CreateMaterial(Texture2D[] textures, Type type, int framesXY, float diameter, bool customMesh)
         {
             var result = new Material(Shader.Find("Shader Graphs/ImpostorGraph"));
             
             result.SetFloat("_Clip", 0.4f);
-            result.SetTexture(Shader.PropertyToID("_ImpostorAlbedoOcclusion"), textures[0]);
-            result.SetTexture(Shader.PropertyToID("_ImpostorMetallicSmoothness"), textures[1]);
-            result.SetTexture(Shader.PropertyToID("_ImpostorNormals"), textures[2]);
-            result.SetTexture(Shader.PropertyToID("_ImpostorEmission"), textures[3]);
-            result.SetTexture(Shader.PropertyToID("_ImpostorDepth"), textures[4]);
+            result.SetTexture(Shader.PropertyToID("_ImpostorAlbedoOcclusion"), textures[(int)TextureIndices.AlbedoOcclusion]);
+            result.SetTexture(Shader.PropertyToID("_ImpostorMetallicSmoothness"), textures[(int)TextureIndices.MetallicSmoothness]);
+            result.SetTexture(Shader.PropertyToID("_ImpostorNormals"), textures[(int)TextureIndices.Normals]);
+            result.SetTexture(Shader.PropertyToID("_ImpostorEmission"), textures[(int)TextureIndices.Emissive]);
+            result.SetTexture(Shader.PropertyToID("_ImpostorDepth"), textures[(int)TextureIndices.Depth]);
             if (type == Type.HemiOctahedron)
             {
                 result.SetFloat("_FullOcta", 0.0f);
@@ -673,8 +673,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             {
                 result.SetFloat("_PreciseMesh", 1.0f);
             }
-            // This receives framesXY, the frames per side, not a pixel size.
-            result.SetInt("_ImpostorFramesCount", atlasSize);
+            result.SetInt("_ImpostorFramesCount", framesXY);
             result.SetFloat("_OctahedronDiameter", diameter);
             result.enableInstancing = true;
             return result;

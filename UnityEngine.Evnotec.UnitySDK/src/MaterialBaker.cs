@@ -114,13 +114,13 @@ namespace UnityEngine.Evnotec.UnitySDK
 				result.PackToPBR();
 
 				// write results to baked textures
-				bakedMaterial.albedo.texture = TextureUtilities.RenderTextureToTexture2D(result[0], "Albedo", true);
-				bakedMaterial.ao = TextureUtilities.RenderTextureToTexture2D(result[1], "AmbientOcclusion", true);
-				bakedMaterial.metallic.texture = TextureUtilities.RenderTextureToTexture2D(result[4], "Metal", true);
-				bakedMaterial.normal = TextureUtilities.RenderTextureToTexture2D(result[5], "Normal", true);
-				bakedMaterial.opacity.texture = TextureUtilities.RenderTextureToTexture2D(result[6], "Opacity", true);
-				bakedMaterial.roughness.texture = TextureUtilities.RenderTextureToTexture2D(result[7], "Roughness", true);
-				bakedMaterial.emissive.texture = TextureUtilities.RenderTextureToTexture2D(result[3], "Emissive", true);
+				bakedMaterial.albedo.texture = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Albedo], "Albedo", true);
+				bakedMaterial.ao = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.AmbientOcclusion], "AmbientOcclusion", true);
+				bakedMaterial.metallic.texture = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Metallic], "Metal", true);
+				bakedMaterial.normal = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Normal], "Normal", true);
+				bakedMaterial.opacity.texture = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Opacity], "Opacity", true);
+				bakedMaterial.roughness.texture = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Roughness], "Roughness", true);
+				bakedMaterial.emissive.texture = TextureUtilities.RenderTextureToTexture2D(result[(int)DrawerOutput.IndicesPBR.Emissive], "Emissive", true);
 				bakedMaterial.SetCoeffsAndColors(specularWorkflow);
 			}
 			catch (Exception e)

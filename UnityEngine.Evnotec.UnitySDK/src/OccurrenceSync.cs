@@ -203,12 +203,12 @@ namespace UnityEngine.Evnotec.UnitySDK
             {
                 _wrapper.SetFromTransform(transform);
                 RefreshAABB();
-                var mesh = GetComponent<MeshRenderer>();
-                if (mesh != null)
+                var meshRenderer = GetComponent<MeshRenderer>();
+                if (meshRenderer != null)
                 {
                     // The renderer bounds are set to the box the engine reports, which keeps
                     // culling in line with the engine geometry.
-                    mesh.bounds = AABB;
+                    meshRenderer.bounds = AABB;
                 }
             }
 

@@ -91,14 +91,14 @@ namespace UnityEngine.Evnotec.UnitySDK
         private Evnotec.Material.MaterialInterface Material { get { return api.Material; } } ///< Material API ref
 
         private Dictionary<int, Object> _instanceIdToObject = new Dictionary<int, Object>();
-        private Dictionary<Material, uint> _materialMap1 = new Dictionary<Material, uint>();            // Unity Engine material generator - EvnoTec material
-        private Dictionary<uint, Material> _materialMap2 = new Dictionary<uint, Material>();            // EvnoTec material                     - Unity Engine material generator
+        private Dictionary<Material, uint> _materialToEvnotec = new Dictionary<Material, uint>();       // Unity Engine material generator - EvnoTec material
+        private Dictionary<uint, Material> _evnotecToMaterial = new Dictionary<uint, Material>();       // EvnoTec material                     - Unity Engine material generator
         private Dictionary<uint, int> _materialLookupSource = new Dictionary<uint, int>();              // source material (edge)             - EvnoTec material
         private Dictionary<Texture2D, uint> _textureMap = new Dictionary<Texture2D, uint>();            // Unity Engine texture generator     - EvnoTec image
         private Dictionary<Transform, uint> _transformToOccurrence = new Dictionary<Transform, uint>();  // transform                          - EvnoTec occurrence
         private Dictionary<uint, Transform> _occurrenceToTransform = new Dictionary<uint, Transform>();  // occurrence                         - transform
-        private Dictionary<uint, Mesh> _meshMap1 = new Dictionary<uint, Mesh>();                         // EvnoTec mesh                         - external mesh
-        private Dictionary<Mesh, uint> _meshMap2 = new Dictionary<Mesh, uint>();                         // external mesh                      - EvnoTec mesh
+        private Dictionary<uint, Mesh> _evnotecToMesh = new Dictionary<uint, Mesh>();                   // EvnoTec mesh                         - external mesh
+        private Dictionary<Mesh, uint> _meshToEvnotec = new Dictionary<Mesh, uint>();                   // external mesh                      - EvnoTec mesh
         private Dictionary<Mesh, uint> _meshToPrototype = new Dictionary<Mesh, uint>();                  // external mesh                      - EvnoTec prototype
         private Dictionary<long, uint> _rendererMap = new Dictionary<long, uint>();                      // external meshrenderer hash         - EvnoTec mesh
         private Dictionary<uint, int> _pointMaterialLookupSource = new Dictionary<uint, int>();         // EvnoTec mesh                         - external material (point)
@@ -130,12 +130,12 @@ namespace UnityEngine.Evnotec.UnitySDK
         {
             _transformToOccurrence   = new Dictionary<Transform, uint>();
             _occurrenceToTransform   = new Dictionary<uint, Transform>();
-            _meshMap1                = new Dictionary<uint, Mesh>();
-            _meshMap2                = new Dictionary<Mesh, uint>();
+            _evnotecToMesh           = new Dictionary<uint, Mesh>();
+            _meshToEvnotec           = new Dictionary<Mesh, uint>();
             _rendererMap             = new Dictionary<long, uint>();
             _meshToPrototype         = new Dictionary<Mesh, uint>();
-            _materialMap1            = new Dictionary<Material, uint>();
-            _materialMap2            = new Dictionary<uint, Material>();
+            _materialToEvnotec       = new Dictionary<Material, uint>();
+            _evnotecToMaterial       = new Dictionary<uint, Material>();
             _textureMap              = new Dictionary<Texture2D, uint>();
             _pointMaterialLookupSource = new Dictionary<uint, int>();
             _materialLookupSource    = new Dictionary<uint, int>();
@@ -206,7 +206,7 @@ namespace UnityEngine.Evnotec.UnitySDK
             Renderer[] relatedRenderers = null;
             // Textures are sent before materials because material definitions look up image ids in
             // _textureMap. Meshes come after materials because they look up material ids in
-            // _materialMap1.
+            // _materialToEvnotec.
             if (syncComponents.Contains(ComponentType.Mesh))
             {
                 // Extracting the shared material and the mesh from the hierarchy, generate a EvnoTec mesh and a EvnoTec 
@@ -312,7 +312,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                     {
                         // Materials already sent in an earlier call, or already queued in this
                         // one, are not baked or sent again.
-                        if (!_materialMap1.ContainsKey(currentSharedMaterial) &&
+                        if (!_materialToEvnotec.ContainsKey(currentSharedMaterial) &&
                             !materialList.Contains(currentSharedMaterial))
                         {
                             materialList.Add(currentSharedMaterial);
@@ -482,10 +482,10 @@ namespace UnityEngine.Evnotec.UnitySDK
             {
                 // The returned ids follow the order of the definitions, so materials[i] pairs with
                 // materialList[i]. Add throws if a material is already mapped, which
-                // GetUniqueObjects prevents by filtering out materials already in _materialMap1.
+                // GetUniqueObjects prevents by filtering out materials already in _materialToEvnotec.
                 _instanceIdToObject.Add(materials[i].GetInstanceID(), materials[i]);
-                _materialMap1.Add(materials[i], materialList[i]);
-                _materialMap2.Add(materialList[i], materials[i]);
+                _materialToEvnotec.Add(materials[i], materialList[i]);
+                _evnotecToMaterial.Add(materialList[i], materials[i]);
             }
         }
 
@@ -520,7 +520,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 {
                     // Non-skinned renderers are deduplicated by shared mesh, both within this
                     // batch and against meshes sent before.
-                    if (sharedMeshList.Contains(sharedMesh) || _meshMap2.ContainsKey(sharedMesh))
+                    if (sharedMeshList.Contains(sharedMesh) || _meshToEvnotec.ContainsKey(sharedMesh))
                         continue;
                 }
                 
@@ -531,7 +531,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 for (int j = 0; j < externalIds.Length; j++)
                 {
                     if (renderers[i].sharedMaterials[j] != null)
-                        externalIds[j] = _materialMap1.TryGetValue(renderers[i].sharedMaterials[j], out var id) ? id : 0;
+                        externalIds[j] = _materialToEvnotec.TryGetValue(renderers[i].sharedMaterials[j], out var id) ? id : 0;
                 }
 
                 // Sub-geometries of this mesh take consecutive external ids starting at
@@ -586,8 +586,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                 // This relies on the processed meshes coming back in the same order as the
                 // definitions were sent. A mesh sent again for another skinned setup keeps its
                 // first processed mesh here; the skinned renderer finds its own in _rendererMap.
-                _meshMap1.Add(meshList[i], sharedMeshList[i]);
-                _meshMap2.TryAdd(sharedMeshList[i], meshList[i]);
+                _evnotecToMesh.Add(meshList[i], sharedMeshList[i]);
+                _meshToEvnotec.TryAdd(sharedMeshList[i], meshList[i]);
                 // hash stays at 0 for non-skinned renderers, so only skinned renderers enter
                 // _rendererMap. SyncJoints looks them up there.
                 if (hashes[i] != 0)
@@ -672,9 +672,9 @@ namespace UnityEngine.Evnotec.UnitySDK
                 {
                     // The indexer throws if the mesh was not sent by SendMeshes. Send only calls
                     // SendMeshes when Mesh sync is on, and that same flag guards this block.
-                    var id = renderer is SkinnedMeshRenderer skinned ? _rendererMap[GenerateRendererHash(skinned)] : _meshMap2[mesh];
-                    var occurrences = Scene.AddComponent(occurrence, ComponentType.Mesh);
-                    Scene.SetPartMesh(occurrences, id);
+                    var id = renderer is SkinnedMeshRenderer skinned ? _rendererMap[GenerateRendererHash(skinned)] : _meshToEvnotec[mesh];
+                    var meshComponent = Scene.AddComponent(occurrence, ComponentType.Mesh);
+                    Scene.SetPartMesh(meshComponent, id);
 
                     // The first occurrence that carries a given mesh becomes its prototype. Later
                     // occurrences with the same Mesh instance the prototype instead of adding
@@ -695,7 +695,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                         // least as many materials as the mesh has surface submeshes.
                         Material material = renderer.sharedMaterials[i];
                         Scene.SetSubpartMaterial(occurrence, subpartsIndex,
-                            material != null ? _materialMap1[material] : 0);
+                            material != null ? _materialToEvnotec[material] : 0);
                         subpartsIndex++;
                     }
                 }
@@ -708,8 +708,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                 var metadataProperties = metadata.getPropertiesNative();
                 
                 // Send MetadataDefinition
-                var occurrences = Scene.AddComponent(occurrence, ComponentType.Metadata);
-                Scene.AddMetadataBlock(occurrences, new StringList(metadataProperties.names), new StringList(metadataProperties.values));
+                var metadataComponent = Scene.AddComponent(occurrence, ComponentType.Metadata);
+                Scene.AddMetadataBlock(metadataComponent, new StringList(metadataProperties.names), new StringList(metadataProperties.values));
             }
         }
         
@@ -1097,7 +1097,6 @@ namespace UnityEngine.Evnotec.UnitySDK
 
         private int GetSiblingIndex(uint occurrence)
         {
-            var sibling_idx = -1;
             var parent = Scene.GetParent(occurrence);
             if (parent != 0)
             {
@@ -1111,7 +1110,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 }
             }
 
-            return sibling_idx;
+            return -1;
         }
         
         #region Static / Wrapping API used for Unity
@@ -1163,8 +1162,8 @@ namespace UnityEngine.Evnotec.UnitySDK
                                       Dictionary<uint, Object> entityToObject, 
                                       MeshSyncType meshSyncType, List<Object> newAssets)
         {
-            Renderer o = null;
-            Metadata m = null;
+            Renderer renderer = null;
+            Metadata metadata = null;
             
             var list = Scene.ListComponents(occurrence, true).list;
             foreach (var comp in list)
@@ -1195,7 +1194,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                                     continue;
 
                                 //Create a new Unity Mesh Asset
-                                _meshMap1.TryGetValue(meshDefinition.id, out mesh);
+                                _evnotecToMesh.TryGetValue(meshDefinition.id, out mesh);
                                 if (mesh == null)
                                 {
                                     mesh = new Mesh();
@@ -1226,7 +1225,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                             
                             //RENDERER -------------------
                             Material[] materials = null;
-                            o = transform.GetComponent<Renderer>();
+                            renderer = transform.GetComponent<Renderer>();
                             switch (_syncMaterials)
                             {
                                 case MaterialSyncType.SyncNone:
@@ -1245,11 +1244,11 @@ namespace UnityEngine.Evnotec.UnitySDK
 
                             if (syncComponents.Contains(ComponentType.Joint) && meshDefinition.joints.length > 0)
                             {
-                                var skinnedMeshRenderer = o as SkinnedMeshRenderer;
+                                var skinnedMeshRenderer = renderer as SkinnedMeshRenderer;
                                 if (skinnedMeshRenderer == null)
                                 {
                                     skinnedMeshRenderer = AddComponent<SkinnedMeshRenderer>(transform.gameObject);
-                                    o = skinnedMeshRenderer;
+                                    renderer = skinnedMeshRenderer;
                                 }
 
                                 skinnedMeshRenderer.sharedMesh = mesh;
@@ -1298,11 +1297,11 @@ namespace UnityEngine.Evnotec.UnitySDK
                                     meshFilter.sharedMesh = mesh;
                                 }
 
-                                var meshRenderer = o as MeshRenderer;
+                                var meshRenderer = renderer as MeshRenderer;
                                 if (meshRenderer == null)
                                 {
                                     meshRenderer = AddComponent<MeshRenderer>(transform.gameObject);
-                                    o = meshRenderer;
+                                    renderer = meshRenderer;
                                 }
 
                                 // This is a reference comparison, so a newly built array is always
@@ -1321,10 +1320,10 @@ namespace UnityEngine.Evnotec.UnitySDK
                             break;
 
                         case ComponentType.Metadata:
-                            m = transform.GetComponent<Metadata>();
-                            if (m == null)
+                            metadata = transform.GetComponent<Metadata>();
+                            if (metadata == null)
                             {
-                                m = AddComponent<Metadata>(transform.gameObject);
+                                metadata = AddComponent<Metadata>(transform.gameObject);
                             }
 
                             // Get MetadataDefinition
@@ -1342,7 +1341,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                                     values[i] = propValues[i].value;
                                 }
                                 var properties = new Metadata.Properties(names, values);
-                                m.setProperties(properties);
+                                metadata.setProperties(properties);
                             }
 
                             break;
@@ -1352,7 +1351,7 @@ namespace UnityEngine.Evnotec.UnitySDK
 
             // If no mesh component was applied this pass, a leftover renderer is removed, along
             // with its MeshFilter when it is a MeshRenderer.
-            if (syncComponents.Contains(ComponentType.Mesh) && o == null && transform.TryGetComponent<Renderer>(out var realRenderer))
+            if (syncComponents.Contains(ComponentType.Mesh) && renderer == null && transform.TryGetComponent<Renderer>(out var realRenderer))
             {
                 if (realRenderer is MeshRenderer)
                 {
@@ -1363,33 +1362,33 @@ namespace UnityEngine.Evnotec.UnitySDK
 
             // In the same way, leftover metadata is removed when the occurrence has no metadata
             // component.
-            if (syncComponents.Contains(ComponentType.Metadata) && m == null && transform.TryGetComponent<Metadata>(out var realMetadata))
+            if (syncComponents.Contains(ComponentType.Metadata) && metadata == null && transform.TryGetComponent<Metadata>(out var realMetadata))
             {
                 DestroyImmediate(realMetadata);
             }
         }
         
-        private void ReorderSubmeshes(Mesh mesh, MeshDefinition pxzMesh, Material[] materials, bool reorderMesh)
+        private void ReorderSubmeshes(Mesh mesh, MeshDefinition meshDefinition, Material[] materials, bool reorderMesh)
         {
             var subMeshIds = new List<KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>>();
             
-            for(int i = 0; i < pxzMesh.dressedPolys.length; i++)
+            for(int i = 0; i < meshDefinition.dressedPolys.length; i++)
             {
                 // Entries are built in definition order: surface polys first, then lines, then one
                 // points submesh. This matches the layout from Conversions.ToUnity, and each entry
                 // carries its submesh and its material.
-                subMeshIds.Add(new KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>(pxzMesh.dressedPolys.list[i].externalId, new KeyValuePair<SubMeshDescriptor, Material>(mesh.GetSubMesh(i), materials[i])));
+                subMeshIds.Add(new KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>(meshDefinition.dressedPolys.list[i].externalId, new KeyValuePair<SubMeshDescriptor, Material>(mesh.GetSubMesh(i), materials[i])));
             }
-            var offset = pxzMesh.dressedPolys.length;
+            var offset = meshDefinition.dressedPolys.length;
 
-            for (int i = 0; i < pxzMesh.lines.length; i++)
+            for (int i = 0; i < meshDefinition.lines.length; i++)
             {
-                subMeshIds.Add(new KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>(pxzMesh.lines.list[i].externalId, new KeyValuePair<SubMeshDescriptor, Material>(mesh.GetSubMesh(offset + i), materials[offset + i])));
+                subMeshIds.Add(new KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>(meshDefinition.lines.list[i].externalId, new KeyValuePair<SubMeshDescriptor, Material>(mesh.GetSubMesh(offset + i), materials[offset + i])));
             }
 
-            if (pxzMesh.points.length > 0)
+            if (meshDefinition.points.length > 0)
             {
-                var id = pxzMesh.dressedPolys.length + pxzMesh.lines.length;
+                var id = meshDefinition.dressedPolys.length + meshDefinition.lines.length;
                 // Points use uint.MaxValue as their key, so after sorting they always come last.
                 subMeshIds.Add(new KeyValuePair<uint, KeyValuePair<SubMeshDescriptor, Material>>(uint.MaxValue, new KeyValuePair<SubMeshDescriptor, Material>(mesh.GetSubMesh(id), materials[id])));
             }
@@ -1422,7 +1421,7 @@ namespace UnityEngine.Evnotec.UnitySDK
                 
                 // Materials that came from Unity are reused. Only new processed materials are
                 // converted and recorded as assets.
-                if (_materialMap2.TryGetValue(materialId, out var material))
+                if (_evnotecToMaterial.TryGetValue(materialId, out var material))
                 {
                     materials[i] = material;
                     continue;

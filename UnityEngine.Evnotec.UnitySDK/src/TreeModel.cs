@@ -454,10 +454,8 @@ namespace UnityEngine.Evnotec.UnitySDK
             var attOccurrence = tree.occurrences[index];
             var attName = tree.names[index];
 
-            var wrapper = CreateWrapper(externalId, parentOccurrence, attOccurrence, attName, path.fullPath, deMatrix, false, 
+            return CreateWrapper(externalId, parentOccurrence, attOccurrence, attName, path.fullPath, deMatrix, false, 
                 instantiatedIfMissing, false);
-            
-            return wrapper;
         }
 
         private OccurrenceWrapper CreateWrapper(string externalId, uint parentOccurrence, uint occurrenceId, string occurrenceName, string path, Matrix4 deMatrix, bool root, bool instantiatedIfMissing, bool temporary = true)
