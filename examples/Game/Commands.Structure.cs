@@ -15,7 +15,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The structure generator's editor tools (G17-G19):
+/// The structure generator's editor tools:
 ///   box NAME X Y Z SX SY SZ [PARENT]   an imported member: a cube of that size under PARENT (made if missing)
 ///   structure IFC XML [MAXIMPULSE RIGIDITY]   NodeParser on the files (values set on every joint, as in the inspector), then bake
 ///   add NAME COMPONENT                 add a component by type name
@@ -84,16 +84,16 @@ public partial class Commands
         var nodes = GameObject.Find("XmlNodes").transform;
         var members = roots.SelectMany(r => r.GetComponentsInChildren<PhysicsBodyAuthoring>()).Where(b => b.transform.parent != nodes).ToList();
         foreach (var m in members.Select(b => b.GetComponent<PhysicsShapeAuthoring>()))
-            _out.WriteLine($"{m.name}: {m.GetComponent<PhysicsBodyAuthoring>().MotionType} body, {m.ShapeType} shape {P(m.GetBoxProperties().Size)}");
+            _out.WriteLine($"{m.name}: {m.GetComponent<PhysicsBodyAuthoring>().MotionType} body, {m.ShapeType} shape {FormatPoint(m.GetBoxProperties().Size)}");
         for (int i = 0; i < nodes.childCount; i++)
         {
             var (n, c) = (nodes.GetChild(i), nodes.GetChild(i).GetComponent<Renderer>().sharedMaterial.color);
-            _out.WriteLine($"{n.name} {P(n.position)} {n.GetComponent<PhysicsBodyAuthoring>().MotionType}" + (c == Color.blue ? " blue" : c == Color.yellow ? " yellow" : ""));
+            _out.WriteLine($"{n.name} {FormatPoint(n.position)} {n.GetComponent<PhysicsBodyAuthoring>().MotionType}" + (c == Color.blue ? " blue" : c == Color.yellow ? " yellow" : ""));
         }
         foreach (var e in _baked.Where(e => em.HasComponent<JointMonitorTag>(e)))
         {
             var (tag, joint) = (em.GetComponentData<JointMonitorTag>(e), em.GetComponentData<PhysicsJoint>(e));
-            _out.WriteLine($"joint {em.GetName(tag.EntityA)} - {(tag.EntityB == Entity.Null ? "world" : em.GetName(tag.EntityB))}: {joint.JointType}, MaxImpulse {F(joint.GetConstraints()[0].MaxImpulse.x)}");
+            _out.WriteLine($"joint {em.GetName(tag.EntityA)} - {(tag.EntityB == Entity.Null ? "world" : em.GetName(tag.EntityB))}: {joint.JointType}, MaxImpulse {FormatNumber(joint.GetConstraints()[0].MaxImpulse.x)}");
         }
         _out.WriteLine($"{nodes.childCount} nodes, {members.Count} members, {joints.Length} joints, {_baked.Count} entities baked");
     }
@@ -123,13 +123,13 @@ public partial class Commands
         else
         {
             var d = MeshAnalyzer.AnalyzeBeamMesh(go.GetComponent<MeshFilter>().sharedMesh);
-            _out.WriteLine($"beam {P(d.StartPoint)} to {P(d.EndPoint)}, length {F(d.Length)} width {F(d.Width)} height {F(d.Height)}, hinge axis {P(d.HingeAxis)}");
+            _out.WriteLine($"beam {FormatPoint(d.StartPoint)} to {FormatPoint(d.EndPoint)}, length {FormatNumber(d.Length)} width {FormatNumber(d.Width)} height {FormatNumber(d.Height)}, hinge axis {FormatPoint(d.HingeAxis)}");
             return;
         }
-        _out.WriteLine(go.name + " at " + P(go.transform.position));
+        _out.WriteLine(go.name + " at " + FormatPoint(go.transform.position));
     }
 
-    static string F(float f) => (f + 0f).ToString("0.##", CultureInfo.InvariantCulture);
+    static string FormatNumber(float f) => (f + 0f).ToString("0.##", CultureInfo.InvariantCulture);
 
-    static string P(Vector3 p) => $"({F(p.x)}, {F(p.y)}, {F(p.z)})";
+    static string FormatPoint(Vector3 p) => $"({FormatNumber(p.x)}, {FormatNumber(p.y)}, {FormatNumber(p.z)})";
 }

@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// The build list and, built in code as the editor would have saved them, the scenes the jobs need.
-/// Every other scene name the code loads is registered empty.
+/// The build list and, built in code as the editor would have saved them, the scenes the start
+/// plays through. Every other scene name the code loads is registered empty.
 /// </summary>
 public static class GameScenes
 {
@@ -96,8 +96,7 @@ public static class GameScenes
         foreach (var m in typeof(SceneLoader).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
         {
             if (m.GetParameters().Length != 0 || m.ReturnType != typeof(void)) continue;
-            var method = m;
-            Btn("Btn_" + m.Name, parent, () => method.Invoke(loader, null));
+            Btn("Btn_" + m.Name, parent, () => m.Invoke(loader, null));
         }
     }
 

@@ -135,7 +135,7 @@ public static class LevelScenes
 
     /// <summary>
     /// The element scene SceneLoader adds after the level: the win counter and its UI.
-    /// G11 wiring: GameObjectTargetCounter.Start collects targetContainer's Objectives once, while
+    /// Wiring: GameObjectTargetCounter.Start collects targetContainer's Objectives once, while
     /// MeanieSystem instantiates each meanie's model as a root object on the level's first frame. This
     /// scene is loaded a frame later (after the level's load completes), so the models exist when it is
     /// built: its "Targets" container takes them in (SyncTransformSystem keeps setting their world

@@ -1,4 +1,4 @@
-// The SDK's short example: builds a small hierarchy in the engine, then runs the SDK's jobs K1-K8
+// The SDK's short example: builds a small hierarchy in the engine, then runs the SDK's main calls
 // on it and prints what comes back. Run: dotnet run --project examples/Sdk
 using System;
 using System.Collections.Generic;
@@ -38,8 +38,8 @@ pin.transform.localPosition = new Vector3(0f, 0.5f, 0f);
 var sphere = Primitive(PrimitiveType.Sphere, "Sphere", assembly.transform, new Vector3(-300f, 0f, 250f), 0f, chrome);
 sphere.transform.localScale = new Vector3(150f, 150f, 150f);
 
-// ---- K1: send the hierarchy to the processing engine.
-Title("K1 SceneConverter.ToEvnotec");
+// ---- Send the hierarchy to the processing engine.
+Title("SceneConverter.ToEvnotec");
 var api = new EvnotecAPI();
 var converter = new SceneConverter { api = api };
 var sent = new Dictionary<GameObject, uint>();
@@ -54,8 +54,8 @@ foreach (var (go, id) in sent)
 // Each call records its MaterialSyncType, and ToUnity rebuilds materials by the last one.
 Console.WriteLine($"  sent again: {converter.ToEvnotec(assembly, true, MaterialSyncType.SyncMeshMaterial)} (same id {rootId}); list overload: [{string.Join(", ", converter.ToEvnotec(new[] { cube, null, sphere }, MaterialSyncType.SyncMeshMaterial))}]");
 
-// ---- K4: the material baker runs inside ToEvnotec (SyncMeshMaterial); its maps were sent as images.
-Title("K4 MaterialBaker (through ToEvnotec, fetcherResolution -1)");
+// ---- The material baker runs inside ToEvnotec (SyncMeshMaterial); its maps were sent as images.
+Title("MaterialBaker (through ToEvnotec, fetcherResolution -1)");
 uint paintedId = api.Scene.GetSubpartMaterial(sent[cube], 0);
 foreach (var (name, occurrence) in new[] { ("Painted", sent[cube]), ("Chrome", sent[sphere]) })
 {
@@ -70,16 +70,16 @@ foreach (var (name, occurrence) in new[] { ("Painted", sent[cube]), ("Chrome", s
 }
 Console.WriteLine("  (Painted: largest side of its 64x32 texture; Chrome: no texture, so the minimum 2)");
 
-// ---- K2: rebuild the sent root from the engine, in metres.
-Title("K2 SceneConverter.ToUnity (scaleFactor 0.001)");
+// ---- Rebuild the sent root from the engine, in metres.
+Title("SceneConverter.ToUnity (scaleFactor 0.001)");
 converter.scaleFactor = 0.001f;
 var rebuilt = converter.ToUnity(rootId);
 foreach (var t in rebuilt.GetComponentsInChildren<Transform>())
     PrintObject(t, sent.Keys.FirstOrDefault(g => g.name == t.name));
 Console.WriteLine($"  missing root: {(converter.ToUnity(9999) == null ? "null" : "an object")}");
 
-// ---- K3: a live tree of the engine scene; edits of the generated objects reach the engine on Update.
-Title("K3 TreeModelHandle / OccurrenceSync");
+// ---- A live tree of the engine scene; edits of the generated objects reach the engine on Update.
+Title("TreeModelHandle / OccurrenceSync");
 var handle = new GameObject("Handle").AddComponent<TreeModelHandle>();
 handle.API = api;
 handle.GenerateHierarchy(api.Scene.GetRoot(), 3);
@@ -110,8 +110,8 @@ EngineHost.Frame(); // the released object is destroyed at the end of the frame,
 EngineHost.Frame(); // and the next Update forgets it
 Console.WriteLine($"  last reference released: Pin alive={livePin != null}, in the model: {model.OccurrencesById.ContainsKey(sent[pin])}, engine occurrence kept: {api.Core.EntityExists(sent[pin])}");
 
-// ---- K5: an impostor of the original hierarchy.
-Title("K5 ImpostorGenerator.Run (Octahedron, 64 px, 4x4 frames)");
+// ---- An impostor of the original hierarchy.
+Title("ImpostorGenerator.Run (Octahedron, 64 px, 4x4 frames)");
 var progress = new List<float>();
 ImpostorGenerator.progressReporter.progressEvent.AddListener(s => progress.Add(s.Percentage));
 var assets = new List<Object>();
@@ -125,8 +125,8 @@ Console.WriteLine("  textures: " + string.Join(", ", new[] { "_ImpostorAlbedoOcc
 Console.WriteLine($"  progress: {progress.Count} reports, {progress.First():0.##} .. {progress.Last():0.##}");
 Console.WriteLine($"  nothing to render: '{ImpostorGenerator.Run(new GameObject("Empty")).name}'");
 
-// ---- K6: custom shader bindings and their serialized form.
-Title("K6 CustomMaterialSetup / ShaderConversion");
+// ---- Custom shader bindings and their serialized form.
+Title("CustomMaterialSetup / ShaderConversion");
 var setup = ScriptableObject.CreateInstance<CustomMaterialSetup>();
 var toon = setup.AddCustomShaderBinding("Toon", "Standard");
 toon.PropertyBinding["_ToonColor"] = "_Color";
@@ -139,15 +139,15 @@ PrintBindings("  bindings (Toon cloned as ToonLit, then set as Cel; Scratch adde
 // Instantiate serializes and deserializes, as saving and loading the asset does.
 PrintBindings("  after a serialization round trip", Object.Instantiate(setup));
 
-// ---- K7: progress reports reach their listeners.
-Title("K7 ProgressReporter");
+// ---- Progress reports reach their listeners.
+Title("ProgressReporter");
 var reporter = new ProgressReporter();
 reporter.progressEvent.AddListener(s => Console.WriteLine($"  listener: {s.Percentage:P0} '{s.Description}'"));
 reporter.Report(0.25f, "Loading");
 reporter.Report(0.75f);
 
-// ---- K8: the default shader for materials the SDK makes.
-Title("K8 ShaderUtilities.GetDefaultShader (through the SDK's default materials)");
+// ---- The default shader for materials the SDK makes.
+Title("ShaderUtilities.GetDefaultShader (through the SDK's default materials)");
 Console.WriteLine($"  no pipeline: metallic '{converter.LineMaterialDefault.shader.name}', specular '{Conversions.ToUnityMaterial(paintedId, api, null, null, true).shader.name}'");
 GraphicsSettings.renderPipelineAsset = ScriptableObject.CreateInstance<ExamplePipeline>();
 Console.WriteLine($"  with a pipeline: '{new SceneConverter { api = api }.PointMaterialDefault.shader.name}'");

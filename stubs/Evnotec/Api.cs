@@ -13,10 +13,10 @@ namespace UnityEngine.Evnotec.Utils
 
     public abstract class InterfaceBase
     {
-        internal readonly API.Store S;
+        internal readonly API.Store Store;
         public FunctionLogger Logger { get; } = new FunctionLogger();
 
-        internal InterfaceBase(API.Store store) { S = store; }
+        internal InterfaceBase(API.Store store) { Store = store; }
 
         public void ConfigureFunctionLogger(string functionName, bool enableFunction = true, bool enableParameters = true, bool enableExecutionTime = true)
         {

@@ -53,9 +53,9 @@ namespace UnityEngine.Evnotec.Core
     {
         internal CoreInterface(API.Store s) : base(s) { }
 
-        public bool EntityExists(uint entity) => S.Exists(entity);
-        public bool HasProperty(uint entity, string propertyName) => S.Get(entity).Has(propertyName);
-        public string GetProperty(uint entity, string propertyName) => S.Get(entity).Get(propertyName) ?? "";
+        public bool EntityExists(uint entity) => Store.Exists(entity);
+        public bool HasProperty(uint entity, string propertyName) => Store.Get(entity).Has(propertyName);
+        public string GetProperty(uint entity, string propertyName) => Store.Get(entity).Get(propertyName) ?? "";
 
         public StringList GetProperties(EntityList entities, string propertyName)
         {
@@ -67,15 +67,15 @@ namespace UnityEngine.Evnotec.Core
         // Returns the value as stored.
         public string SetProperty(uint entity, string propertyName, string propertyValue)
         {
-            var e = S.Get(entity);
+            var e = Store.Get(entity);
             e.Set(propertyName, propertyValue);
             return e.Get(propertyName) ?? "";
         }
 
         public void AddCustomProperty(uint entity, string propertyName, string propertyValue = "")
-            => S.Get(entity).Set(propertyName, propertyValue);
+            => Store.Get(entity).Set(propertyName, propertyValue);
 
-        public void LockProcessing() => S.LockDepth++;
-        public void UnlockProcessing() { if (S.LockDepth > 0) S.LockDepth--; }
+        public void LockProcessing() => Store.LockDepth++;
+        public void UnlockProcessing() { if (Store.LockDepth > 0) Store.LockDepth--; }
     }
 }

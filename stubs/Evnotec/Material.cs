@@ -70,7 +70,7 @@ namespace UnityEngine.Evnotec.Material
             for (int i = 0; i < r.length; i++)
             {
                 var d = materialDefinitions[i] ?? throw new ArgumentNullException(nameof(materialDefinitions));
-                var e = S.Add(new MaterialEntity());
+                var e = Store.Add(new MaterialEntity());
                 e.Def = d.Copy();
                 e.Set("Name", d.name);
                 r[i] = e.Id;
@@ -83,7 +83,7 @@ namespace UnityEngine.Evnotec.Material
             var r = new MaterialDefinitionList(materials.length);
             for (int i = 0; i < r.length; i++)
             {
-                var e = S.Get<MaterialEntity>(materials[i]);
+                var e = Store.Get<MaterialEntity>(materials[i]);
                 var d = e.Def.Copy();
                 d.name = e.Get("Name") ?? "";
                 r[i] = d;
@@ -99,7 +99,7 @@ namespace UnityEngine.Evnotec.Material
                 var d = imageDefinitions[i] ?? throw new ArgumentNullException(nameof(imageDefinitions));
                 if (d.data != null && d.data.length < d.width * d.height * d.componentsCount * (d.bitsPerComponent / 8))
                     throw new ArgumentException("Image '" + d.name + "': data smaller than width * height * components");
-                var e = S.Add(new ImageEntity());
+                var e = Store.Add(new ImageEntity());
                 e.Def = d.Copy(d.name);
                 e.Set("Name", d.name);
                 r[i] = e.Id;
@@ -109,7 +109,7 @@ namespace UnityEngine.Evnotec.Material
 
         public ImageDefinition GetImageDefinition(uint image)
         {
-            var e = S.Get<ImageEntity>(image);
+            var e = Store.Get<ImageEntity>(image);
             return e.Def.Copy(e.Get("Name"));
         }
     }

@@ -70,19 +70,19 @@ namespace UnityEngine.Evnotec.Polygonal
             var r = new MeshList(meshDefinitions.length);
             for (int i = 0; i < r.length; i++)
             {
-                var e = S.Add(new MeshEntity());
+                var e = Store.Add(new MeshEntity());
                 e.Def = (meshDefinitions[i] ?? throw new ArgumentNullException(nameof(meshDefinitions))).Copy(e.Id);
                 r[i] = e.Id;
             }
             return r;
         }
 
-        public MeshDefinition GetMeshDefinition(uint mesh) => S.Get<MeshEntity>(mesh).Def.Copy(mesh);
+        public MeshDefinition GetMeshDefinition(uint mesh) => Store.Get<MeshEntity>(mesh).Def.Copy(mesh);
 
         public void SetMeshSkinning(uint mesh, JointList joints, Matrix4List inverseBindMatrices)
         {
-            var def = S.Get<MeshEntity>(mesh).Def;
-            foreach (var j in joints.list) S.Get<JointEntity>(j);
+            var def = Store.Get<MeshEntity>(mesh).Def;
+            foreach (var j in joints.list) Store.Get<JointEntity>(j);
             if (inverseBindMatrices != null && inverseBindMatrices.length != 0 && inverseBindMatrices.length != joints.length)
                 throw new ArgumentException("One bind matrix per joint (or none) is expected");
             def.joints = new JointList((uint[])joints.list.Clone());

@@ -43,63 +43,63 @@ namespace UnityEngine.Evnotec.Scene
     {
         internal SceneInterface(Store s) : base(s) { }
 
-        public uint GetRoot() => S.Root;
+        public uint GetRoot() => Store.Root;
 
         public uint CreateOccurrence(string name, uint parent = 0)
         {
-            var p = S.Occ(parent != 0 ? parent : S.Root);
-            var o = S.Add(new OccurrenceEntity { Parent = p.Id });
+            var p = Store.Occ(parent != 0 ? parent : Store.Root);
+            var o = Store.Add(new OccurrenceEntity { Parent = p.Id });
             o.Set("Name", name ?? "");
             p.Children.Add(o.Id);
             return o.Id;
         }
 
-        public uint GetParent(uint occurrence) => S.Occ(occurrence).Parent;
-        public OccurrenceList GetChildren(uint occurrence) => new OccurrenceList(S.Occ(occurrence).Children.ToArray());
+        public uint GetParent(uint occurrence) => Store.Occ(occurrence).Parent;
+        public OccurrenceList GetChildren(uint occurrence) => new OccurrenceList(Store.Occ(occurrence).Children.ToArray());
 
         public void SetParent(uint occurrence, uint parent)
         {
-            var o = S.Occ(occurrence);
-            var p = S.Occ(parent != 0 ? parent : S.Root);
-            if (o.Id == S.Root || S.SubTree(o.Id).Contains(p.Id))
+            var o = Store.Occ(occurrence);
+            var p = Store.Occ(parent != 0 ? parent : Store.Root);
+            if (o.Id == Store.Root || Store.SubTree(o.Id).Contains(p.Id))
                 throw new ArgumentException("Cannot move occurrence " + occurrence + " under " + p.Id);
-            if (o.Parent != 0) S.Occ(o.Parent).Children.Remove(o.Id);
+            if (o.Parent != 0) Store.Occ(o.Parent).Children.Remove(o.Id);
             o.Parent = p.Id;
             p.Children.Add(o.Id);
         }
 
-        public Matrix4 GetLocalMatrix(uint occurrence) => S.Occ(occurrence).Local.Clone();
-        public void SetLocalMatrix(uint occurrence, Matrix4 matrix) => S.Occ(occurrence).Local = matrix?.Clone() ?? Matrix4.Identity();
+        public Matrix4 GetLocalMatrix(uint occurrence) => Store.Occ(occurrence).Local.Clone();
+        public void SetLocalMatrix(uint occurrence, Matrix4 matrix) => Store.Occ(occurrence).Local = matrix?.Clone() ?? Matrix4.Identity();
 
-        public void Show(uint occurrence) => S.Occ(occurrence).Visible = true;
-        public void Hide(uint occurrence) => S.Occ(occurrence).Visible = false;
-        public void ClearSelection() => S.Selection.Clear();
+        public void Show(uint occurrence) => Store.Occ(occurrence).Visible = true;
+        public void Hide(uint occurrence) => Store.Occ(occurrence).Visible = false;
+        public void ClearSelection() => Store.Selection.Clear();
 
         // Deletes each occurrence with its subtree and components. The scene root stays: deleting it empties it.
         public void DeleteOccurrences(OccurrenceList occurrences)
         {
             foreach (var id in occurrences.list)
             {
-                if (!S.Exists(id)) continue;
-                var o = S.Occ(id);
-                if (id == S.Root) { foreach (var c in o.Children.ToArray()) Delete(c); continue; }
+                if (!Store.Exists(id)) continue;
+                var o = Store.Occ(id);
+                if (id == Store.Root) { foreach (var c in o.Children.ToArray()) Delete(c); continue; }
                 Delete(id);
             }
         }
 
         void Delete(uint id)
         {
-            var o = S.Occ(id);
-            if (o.Parent != 0 && S.Exists(o.Parent)) S.Occ(o.Parent).Children.Remove(id);
-            foreach (var sub in S.SubTree(id).ToArray())
+            var o = Store.Occ(id);
+            if (o.Parent != 0 && Store.Exists(o.Parent)) Store.Occ(o.Parent).Children.Remove(id);
+            foreach (var sub in Store.SubTree(id).ToArray())
             {
-                foreach (var c in S.Occ(sub).Components)
+                foreach (var c in Store.Occ(sub).Components)
                 {
-                    var comp = S.Get<ComponentEntity>(c);
-                    if (comp.Joint != 0) S.Remove(comp.Joint);
-                    S.Remove(c);
+                    var comp = Store.Get<ComponentEntity>(c);
+                    if (comp.Joint != 0) Store.Remove(comp.Joint);
+                    Store.Remove(c);
                 }
-                S.Remove(sub);
+                Store.Remove(sub);
             }
         }
 
@@ -110,7 +110,7 @@ namespace UnityEngine.Evnotec.Scene
             var vis = new List<int>(); var idx = new List<int>(); var mats = new List<Matrix4>();
             void Walk(uint id, int parent, int level)
             {
-                var o = S.Occ(id);
+                var o = Store.Occ(id);
                 if (visibilityMode == VisibilityMode.VisibleOccurrences && !o.Visible) return;
                 int me = occ.Count;
                 occ.Add(id); parents.Add(parent); names.Add(o.Get("Name") ?? ""); vis.Add(o.Visible ? 1 : 0);
@@ -129,11 +129,11 @@ namespace UnityEngine.Evnotec.Scene
         // ---- components ----
         public uint AddComponent(uint occurrence, ComponentType componentType)
         {
-            var o = S.Occ(occurrence);
-            var c = S.Add(new ComponentEntity { Type = componentType, Occurrence = o.Id });
+            var o = Store.Occ(occurrence);
+            var c = Store.Add(new ComponentEntity { Type = componentType, Occurrence = o.Id });
             if (componentType == ComponentType.Joint)
             {
-                c.Joint = S.Add(new JointEntity { Component = c.Id }).Id;
+                c.Joint = Store.Add(new JointEntity { Component = c.Id }).Id;
                 c.Set("Joint", c.Joint.ToString());
             }
             o.Components.Add(c.Id);
@@ -144,12 +144,12 @@ namespace UnityEngine.Evnotec.Scene
         // lacks; joint components are never lent (a joint is one node of a skeleton).
         public ComponentList ListComponents(uint occurrence, bool followPrototypes = true)
         {
-            var result = new List<uint>(S.Occ(occurrence).Components);
+            var result = new List<uint>(Store.Occ(occurrence).Components);
             var seen = new HashSet<uint> { occurrence };
-            for (var p = S.Occ(occurrence).Prototype; followPrototypes && p != 0 && S.Exists(p) && seen.Add(p); p = S.Occ(p).Prototype)
+            for (var p = Store.Occ(occurrence).Prototype; followPrototypes && p != 0 && Store.Exists(p) && seen.Add(p); p = Store.Occ(p).Prototype)
             {
-                var own = result.Select(c => S.Get<ComponentEntity>(c).Type).ToHashSet();
-                result.AddRange(S.Occ(p).Components.Where(c => S.Get<ComponentEntity>(c).Type is var t && t != ComponentType.Joint && !own.Contains(t)));
+                var own = result.Select(c => Store.Get<ComponentEntity>(c).Type).ToHashSet();
+                result.AddRange(Store.Occ(p).Components.Where(c => Store.Get<ComponentEntity>(c).Type is var t && t != ComponentType.Joint && !own.Contains(t)));
             }
             return new ComponentList(result.ToArray());
         }
@@ -158,15 +158,15 @@ namespace UnityEngine.Evnotec.Scene
             GetComponent(occurrence, componentType, followPrototypes) != 0;
 
         public uint GetComponent(uint occurrence, ComponentType componentType, bool followPrototypes = true) =>
-            ListComponents(occurrence, followPrototypes).list.FirstOrDefault(c => S.Get<ComponentEntity>(c).Type == componentType);
+            ListComponents(occurrence, followPrototypes).list.FirstOrDefault(c => Store.Get<ComponentEntity>(c).Type == componentType);
 
-        public ComponentType GetComponentType(uint component) => S.Get<ComponentEntity>(component).Type;
-        public uint GetComponentOccurrence(uint component) => S.Get<ComponentEntity>(component).Occurrence;
+        public ComponentType GetComponentType(uint component) => Store.Get<ComponentEntity>(component).Type;
+        public uint GetComponentOccurrence(uint component) => Store.Get<ComponentEntity>(component).Occurrence;
 
         public void SetPrototype(uint occurrence, uint prototype)
         {
-            var o = S.Occ(occurrence);
-            if (prototype != 0) S.Occ(prototype);
+            var o = Store.Occ(occurrence);
+            if (prototype != 0) Store.Occ(prototype);
             o.Prototype = prototype;
         }
 
@@ -174,7 +174,7 @@ namespace UnityEngine.Evnotec.Scene
         public void SetPartMesh(uint part, uint mesh)
         {
             var c = Part(part);
-            S.Get<MeshEntity>(mesh);
+            Store.Get<MeshEntity>(mesh);
             c.Mesh = mesh;
         }
 
@@ -182,21 +182,21 @@ namespace UnityEngine.Evnotec.Scene
 
         ComponentEntity Part(uint id)
         {
-            var c = S.Get<ComponentEntity>(id);
+            var c = Store.Get<ComponentEntity>(id);
             return c.Type == ComponentType.Mesh ? c : throw new ArgumentException("Component " + id + " is not a part");
         }
 
         public void SetSubpartMaterial(uint occurrence, uint subpartIndex, uint material)
         {
-            if (material != 0) S.Get<MaterialEntity>(material);
-            S.Occ(occurrence).SubpartMaterials[subpartIndex] = material;
+            if (material != 0) Store.Get<MaterialEntity>(material);
+            Store.Occ(occurrence).SubpartMaterials[subpartIndex] = material;
         }
 
         // The occurrence's own material for that subpart, else its prototype chain's, else 0.
         public uint GetSubpartMaterial(uint occurrence, uint subpartIndex)
         {
             var seen = new HashSet<uint>();
-            for (var o = S.Occ(occurrence); o != null && seen.Add(o.Id); o = o.Prototype != 0 && S.Exists(o.Prototype) ? S.Occ(o.Prototype) : null)
+            for (var o = Store.Occ(occurrence); o != null && seen.Add(o.Id); o = o.Prototype != 0 && Store.Exists(o.Prototype) ? Store.Occ(o.Prototype) : null)
                 if (o.SubpartMaterials.TryGetValue(subpartIndex, out var m) && m != 0) return m;
             return 0;
         }
@@ -205,19 +205,19 @@ namespace UnityEngine.Evnotec.Scene
         // every occurrence in the subtree that shows that mesh and has none of its own there.
         public void TransferMaterialsOnPatches(uint root)
         {
-            foreach (var id in S.SubTree(root).ToArray())
+            foreach (var id in Store.SubTree(root).ToArray())
             {
                 var part = GetComponent(id, ComponentType.Mesh, true);
                 if (part == 0 || Part(part).Mesh == 0) continue;
-                var polys = S.Get<MeshEntity>(Part(part).Mesh).Def.dressedPolys;
+                var polys = Store.Get<MeshEntity>(Part(part).Mesh).Def.dressedPolys;
                 for (int i = 0; i < polys.length; i++)
-                    if (polys[i].material != 0 && S.Exists(polys[i].material) && GetSubpartMaterial(id, (uint)i) == 0)
-                        S.Occ(id).SubpartMaterials[(uint)i] = polys[i].material;
+                    if (polys[i].material != 0 && Store.Exists(polys[i].material) && GetSubpartMaterial(id, (uint)i) == 0)
+                        Store.Occ(id).SubpartMaterials[(uint)i] = polys[i].material;
             }
         }
 
         // Parts carry no transform of their own here (meshes are in occurrence space): nothing to reset.
-        public void ResetPartTransform(uint root) => S.Occ(root);
+        public void ResetPartTransform(uint root) => Store.Occ(root);
 
         // World-space box of the meshes under the occurrences (zero box when there is none).
         public AABB GetAABB(OccurrenceList occurrences)
@@ -226,12 +226,12 @@ namespace UnityEngine.Evnotec.Scene
             var lo = new Point3(double.MaxValue, double.MaxValue, double.MaxValue);
             var hi = new Point3(double.MinValue, double.MinValue, double.MinValue);
             foreach (var root in occurrences.list)
-                foreach (var id in S.SubTree(root))
+                foreach (var id in Store.SubTree(root))
                 {
                     var part = GetComponent(id, ComponentType.Mesh, true);
                     if (part == 0 || Part(part).Mesh == 0) continue;
-                    var def = S.Get<MeshEntity>(Part(part).Mesh).Def;
-                    var world = S.World(id);
+                    var def = Store.Get<MeshEntity>(Part(part).Mesh).Def;
+                    var world = Store.World(id);
                     foreach (var list in new[] { def.vertices, def.points })
                         foreach (var v in list.list)
                         {
@@ -247,7 +247,7 @@ namespace UnityEngine.Evnotec.Scene
         // ---- metadata ----
         public void AddMetadataBlock(uint metadata, StringList propertyNames, StringList propertyValues)
         {
-            var c = S.Get<ComponentEntity>(metadata);
+            var c = Store.Get<ComponentEntity>(metadata);
             if (c.Type != ComponentType.Metadata) throw new ArgumentException("Component " + metadata + " is not a metadata");
             if (propertyNames.length != propertyValues.length) throw new ArgumentException("Names and values differ in count");
             for (int i = 0; i < propertyNames.length; i++) c.Set(propertyNames[i], propertyValues[i]);
@@ -258,7 +258,7 @@ namespace UnityEngine.Evnotec.Scene
             var r = new MetadataDefinitionList(metadatas.length);
             for (int i = 0; i < r.length; i++)
             {
-                var c = S.Get<ComponentEntity>(metadatas[i]);
+                var c = Store.Get<ComponentEntity>(metadatas[i]);
                 r[i] = new MetadataDefinition { _base = new PropertyValueList(c.Props.Select(p => new PropertyValue(p.Key, p.Value)).ToArray()) };
             }
             return r;
@@ -270,12 +270,12 @@ namespace UnityEngine.Evnotec.Scene
             var r = new JointDefinitionList(joints.length);
             for (int i = 0; i < r.length; i++)
             {
-                var j = S.Get<JointEntity>(joints[i]);
+                var j = Store.Get<JointEntity>(joints[i]);
                 uint root = j.Id;
-                for (var o = S.Get<ComponentEntity>(j.Component).Occurrence; o != 0; o = S.Occ(o).Parent)
+                for (var o = Store.Get<ComponentEntity>(j.Component).Occurrence; o != 0; o = Store.Occ(o).Parent)
                 {
-                    var jc = S.Occ(o).Components.FirstOrDefault(c => S.Get<ComponentEntity>(c).Type == ComponentType.Joint);
-                    if (jc != 0) root = S.Get<ComponentEntity>(jc).Joint;
+                    var jc = Store.Occ(o).Components.FirstOrDefault(c => Store.Get<ComponentEntity>(c).Type == ComponentType.Joint);
+                    if (jc != 0) root = Store.Get<ComponentEntity>(jc).Joint;
                 }
                 r[i] = new JointDefinition { id = j.Id, jointComponent = j.Component, rootJoint = root };
             }

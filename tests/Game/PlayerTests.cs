@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G12 in the level as the start loads it: keys, mouse and gamepad go through
+/// The player in the level as the start loads it: keys, mouse and gamepad go through
 /// FirstPersonPlayerInputsSystem into the baked character and its view.
 /// </summary>
 public class PlayerTests : GameHost

@@ -120,7 +120,7 @@ namespace UnityEngine
             if (srcGo is null)
             {
                 if (original is ISerializationCallbackReceiver r0) r0.OnBeforeSerialize();
-                var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+                var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
                 Object copy;
                 bool engineType = original.GetType().Assembly == typeof(Object).Assembly;
                 if (engineType)
@@ -137,8 +137,8 @@ namespace UnityEngine
                     try { copy = (Object)Activator.CreateInstance(original.GetType(), true); }
                     catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
                 }
-                map0[original] = copy;
-                ObjectCopier.CopyFields(original, copy, map0, engineType);
+                copies[original] = copy;
+                ObjectCopier.CopyFields(original, copy, copies, engineType);
                 copy.m_name = original.name + "(Clone)";
                 if (copy is ISerializationCallbackReceiver r1) r1.OnAfterDeserialize();
                 if (copy is ScriptableObject so) so.RunCreateMessages();
@@ -240,10 +240,10 @@ namespace UnityEngine
             if (v is Delegate d) return Retarget(d, map);
             if (t.IsValueType)
             {
-                object boxed = v; // already a boxed copy
+                // v is already a boxed copy
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    f.SetValue(boxed, CopyValue(f.GetValue(boxed), map));
-                return boxed;
+                    f.SetValue(v, CopyValue(f.GetValue(v), map));
+                return v;
             }
             if (v is Array a)
             {

@@ -116,7 +116,7 @@ namespace Unity.Entities
                 }
             return d;
         }
-        public ForEachLambdaJobDescription ForEach<T0,T1>(ForEachDelegates.RR<T0,T1> lambda) => Set(lambda);
+        public ForEachLambdaJobDescription ForEach<T0,T1>(UniversalDelegates.RR<T0,T1> lambda) => Set(lambda);
         public void Run()
         {
             m_State.RegisterQuery(BuildDesc());
@@ -125,7 +125,7 @@ namespace Unity.Entities
         public void ScheduleParallel() => Run();
 
         /// <summary>Lambda shapes by parameter kind: V by value, R by ref (an `in` lambda parameter binds to R too).</summary>
-        public static class ForEachDelegates
+        public static class UniversalDelegates
         {
             public delegate void RR<T0,T1>(ref T0 t0, ref T1 t1);
         }

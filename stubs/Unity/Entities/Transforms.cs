@@ -56,7 +56,7 @@ namespace Unity.Transforms
         static float4x4 World(EntityManager em, Entity e, Dictionary<Entity, float4x4> done, int depth)
         {
             if (done.TryGetValue(e, out var m)) return m;
-            bool hasLocal = em.TryBox(e, typeof(LocalTransform)) is Box<LocalTransform> lt;
+            bool hasLocal = em.TryBox(e, typeof(LocalTransform)) is Box<LocalTransform>;
             var parentBox = em.TryBox(e, typeof(Parent)) as Box<Parent>;
             var l2w = em.TryBox(e, typeof(LocalToWorld)) as Box<LocalToWorld>;
             if (!hasLocal && parentBox == null) m = l2w != null ? l2w.Value.Value : float4x4.identity;

@@ -291,14 +291,14 @@ namespace Unity.CharacterController
             }
 
             float3 move = velocity * dt;
-            bool collide = props.DetectMovementCollisions && data != null && TryGetShape(characterPosition, out var probe);
+            bool collide = props.DetectMovementCollisions && data != null && TryGetShape(characterPosition, out _);
             float stepLen = collide ? math.max(0.05f, ProbeRadius(characterPosition) * 0.5f) : float.MaxValue;
             int steps = collide ? (int)math.clamp(math.ceil(math.length(move) / stepLen), 1f, 64f) : 1;
             for (int s = 0; s < steps; s++)
             {
                 characterPosition += velocity * (dt / steps);
                 if (!collide) continue;
-                for (int iter = 0; iter < math.max(1, (int)props.MaxOverlapDecollisionIterations + 1); iter++)
+                for (int iter = 0; iter < math.max(1, props.MaxOverlapDecollisionIterations + 1); iter++)
                 {
                     if (!Decollide(in processor, ref context, ref baseContext, ref characterBody, ref characterPosition, ref velocity, originalDirection, data)) break;
                 }

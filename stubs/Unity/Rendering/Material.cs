@@ -33,7 +33,7 @@ namespace UnityEngine
             name = source.name; enableInstancing = source.enableInstancing;
         }
 
-        Props W()
+        Props OwnProps()
         {
             int id = GetInstanceID();
             if (_owner != id) { _p = _p.Clone(); _owner = id; }
@@ -50,11 +50,11 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture(Def.MainTex); set => SetTexture(Def.MainTex, value); }
 
         // SetInt stores a float, as the engine does.
-        public void SetFloat(string name, float value) => W().F[ID(name)] = value;
+        public void SetFloat(string name, float value) => OwnProps().F[ID(name)] = value;
         public void SetInt(string name, int value) => SetFloat(name, value);
         public float GetFloat(string name) { int id = ID(name); return _p.F.TryGetValue(id, out var f) ? f : Decl(id)?.Float ?? 0f; }
 
-        public void SetColor(string name, Color value) => W().V[ID(name)] = new Vector4(value.r, value.g, value.b, value.a);
+        public void SetColor(string name, Color value) => OwnProps().V[ID(name)] = new Vector4(value.r, value.g, value.b, value.a);
         public Color GetColor(string name)
         {
             int id = ID(name);
@@ -63,12 +63,12 @@ namespace UnityEngine
         }
 
         public void SetTexture(string name, Texture value) => SetTexture(ID(name), value);
-        public void SetTexture(int nameID, Texture value) => W().T[nameID] = value;
+        public void SetTexture(int nameID, Texture value) => OwnProps().T[nameID] = value;
         public Texture GetTexture(string name) => GetTexture(ID(name));
         public Texture GetTexture(int nameID) => _p.T.TryGetValue(nameID, out var t) && t != null ? t : null;
         Vector4 ST(string name) => _p.ST.TryGetValue(ID(name), out var v) ? v : new Vector4(1f, 1f, 0f, 0f);
-        public void SetTextureOffset(string name, Vector2 value) { var s = ST(name); W().ST[ID(name)] = new Vector4(s.x, s.y, value.x, value.y); }
-        public void SetTextureScale(string name, Vector2 value) { var s = ST(name); W().ST[ID(name)] = new Vector4(value.x, value.y, s.z, s.w); }
+        public void SetTextureOffset(string name, Vector2 value) { var s = ST(name); OwnProps().ST[ID(name)] = new Vector4(s.x, s.y, value.x, value.y); }
+        public void SetTextureScale(string name, Vector2 value) { var s = ST(name); OwnProps().ST[ID(name)] = new Vector4(value.x, value.y, s.z, s.w); }
         public Vector2 GetTextureOffset(string name) { var s = ST(name); return new Vector2(s.z, s.w); }
         public Vector2 GetTextureScale(string name) { var s = ST(name); return new Vector2(s.x, s.y); }
 
@@ -89,7 +89,7 @@ namespace UnityEngine
             return Decl(id) != null || _p.F.ContainsKey(id) || _p.V.ContainsKey(id) || _p.T.ContainsKey(id);
         }
 
-        public void EnableKeyword(string keyword) { if (!_p.Keywords.Contains(keyword)) W().Keywords.Add(keyword); }
+        public void EnableKeyword(string keyword) { if (!_p.Keywords.Contains(keyword)) OwnProps().Keywords.Add(keyword); }
         public int FindPass(string passName) => _shader.FindPass(passName);
     }
 }
